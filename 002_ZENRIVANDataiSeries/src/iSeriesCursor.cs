@@ -110,7 +110,7 @@ namespace ZENRIVAN.Data.iSeries
 		public virtual Int32 GetIsNull( Int16 uColumn, ref Int32 iInd )
 		{
 			Int32 r;
-			r = BdpiSeries.CurGetColumnLength( CursorHandle, (Int16)(uColumn+1), out iInd);
+			r = BdpiSeries.CurGetIsNull( CursorHandle, (Int16)(uColumn+1), out iInd);
 			return r;
 
 		}

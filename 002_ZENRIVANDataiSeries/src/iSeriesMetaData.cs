@@ -401,7 +401,7 @@ namespace ZENRIVAN.Data.iSeries
 			// is present.
 			if (uIndexType == IndexType.itALL || ((uIndexType & IndexType.itFOREIGNKEY) > 0) || ((uIndexType & IndexType.itINDEX) > 0)) {
 				// Secondary Indexes
-				BdpErrorCode.BdpCheck(FiSeriesConn, BdpiSeries.MetOpenSchema(MetHandle, MetaDataType.mdPRIMARYKEY, FCatalogName, FSchemaName, szTableName, "", (Int32)IndexType.itPRIMARYKEY));
+				BdpErrorCode.BdpCheck(FiSeriesConn, BdpiSeries.MetOpenSchema(MetHandle, MetaDataType.mdINDEX, FCatalogName, FSchemaName, szTableName, "", (Int32)uIndexType));
 				while (BdpiSeries.MetNext(MetHandle) == (Int32)BdpError.DBIERR_NONE) {
 					iIndices = (iIndices + 1);
 					DataRow oDataRow = tblSchema.NewRow();

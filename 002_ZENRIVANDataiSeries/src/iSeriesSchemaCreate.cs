@@ -785,10 +785,9 @@ namespace ZENRIVAN.Data.iSeries
         {
             foreach (DataRow CurrType in FDataTypes.Rows)
             {
-                // Returns the inverse of the NeedPrecision flag: a BCD type whose row has
-                // NeedPrecision set gets no precision clause here.
+                // A BCD type whose row has NeedPrecision set gets its precision and scale.
                 if (String.Compare(CurrType["TYPENAME"].ToString(), SQLType) == 0)
-                    return !Convert.ToBoolean(CurrType["NeedPrecision"]);
+                    return Convert.ToBoolean(CurrType["NeedPrecision"]);
             }
             // A type name absent from the table yields false, so no precision or scale is
             // appended.

@@ -2,6 +2,7 @@
 // command and reader that the console program uses, driving a provider through its ISQL* classes.
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Globalization;
 using System.Reflection;
 using System.Text;
@@ -85,7 +86,7 @@ namespace Elrevia.Data.Provider
 	}
 
 	/// <summary>Reads the rows of a cursor; values come typed by their column type, NULL as DBNull.</summary>
-	public class BdpDataReader
+	public class BdpDataReader : IDataReader
 	{
 		readonly ISQLCursor FCursor;
 		readonly string[] FNames;
@@ -154,6 +155,38 @@ namespace Elrevia.Data.Provider
 			return ind != 0 ? DBNull.Value : value;
 		}
 
-		public void Close() { FCursor.Release(); }
+		public void Close() { FCursor.Release(); FClosed = true; }
+
+		bool FClosed;
+		public bool IsClosed { get { return FClosed; } }
+		public int Depth { get { return 0; } }
+		public int RecordsAffected { get { int rows = 0; FCursor.GetRowsAffected(ref rows); return rows; } }
+		public bool NextResult() { return false; }
+		public DataTable GetSchemaTable() { throw new NotSupportedException(); }
+		public void Dispose() { if (!FClosed) Close(); }
+		public bool GetBoolean(int i) { return Convert.ToBoolean(GetValue(i)); }
+		public byte GetByte(int i) { return Convert.ToByte(GetValue(i)); }
+		public long GetBytes(int i, long fieldOffset, byte[] buffer, int bufferoffset, int length) { throw new NotSupportedException(); }
+		public char GetChar(int i) { return Convert.ToChar(GetValue(i)); }
+		public long GetChars(int i, long fieldoffset, char[] buffer, int bufferoffset, int length) { throw new NotSupportedException(); }
+		public IDataReader GetData(int i) { throw new NotSupportedException(); }
+		public string GetDataTypeName(int i) { string name = null; BdpErrorCode.BdpCheck(FCursor, FCursor.GetColumnTypeName((short)i, ref name)); return name; }
+		public DateTime GetDateTime(int i) { return Convert.ToDateTime(GetValue(i)); }
+		public decimal GetDecimal(int i) { return Convert.ToDecimal(GetValue(i)); }
+		public double GetDouble(int i) { return Convert.ToDouble(GetValue(i)); }
+		public Type GetFieldType(int i) { return GetValue(i).GetType(); }
+		public float GetFloat(int i) { return Convert.ToSingle(GetValue(i)); }
+		public Guid GetGuid(int i) { return (Guid)GetValue(i); }
+		public short GetInt16(int i) { return Convert.ToInt16(GetValue(i)); }
+		public int GetInt32(int i) { return Convert.ToInt32(GetValue(i)); }
+		public long GetInt64(int i) { return Convert.ToInt64(GetValue(i)); }
+		public string GetString(int i) { return Convert.ToString(GetValue(i)); }
+		public int GetValues(object[] values)
+		{
+			int n = Math.Min(values.Length, FieldCount);
+			for (int i = 0; i < n; i++)
+				values[i] = GetValue(i);
+			return n;
+		}
 	}
 }

@@ -274,8 +274,8 @@ static void xl_alter(Buf *o, const char *s) {
 			for (e = next; e > c && (isspace((unsigned char)e[-1]) || e[-1] == ',' || e[-1] == ';'); e--) ;
 			p = next;
 			if (e == c) continue;
-			if ((k = words(s, c, "ALTER"))) continue;   /* SET DATA TYPE: SQLite columns take any value whatever
-			                                                the declared type, so a type change is accepted as a no-op */
+			if (words(s, c, "ALTER")) continue;   /* ALTER COLUMN c SET DATA TYPE: SQLite columns take any value
+			                                          whatever the declared type, so this is accepted as a no-op */
 			BPUTS(o, "ALTER TABLE "); bput(o, name, nlen);
 			if ((k = words(s, c, "DROP")) && (k = skipws(k)) && !words(s, k, "COLUMN") && !words(s, k, "CONSTRAINT")
 			    && !words(s, k, "PRIMARY") && !words(s, k, "FOREIGN") && !words(s, k, "UNIQUE")) {
@@ -714,11 +714,9 @@ static int met_table(Met *t, int kind, const char *lib, const char *tbl, const c
 			r->c[14] = num(!sqlite3_column_int(s, 3));
 			r->type = ti.type; r->sub = ti.sub; r->hastype = 1;
 		} else if (kind == MD_PRIMARYKEY) {
-			/* 5, 9 and 10 are extras: the provider also reads primary-key rows as index rows. */
 			char key[300];
 			snprintf(key, sizeof key, "PK_%s", tbl);
-			r->c[5] = dup(key); r->c[6] = dup(a); r->c[7] = num(sqlite3_column_int(s, 0)); r->c[8] = dup(key);
-			r->c[9] = num(IT_PRIMARYKEY); r->c[10] = dup("A");
+			r->c[6] = dup(a); r->c[7] = num(sqlite3_column_int(s, 0)); r->c[8] = dup(key);
 		} else {
 			r->c[5] = dup((const char *)sqlite3_column_text(s, 0)); r->c[6] = dup(a);
 			r->c[7] = num(sqlite3_column_int(s, 2)); r->c[9] = num(sqlite3_column_int(s, 3) ? IT_INDEX : 0);

@@ -1,4 +1,4 @@
-/* Stand-in for the iSeries client library (dbexpca400), built on SQLite: shared numbers and the flat API. */
+/* Stand-in for the iSeries client library (dbexpca400), built on SQLite: the numbers it shares with Elrevia.Data (Enums.cs). */
 #ifndef DBEXPCA400_H
 #define DBEXPCA400_H
 
