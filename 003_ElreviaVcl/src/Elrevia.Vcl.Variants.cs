@@ -1290,7 +1290,7 @@ public partial class VariantHelper : TClassHelperBase {
             // A double beyond the Single range becomes positive or negative infinity when cast, so
             // testing the cast value for finiteness is the overflow check. For example, 1e39
             // becomes infinity and is rejected. A NaN or an infinite source value is rejected too.
-            if (float.IsFinite((float)v))
+            if (!float.IsInfinity((float)v) && !float.IsNaN((float)v))
                 Result = (float)v;
             else
                 throw new OverflowException();

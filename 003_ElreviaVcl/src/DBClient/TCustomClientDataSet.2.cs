@@ -186,7 +186,7 @@ namespace Elrevia.Vcl.DBClient
                     case 8: case 25:
                         // Size is taken as the absolute value of iUnits2, so a stored -2 gives a
                         // scale of 2; iUnits1 becomes the precision.
-                        Size = Math.Abs(FieldDesc.iUnits2);
+                        Size = global::System.Math.Abs(FieldDesc.iUnits2);
                         Precision = FieldDesc.iUnits1;
                         if (FieldDesc.iFldType == 25) DataType = TFieldType.ftFMTBcd;
                         break;

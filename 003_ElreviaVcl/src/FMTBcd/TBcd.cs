@@ -165,7 +165,7 @@ namespace Elrevia.Vcl.FMTBcd {
 				} else {
 					Word1Size = V.Length;
 					Word2Size = M.Length;
-					Stop = Math.Max(Word1Size, Word2Size);
+					Stop = global::System.Math.Max(Word1Size, Word2Size);
 					result = "";
 					N = 0;
 					Stop = Stop - 1;
@@ -551,7 +551,7 @@ namespace Elrevia.Vcl.FMTBcd {
 			short Index = default;
 			int result = default;
 			byte Nibble1 = default, Nibble2 = default;
-			int SignifSize = Math.Min(Digits1, Digits2) / 2;
+			int SignifSize = global::System.Math.Min(Digits1, Digits2) / 2;
 			short MaxSignifIndex = (short)SignifSize;
 			for (Index = 0; Index <= MaxSignifIndex - 1; Index += 1) {
 				if (BcdIn1.FFraction[Index] != BcdIn2.FFraction[Index]) {
@@ -1157,7 +1157,7 @@ namespace Elrevia.Vcl.FMTBcd {
 			Norm2 = PadToEvenPrecision(BcdIn2);
 			Norm2.CloneFraction();
 			if (Norm1.FPrecision > 32 || (Norm2.FPrecision > 32)) {
-				SignifIndex = (ushort)Math.Max(NumberOfDigits(BcdIn1), NumberOfDigits(BcdIn2));
+				SignifIndex = (ushort)global::System.Math.Max(NumberOfDigits(BcdIn1), NumberOfDigits(BcdIn2));
 				if (SignifIndex < Norm1.FPrecision) {
 					SignifIndex = Norm1.FPrecision;
 				}
@@ -1169,8 +1169,8 @@ namespace Elrevia.Vcl.FMTBcd {
 				Norm2 = CompactBcd(Norm2, SignifIndex);
 				Norm2.CloneFraction();
 			}
-			MaxSignifSize = (ushort)Math.Max(Norm1.FPrecision, Norm2.FPrecision);
-			MaxIndex = (ushort)Math.Max(Norm1.Scale(), Norm2.Scale());
+			MaxSignifSize = (ushort)global::System.Math.Max(Norm1.FPrecision, Norm2.FPrecision);
+			MaxIndex = (ushort)global::System.Math.Max(Norm1.Scale(), Norm2.Scale());
 			while ((MaxSignifSize < 64) && (MaxSignifSize - MaxIndex < Norm1.FPrecision - Norm1.Scale() || (MaxSignifSize - MaxIndex < Norm2.FPrecision - Norm2.Scale()))) {
 				MaxSignifSize = (ushort)(MaxSignifSize + 2);
 			}
@@ -1362,7 +1362,7 @@ namespace Elrevia.Vcl.FMTBcd {
 			} else {
 				Word1Size = MaxS?.Length ?? 0;
 				Word2Size = MinS?.Length ?? 0;
-				Stop = Math.Max(Word1Size, Word2Size);
+				Stop = global::System.Math.Max(Word1Size, Word2Size);
 				result = "";
 				N = 0;
 				Stop = Stop - 1;

@@ -1242,7 +1242,7 @@ namespace Elrevia.Vcl.SqlExpr
                     // Precision (iUnits1) and scale (iUnits2) are normalised. A negative scale is
                     // made positive, and precision is raised to at least the scale. Example:
                     // precision 3 with scale -5 becomes precision 5, scale 5.
-                    FieldDesc.iUnits2 = (short)Math.Abs(FieldDesc.iUnits2);
+                    FieldDesc.iUnits2 = (short)global::System.Math.Abs(FieldDesc.iUnits2);
                     if (FieldDesc.iUnits1 < FieldDesc.iUnits2)
                         FieldDesc.iUnits1 = FieldDesc.iUnits2;
                     // Precision above 14, scale above 4, or NumericMapping switches the column to
@@ -1314,7 +1314,7 @@ namespace Elrevia.Vcl.SqlExpr
                     break;
                 case 8:
                 case 25:
-                    Size = (uint)Math.Abs(FieldDesc.iUnits2);
+                    Size = (uint)global::System.Math.Abs(FieldDesc.iUnits2);
                     FieldPrecision = FieldDesc.iUnits1;
                     break;
                 case 20:

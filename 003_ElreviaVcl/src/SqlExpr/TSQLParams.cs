@@ -53,7 +53,7 @@ namespace Elrevia.Vcl.SqlExpr {
 				if (bDeleteQuery) {
 					// Replaces the leading "delete" with " select *", keeping the rest from index
 					// 7, so "delete from t where a=?" becomes " select * from t where a=?".
-					SQL = " select * " + SQL.Substring(Math.Min(8 - 1, SQL.Length));
+					SQL = " select * " + SQL.Substring(global::System.Math.Min(8 - 1, SQL.Length));
 				}
 				Start = 1;
 				OldToken = TSQLToken.stUnknown;
@@ -222,7 +222,7 @@ namespace Elrevia.Vcl.SqlExpr {
 		/// </summary>
 		public String Parse(ref String SQL, Boolean DoCreate) {
 			SQL = ParseSQL(SQL, DoCreate);
-			String Statement = SysUtils.Unit.LowerCase(SQL == null ? "" : SQL.Substring(0, Math.Min(6, SQL.Length)));
+			String Statement = SysUtils.Unit.LowerCase(SQL == null ? "" : SQL.Substring(0, global::System.Math.Min(6, SQL.Length)));
 			if (String.CompareOrdinal(Statement, "select") == 0) {
 				return ParseSelect(SQL, false);
 			} else if (String.CompareOrdinal(Statement, "delete") == 0) {

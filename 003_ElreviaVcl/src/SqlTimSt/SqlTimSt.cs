@@ -48,8 +48,8 @@ namespace Elrevia.Vcl.SqlTimSt
       for(int DaysInMonth = NDaysInMonth(AValue); ((AValue.Day < 1) || (AValue.Day > DaysInMonth)); DaysInMonth = NDaysInMonth(AValue))
       {
         AValue.Month = (ushort)(AValue.Month + Unit.IncrementAmount[Reverse ? 1 : 0]);
-        if (Reverse) AValue.Day = (ushort)(AValue.Day - (ushort)DaysInMonth);
-        else AValue.Day = (ushort)(AValue.Day + (ushort)DaysInMonth);
+        if (Reverse) AValue.Day = (ushort)(AValue.Day + (ushort)DaysInMonth);
+        else AValue.Day = (ushort)(AValue.Day - (ushort)DaysInMonth);
         // The month step can push Month outside 1..12, so it is normalized before the next day
         // count is read.
         AdjustMonths(ref AValue, Reverse);
@@ -812,7 +812,7 @@ namespace Elrevia.Vcl.SqlTimSt
     /// <summary>
     /// ToSingle: IConvertible.ToSingle
     /// </summary>
-    public float ToSingle(IFormatProvider AProvider) { float Result; bool TestResult = float.IsFinite(Result = (float)ToDouble(AProvider)); return TestResult ? Result : throw new OverflowException(); }
+    public float ToSingle(IFormatProvider AProvider) { float Result; bool TestResult = !float.IsInfinity(Result = (float)ToDouble(AProvider)) && !float.IsNaN(Result); return TestResult ? Result : throw new OverflowException(); }
 
     /// <summary>
     /// ToString: IConvertible.ToString.

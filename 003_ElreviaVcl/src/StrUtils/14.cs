@@ -12,6 +12,7 @@ namespace Elrevia.Vcl.StrUtils
     [TSubrange]
     public enum TSoundexLength : uint {
         MinValue = 1,
+        LENGTH4 = 4,
         MaxValue = 2147483647,
     }
 }

@@ -47,7 +47,7 @@ namespace Elrevia.Vcl.Variants
 				case TSimpleType.stDec:
 					// Decimal keeps its own type. Math.Round with 0 digits uses banker's rounding,
 					// so 2.5m becomes 2.
-					Result = Math.Round(ToDecimal(AValue), 0);
+					Result = global::System.Math.Round(ToDecimal(AValue), 0);
 					break;
 				case TSimpleType.stDtm:
 				case TSimpleType.stDbl:
@@ -55,7 +55,7 @@ namespace Elrevia.Vcl.Variants
 					// The rounded double is converted to long under checked, so a value outside
 					// the long range throws OverflowException. Dates and strings are rounded
 					// through their double form.
-					Result = checked((long)Math.Round(ToDouble(AValue)));
+					Result = checked((long)global::System.Math.Round(ToDouble(AValue)));
 					break;
 				case TSimpleType.stObj:
 					// An object without a Round method raises an invalid-invoke error with its

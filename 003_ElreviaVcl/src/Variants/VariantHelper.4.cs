@@ -676,7 +676,7 @@ namespace Elrevia.Vcl.Variants
                     case 23: // DateTime
                     {
                         System.DateTime d = (System.DateTime)AValue;
-                        Int64 i = checked((Int64)Math.Round(d.ToOADate()));
+                        Int64 i = checked((Int64)global::System.Math.Round(d.ToOADate()));
                         if ((ulong)i > (ulong)4294967295u) throw (System.Exception)Elrevia.Delphi.System.Unit.CreateOverflowError();
                         Result = (uint)i;
                         break;
@@ -786,7 +786,7 @@ namespace Elrevia.Vcl.Variants
                     case 23: // DateTime
                     {
                         System.DateTime d = (System.DateTime)AValue;
-                        Result = checked((Int64)Math.Round(d.ToOADate()));
+                        Result = checked((Int64)global::System.Math.Round(d.ToOADate()));
                         break;
                     }
 
