@@ -84,8 +84,8 @@ namespace Elrevia.Data.Schema
 		{
 			if (commandType == CommandType.StoredProcedure || commandType == CommandType.TableDirect)
 				return commandText.Trim();
-			Match m = Regex.Match(commandText, @"\bFROM\s+(""[^""]+""|[^\s,;()]+)(\s*\.\s*(""[^""]+""|[^\s,;()]+))?", RegexOptions.IgnoreCase);
-			return m.Success ? Regex.Replace(m.Value.Substring(4).Trim(), @"\s", "") : "";
+			Match m = Regex.Match(commandText, @"\bFROM\s+([^\s,;()]+)", RegexOptions.IgnoreCase);
+			return m.Groups[1].Value;
 		}
 
 		public static bool IsProjectedColumn(IDataReader reader, string columnName)
