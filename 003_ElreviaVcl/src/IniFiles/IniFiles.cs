@@ -548,7 +548,7 @@ namespace Elrevia.Vcl.IniFiles
                 {
                     SectionStrings = (this.FSections.get_Objects(I) as Elrevia.Vcl.Classes.TStrings);
                     for (J = 0; J <= SectionStrings.Count - 1; J++)
-                        Strings.Add(SectionStrings[J]);
+                        Strings.Add(SectionStrings.get_Names(J));
                 }
             }
             finally { Strings.EndUpdate(); }
