@@ -24,7 +24,7 @@ namespace Elrevia.Vcl.DSIntf {
 			iUnused = iUnused.Clone() as int[];
 		}
 	}
-	[StructLayout(LayoutKind.Sequential, Pack=1)] public struct DSIDXDesc {
+	[StructLayout(LayoutKind.Sequential, Pack=1)] public partial struct DSIDXDesc {
 		[MarshalAs(UnmanagedType.ByValTStr, SizeConst=32)] public string szName;
 		public int iFields;
 		[MarshalAs(UnmanagedType.ByValArray, SizeConst=16)] public int[] iKeyFields;
