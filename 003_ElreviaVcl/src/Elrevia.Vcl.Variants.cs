@@ -76,15 +76,15 @@ public partial class VariantHelper : TClassHelperBase {
                 {
                     // A thrown object that does not derive from Exception reaches this catch
                     // wrapped in RuntimeWrappedException. Unwrapping it keeps
-                    // Unit.CurrentException equal to what was actually thrown while the fallback
+                    // Elrevia.Delphi.System.Unit.CurrentException equal to what was actually thrown while the fallback
                     // runs.
                     object deferredException1027 = InnerException1 is RuntimeWrappedException ? ((RuntimeWrappedException)InnerException1).WrappedException : InnerException1;
-                    Unit.CurrentException = deferredException1027;
+                    Elrevia.Delphi.System.Unit.CurrentException = deferredException1027;
                     // If ToBoolean fails on either side, the pair is compared as Int32 instead.
-                    // Unit.CurrentException holds the caught object only for the duration of that
+                    // Elrevia.Delphi.System.Unit.CurrentException holds the caught object only for the duration of that
                     // call.
                     Result = NotEqualInt32(ALeft, ARight);
-                    Unit.CurrentException = null;
+                    Elrevia.Delphi.System.Unit.CurrentException = null;
                 }
                 break;
             }
@@ -124,9 +124,9 @@ public partial class VariantHelper : TClassHelperBase {
                 catch (Exception InnerException2)
                 {
                     object deferredException1028 = InnerException2 is RuntimeWrappedException ? ((RuntimeWrappedException)InnerException2).WrappedException : InnerException2;
-                    Unit.CurrentException = deferredException1028;
+                    Elrevia.Delphi.System.Unit.CurrentException = deferredException1028;
                     Result = NotEqualVariant(ALeft, ARight);
-                    Unit.CurrentException = null;
+                    Elrevia.Delphi.System.Unit.CurrentException = null;
                 }
                 break;
             }
@@ -158,7 +158,7 @@ public partial class VariantHelper : TClassHelperBase {
                         catch (Exception InnerException3)
                         {
                             object deferredException1029 = InnerException3 is RuntimeWrappedException ? ((RuntimeWrappedException)InnerException3).WrappedException : InnerException3;
-                            Unit.CurrentException = deferredException1029;
+                            Elrevia.Delphi.System.Unit.CurrentException = deferredException1029;
                             try
                             {
                                 // The last resort negates op_Equality, which runs its own full
@@ -169,13 +169,13 @@ public partial class VariantHelper : TClassHelperBase {
                             }
                             catch (Exception InnerException4)
                             {
-                                Unit.CurrentException = InnerException4;
+                                Elrevia.Delphi.System.Unit.CurrentException = InnerException4;
                                 Exception E = InnerException4;
                                 UnhandledOperationException(E, "NotEqual", ALeft, ARight);
                                 Result = false;
-                                Unit.CurrentException = null;
+                                Elrevia.Delphi.System.Unit.CurrentException = null;
                             }
-                            Unit.CurrentException = null;
+                            Elrevia.Delphi.System.Unit.CurrentException = null;
                         }
                     }
                 }
@@ -237,9 +237,9 @@ public partial class VariantHelper : TClassHelperBase {
                 catch (Exception InnerException1)
                 {
                     object deferredException1030 = InnerException1 is RuntimeWrappedException ? ((RuntimeWrappedException)InnerException1).WrappedException : InnerException1;
-                    Unit.CurrentException = deferredException1030;
+                    Elrevia.Delphi.System.Unit.CurrentException = deferredException1030;
                     Result = LessThanInt32(ALeft, ARight);
-                    Unit.CurrentException = null;
+                    Elrevia.Delphi.System.Unit.CurrentException = null;
                 }
                 break;
             }
@@ -277,9 +277,9 @@ public partial class VariantHelper : TClassHelperBase {
                 catch (Exception InnerException2)
                 {
                     object deferredException1031 = InnerException2 is RuntimeWrappedException ? ((RuntimeWrappedException)InnerException2).WrappedException : InnerException2;
-                    Unit.CurrentException = deferredException1031;
+                    Elrevia.Delphi.System.Unit.CurrentException = deferredException1031;
                     Result = LessThanVariant(ALeft, ARight);
-                    Unit.CurrentException = null;
+                    Elrevia.Delphi.System.Unit.CurrentException = null;
                 }
                 break;
             }
@@ -358,9 +358,9 @@ public partial class VariantHelper : TClassHelperBase {
                 catch (Exception InnerException1)
                 {
                     object deferredException1032 = InnerException1 is RuntimeWrappedException ? ((RuntimeWrappedException)InnerException1).WrappedException : InnerException1;
-                    Unit.CurrentException = deferredException1032;
+                    Elrevia.Delphi.System.Unit.CurrentException = deferredException1032;
                     Result = LessThanOrEqualInt32(ALeft, ARight);
-                    Unit.CurrentException = null;
+                    Elrevia.Delphi.System.Unit.CurrentException = null;
                 }
                 break;
             }
@@ -398,9 +398,9 @@ public partial class VariantHelper : TClassHelperBase {
                 catch (Exception InnerException2)
                 {
                     object deferredException1033 = InnerException2 is RuntimeWrappedException ? ((RuntimeWrappedException)InnerException2).WrappedException : InnerException2;
-                    Unit.CurrentException = deferredException1033;
+                    Elrevia.Delphi.System.Unit.CurrentException = deferredException1033;
                     Result = LessThanOrEqualVariant(ALeft, ARight);
-                    Unit.CurrentException = null;
+                    Elrevia.Delphi.System.Unit.CurrentException = null;
                 }
                 break;
             }
@@ -429,7 +429,7 @@ public partial class VariantHelper : TClassHelperBase {
                         catch (Exception InnerException3)
                         {
                             object deferredException1034 = InnerException3 is RuntimeWrappedException ? ((RuntimeWrappedException)InnerException3).WrappedException : InnerException3;
-                            Unit.CurrentException = deferredException1034;
+                            Elrevia.Delphi.System.Unit.CurrentException = deferredException1034;
                             try
                             {
                                 // The result is composed from op_LessThan and op_Equality, each
@@ -439,15 +439,15 @@ public partial class VariantHelper : TClassHelperBase {
                             }
                             catch (Exception InnerException4)
                             {
-                                Unit.CurrentException = InnerException4;
+                                Elrevia.Delphi.System.Unit.CurrentException = InnerException4;
                                 Exception E = InnerException4;
                                 // UnhandledOperationException receives the exception from the
                                 // composed attempt, not the one from LessThanOrEqualVariant.
                                 UnhandledOperationException(E, "LessThanOrEqual", ALeft, ARight);
                                 Result = false;
-                                Unit.CurrentException = null;
+                                Elrevia.Delphi.System.Unit.CurrentException = null;
                             }
-                            Unit.CurrentException = null;
+                            Elrevia.Delphi.System.Unit.CurrentException = null;
                         }
                     }
                 }
@@ -506,9 +506,9 @@ public partial class VariantHelper : TClassHelperBase {
                 catch (Exception InnerException1)
                 {
                     object deferredException1035 = InnerException1 is RuntimeWrappedException ? ((RuntimeWrappedException)InnerException1).WrappedException : InnerException1;
-                    Unit.CurrentException = deferredException1035;
+                    Elrevia.Delphi.System.Unit.CurrentException = deferredException1035;
                     Result = GreaterThanInt32(ALeft, ARight);
-                    Unit.CurrentException = null;
+                    Elrevia.Delphi.System.Unit.CurrentException = null;
                 }
                 break;
             }
@@ -546,9 +546,9 @@ public partial class VariantHelper : TClassHelperBase {
                 catch (Exception InnerException2)
                 {
                     object deferredException1036 = InnerException2 is RuntimeWrappedException ? ((RuntimeWrappedException)InnerException2).WrappedException : InnerException2;
-                    Unit.CurrentException = deferredException1036;
+                    Elrevia.Delphi.System.Unit.CurrentException = deferredException1036;
                     Result = GreaterThanVariant(ALeft, ARight);
-                    Unit.CurrentException = null;
+                    Elrevia.Delphi.System.Unit.CurrentException = null;
                 }
                 break;
             }
@@ -629,9 +629,9 @@ public partial class VariantHelper : TClassHelperBase {
                 catch (Exception InnerException1)
                 {
                     object deferredException1037 = InnerException1 is RuntimeWrappedException ? ((RuntimeWrappedException)InnerException1).WrappedException : InnerException1;
-                    Unit.CurrentException = deferredException1037;
+                    Elrevia.Delphi.System.Unit.CurrentException = deferredException1037;
                     Result = GreaterThanOrEqualInt32(ALeft, ARight);
-                    Unit.CurrentException = null;
+                    Elrevia.Delphi.System.Unit.CurrentException = null;
                 }
                 break;
             }
@@ -669,9 +669,9 @@ public partial class VariantHelper : TClassHelperBase {
                 catch (Exception InnerException2)
                 {
                     object deferredException1038 = InnerException2 is RuntimeWrappedException ? ((RuntimeWrappedException)InnerException2).WrappedException : InnerException2;
-                    Unit.CurrentException = deferredException1038;
+                    Elrevia.Delphi.System.Unit.CurrentException = deferredException1038;
                     Result = GreaterThanOrEqualVariant(ALeft, ARight);
-                    Unit.CurrentException = null;
+                    Elrevia.Delphi.System.Unit.CurrentException = null;
                 }
                 break;
             }
@@ -709,7 +709,7 @@ public partial class VariantHelper : TClassHelperBase {
                         catch (Exception InnerException3)
                         {
                             object deferredException1039 = InnerException3 is RuntimeWrappedException ? ((RuntimeWrappedException)InnerException3).WrappedException : InnerException3;
-                            Unit.CurrentException = deferredException1039;
+                            Elrevia.Delphi.System.Unit.CurrentException = deferredException1039;
                             try
                             {
                                 // The result is composed from op_GreaterThan and op_Equality, each
@@ -719,15 +719,15 @@ public partial class VariantHelper : TClassHelperBase {
                             }
                             catch (Exception InnerException4)
                             {
-                                Unit.CurrentException = InnerException4;
+                                Elrevia.Delphi.System.Unit.CurrentException = InnerException4;
                                 Exception E = InnerException4;
                                 // UnhandledOperationException receives the exception from the
                                 // composed attempt, not the one from GreaterThanOrEqualVariant.
                                 UnhandledOperationException(E, "GreaterThanOrEqual", ALeft, ARight);
                                 Result = false;
-                                Unit.CurrentException = null;
+                                Elrevia.Delphi.System.Unit.CurrentException = null;
                             }
-                            Unit.CurrentException = null;
+                            Elrevia.Delphi.System.Unit.CurrentException = null;
                         }
                     }
                 }
@@ -871,7 +871,7 @@ public partial class VariantHelper : TClassHelperBase {
     /// <returns>Variant type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_TDoubleSingleRecord_To_Variant"]/*'/>
     [return: Variant]
-    public static Variant op_Implicit([In(), Extended()] double AValue) => AValue;
+    public static Variant ImplicitFromExtended([In(), Extended()] double AValue) => AValue;
 
     /// <summary>Defines an implicit conversion from array[] of Byte type to Variant</summary>
     /// <param name="AValue">array[] of Byte type value</param>
@@ -889,7 +889,7 @@ public partial class VariantHelper : TClassHelperBase {
     {
         // The Ansi bytes are decoded into a string, so the Variant holds a string. Converting back
         // to AnsiString re-encodes it with StringToAnsiBytes.
-        Variant Result = op_Implicit(Unit.AnsiBytesToString(AValue.Data));
+        Variant Result = op_Implicit(Elrevia.Delphi.System.Unit.bhi(AValue.Data));
         return Result;
     }
 
@@ -897,143 +897,143 @@ public partial class VariantHelper : TClassHelperBase {
     /// <param name="AValue">Variant type value</param>
     /// <returns>DBNull type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_DBNull"]/*'/>
-    public static System.DBNull op_Implicit([In(), Variant()] Variant AValue) => ToDBNull(AValue);
+    public static System.DBNull ImplicitToDBNull([In(), Variant()] Variant AValue) => ToDBNull(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to Int16 type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>Int16 type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_Int16"]/*'/>
-    public static System.Int16 op_Implicit([In(), Variant()] Variant AValue) => ToInt16(AValue);
+    public static System.Int16 ImplicitToInt16([In(), Variant()] Variant AValue) => ToInt16(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to Int32 type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>Int32 type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_Int32"]/*'/>
-    public static System.Int32 op_Implicit([In(), Variant()] Variant AValue) => ToInt32(AValue);
+    public static System.Int32 ImplicitToInt32([In(), Variant()] Variant AValue) => ToInt32(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to Single type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>Single type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_Single"]/*'/>
-    public static System.Single op_Implicit([In(), Variant()] Variant AValue) => ToSingle(AValue);
+    public static System.Single ImplicitToSingle([In(), Variant()] Variant AValue) => ToSingle(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to Double type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>Double type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_Double"]/*'/>
-    public static System.Double op_Implicit([In(), Variant()] Variant AValue) => ToDouble(AValue);
+    public static System.Double ImplicitToDouble([In(), Variant()] Variant AValue) => ToDouble(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to DateTime type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>DateTime type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_DateTime"]/*'/>
-    public static System.DateTime op_Implicit([In(), Variant()] Variant AValue) => ToDateTime(AValue);
+    public static System.DateTime ImplicitToDateTime([In(), Variant()] Variant AValue) => ToDateTime(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to string type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>string type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_string"]/*'/>
-    public static SF op_Implicit([In(), Variant()] Variant AValue) => ToString(AValue);
+    public static SF ImplicitToString([In(), Variant()] Variant AValue) => ToString(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to Boolean type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>Boolean type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_Boolean"]/*'/>
-    public static System.Boolean op_Implicit([In(), Variant()] Variant AValue) => ToBoolean(AValue);
+    public static System.Boolean ImplicitToBoolean([In(), Variant()] Variant AValue) => ToBoolean(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to Decimal type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>Decimal type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_Decimal"]/*'/>
-    public static System.Decimal op_Implicit([In(), Variant()] Variant AValue) => ToDecimal(AValue);
+    public static System.Decimal ImplicitToDecimal([In(), Variant()] Variant AValue) => ToDecimal(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to SByte type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>SByte type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_SByte"]/*'/>
-    public static System.SByte op_Implicit([In(), Variant()] Variant AValue) => ToSByte(AValue);
+    public static System.SByte ImplicitToSByte([In(), Variant()] Variant AValue) => ToSByte(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to Byte type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>Byte type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_Byte"]/*'/>
-    public static System.Byte op_Implicit([In(), Variant()] Variant AValue) => ToByte(AValue);
+    public static System.Byte ImplicitToByte([In(), Variant()] Variant AValue) => ToByte(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to UInt16 type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>UInt16 type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_UInt16"]/*'/>
-    public static System.UInt16 op_Implicit([In(), Variant()] Variant AValue) => ToUInt16(AValue);
+    public static System.UInt16 ImplicitToUInt16([In(), Variant()] Variant AValue) => ToUInt16(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to UInt32 type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>UInt32 type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_UInt32"]/*'/>
-    public static System.UInt32 op_Implicit([In(), Variant()] Variant AValue) => ToUInt32(AValue);
+    public static System.UInt32 ImplicitToUInt32([In(), Variant()] Variant AValue) => ToUInt32(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to Int64 type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>Int64 type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_Int64"]/*'/>
-    public static System.Int64 op_Implicit([In(), Variant()] Variant AValue) => ToInt64(AValue);
+    public static System.Int64 ImplicitToInt64([In(), Variant()] Variant AValue) => ToInt64(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to UInt64 type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>UInt64 type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_UInt64"]/*'/>
-    public static System.UInt64 op_Implicit([In(), Variant()] Variant AValue) => ToUInt64(AValue);
+    public static System.UInt64 ImplicitToUInt64([In(), Variant()] Variant AValue) => ToUInt64(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to Char type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>Char type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_Char"]/*'/>
-    public static System.Char op_Implicit([In(), Variant()] Variant AValue) => ToChar(AValue);
+    public static System.Char ImplicitToChar([In(), Variant()] Variant AValue) => ToChar(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to Currency type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>Currency type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_Currency"]/*'/>
-    public static Elrevia.Delphi.System.Currency op_Implicit([In(), Variant()] Variant AValue) => ToCurrency(AValue);
+    public static Elrevia.Delphi.System.Currency ImplicitToCurrency([In(), Variant()] Variant AValue) => ToCurrency(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to TDateTime type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>TDateTime type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_TDateTime"]/*'/>
-    public static Elrevia.Delphi.System.TDateTime op_Implicit([In(), Variant()] Variant AValue) => ToTDateTime(AValue);
+    public static Elrevia.Delphi.System.TDateTime ImplicitToTDateTime([In(), Variant()] Variant AValue) => ToTDateTime(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to Extended type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>Extended type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_TDoubleSingleRecord"]/*'/>
     [return: Extended()]
-    public static double op_Implicit([In(), Variant()] Variant AValue) => ToDouble(AValue);
+    public static double ImplicitToExtended([In(), Variant()] Variant AValue) => ToDouble(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to array[] of Byte type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>array[] of Byte type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_ByteArray"]/*'/>
-    public static System.Byte[] op_Implicit([In(), Variant()] Variant AValue) => ToBytes(AValue);
+    public static System.Byte[] ImplicitToBytes([In(), Variant()] Variant AValue) => ToBytes(AValue);
 
     /// <summary>Defines an implicit conversion from Variant to AnsiString type</summary>
     /// <param name="AValue">Variant type value</param>
     /// <returns>AnsiString type value</returns>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_AnsiString"]/*'/>
-    public static AnsiString op_Implicit([In(), Variant()] Variant AValue)
+    public static AnsiString ImplicitToAnsiString([In(), Variant()] Variant AValue)
     {
         AnsiString Result = new AnsiString();
         // The Variant is first turned into text, so any value ToString accepts can become an
         // AnsiString. A failed text conversion is handled inside ToString.
-        Result.Data = Unit.StringToAnsiBytes(ToString(AValue));
+        Result.Data = Elrevia.Delphi.System.Unit.bhh(ToString(AValue));
         return Result;
     }
 
     /// <summary>Defines implicit converstion from Variant to WordBool datatype.</summary>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_WordBool"]/*'/>
-    public static Elrevia.Delphi.System.WordBool op_Implicit([In(), Variant()] Variant AValue) => (Elrevia.Delphi.System.WordBool)(short)(-(ToBoolean(AValue) ? 1 : 0));
+    public static Elrevia.Delphi.System.WordBool ImplicitToWordBool([In(), Variant()] Variant AValue) => (Elrevia.Delphi.System.WordBool)(short)(-(ToBoolean(AValue) ? 1 : 0));
 
     /// <summary>Defines implicit converstion from Variant to LongBool datatype.</summary>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Operator_Implicit_Variant_To_LongBool"]/*'/>
-    public static Elrevia.Delphi.System.LongBool op_Implicit([In(), Variant()] Variant AValue) => (Elrevia.Delphi.System.LongBool)(-(ToBoolean(AValue) ? 1 : 0));
+    public static Elrevia.Delphi.System.LongBool ImplicitToLongBool([In(), Variant()] Variant AValue) => (Elrevia.Delphi.System.LongBool)(-(ToBoolean(AValue) ? 1 : 0));
 
     /// <summary>Converts AValue to a DBNull type.</summary>
     /// <include file='Include\Elrevia.Vcl.Variants.VariantHelper.xml' path='doc/member[@name="Method_ToDBNull_Variant"]/*'/>
@@ -1073,17 +1073,17 @@ public partial class VariantHelper : TClassHelperBase {
             // one unsigned compare checks both ends. For example, 40000 becomes 72768 and fails,
             // and -32769 becomes -1, which as uint is 4294967295 and also fails.
             if ((uint)((v - System.Int16.MinValue)) > 65535u)
-                throw Unit.CreateRangeError();
+                throw Elrevia.Delphi.System.Unit.CreateRangeError();
             Result = (System.Int16)v;
         }
         catch (Exception InnerException1)
         {
-            Unit.CurrentException = InnerException1;
+            Elrevia.Delphi.System.Unit.CurrentException = InnerException1;
             Exception E = InnerException1;
             UnhandledConversionException(E, AValue, 2);
             // Result falls back to 0 whenever UnhandledConversionException returns.
             Result = 0;
-            Unit.CurrentException = null;
+            Elrevia.Delphi.System.Unit.CurrentException = null;
         }
         return Result;
     }
@@ -1135,7 +1135,7 @@ public partial class VariantHelper : TClassHelperBase {
                     // 4294967296 and raises the range error, while -1 becomes 2147483647 and
                     // passes.
                     if ((ulong)(I0 - System.Int32.MinValue) > 4294967295ul)
-                        throw Unit.CreateRangeError();
+                        throw Elrevia.Delphi.System.Unit.CreateRangeError();
                     Result = (System.Int32)I0;
                     break;
                 }
@@ -1143,7 +1143,7 @@ public partial class VariantHelper : TClassHelperBase {
                 {
                     long I1 = checked((long)System.Math.Round((double)AValue));
                     if ((ulong)(I1 - System.Int32.MinValue) > 4294967295ul)
-                        throw Unit.CreateRangeError();
+                        throw Elrevia.Delphi.System.Unit.CreateRangeError();
                     Result = (System.Int32)I1;
                     break;
                 }
@@ -1153,7 +1153,7 @@ public partial class VariantHelper : TClassHelperBase {
                     // check.
                     long I2 = Elrevia.Delphi.System.Currency.op_Round((Elrevia.Delphi.System.Currency)AValue);
                     if ((ulong)(I2 - System.Int32.MinValue) > 4294967295ul)
-                        throw Unit.CreateRangeError();
+                        throw Elrevia.Delphi.System.Unit.CreateRangeError();
                     Result = (System.Int32)I2;
                     break;
                 }
@@ -1163,7 +1163,7 @@ public partial class VariantHelper : TClassHelperBase {
                     // range check.
                     long I3 = Elrevia.Delphi.System.TDateTime.op_Round((Elrevia.Delphi.System.TDateTime)AValue);
                     if ((ulong)(I3 - System.Int32.MinValue) > 4294967295ul)
-                        throw Unit.CreateRangeError();
+                        throw Elrevia.Delphi.System.Unit.CreateRangeError();
                     Result = (System.Int32)I3;
                     break;
                 }
@@ -1212,7 +1212,7 @@ public partial class VariantHelper : TClassHelperBase {
                     // sign test is the upper-bound check. For example, 2147483648u reads as
                     // -2147483648 and is rejected.
                     if ((int)v < 0)
-                        throw Unit.CreateRangeError();
+                        throw Elrevia.Delphi.System.Unit.CreateRangeError();
                     Result = (System.Int32)v;
                     break;
                 }
@@ -1220,14 +1220,14 @@ public partial class VariantHelper : TClassHelperBase {
                 {
                     long v = (long)AValue;
                     if ((ulong)(v - System.Int32.MinValue) > 4294967295ul)
-                        throw Unit.CreateRangeError();
+                        throw Elrevia.Delphi.System.Unit.CreateRangeError();
                     Result = (System.Int32)v;
                     break;
                 }
                 case 21:
                 {
                     // A value above Int32.MaxValue fails here with OverflowException from Convert
-                    // rather than Unit.CreateRangeError. Both end in the same catch.
+                    // rather than Elrevia.Delphi.System.Unit.CreateRangeError. Both end in the same catch.
                     Result = System.Convert.ToInt32(System.Convert.ToUInt64(AValue));
                     break;
                 }
@@ -1235,7 +1235,7 @@ public partial class VariantHelper : TClassHelperBase {
                 {
                     // The character is parsed as one-character text, not taken as its numeric
                     // code.
-                    Result = StringToInt32(Unit.CharToString((char)AValue));
+                    Result = StringToInt32(Elrevia.Delphi.System.Unit.CharToStr((char)AValue));
                     break;
                 }
                 case 23:
@@ -1247,7 +1247,7 @@ public partial class VariantHelper : TClassHelperBase {
                     // and 3.5 gives 4.
                     long I4 = checked((long)System.Math.Round(dateValue.ToOADate()));
                     if ((ulong)(I4 - System.Int32.MinValue) > 4294967295ul)
-                        throw Unit.CreateRangeError();
+                        throw Elrevia.Delphi.System.Unit.CreateRangeError();
                     Result = (System.Int32)I4;
                     break;
                 }
@@ -1270,10 +1270,10 @@ public partial class VariantHelper : TClassHelperBase {
         {
             // Every case assigns Result only after its own checks pass. So when
             // UnhandledConversionException returns, a failed conversion yields 0.
-            Unit.CurrentException = InnerException1;
+            Elrevia.Delphi.System.Unit.CurrentException = InnerException1;
             Exception E = InnerException1;
             UnhandledConversionException(E, AValue, 3);
-            Unit.CurrentException = null;
+            Elrevia.Delphi.System.Unit.CurrentException = null;
         }
         return Result;
     }
@@ -1297,11 +1297,11 @@ public partial class VariantHelper : TClassHelperBase {
         }
         catch (Exception InnerException1)
         {
-            Unit.CurrentException = InnerException1;
+            Elrevia.Delphi.System.Unit.CurrentException = InnerException1;
             Exception E = InnerException1;
             UnhandledConversionException(E, AValue, 4);
             Result = 0f;
-            Unit.CurrentException = null;
+            Elrevia.Delphi.System.Unit.CurrentException = null;
         }
         return Result;
     }

@@ -871,7 +871,7 @@ namespace Elrevia.Vcl.Variants
 			bool isError = IsError(AValue);
 			if (isError)
 			{
-				AResult = Elrevia.Vcl.SysUtils.ExceptionHelper.get_HResult(AValue as global::System.Exception);
+				AResult = (AValue as global::System.Exception).HResult;
 			}
 			else
 			{

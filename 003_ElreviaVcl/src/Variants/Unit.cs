@@ -58,41 +58,41 @@ namespace Elrevia.Vcl.Variants {
             InitializeVariants();
         }
 
-        public static int VarType([global::System.Runtime.InteropServices.In()] [global::Elrevia.Delphi.Variant()] object AValue) {
+        public static int VarType([global::System.Runtime.InteropServices.In()] [global::Elrevia.Vcl.Variants.Variant()] object AValue) {
             return global::Elrevia.Vcl.Variants.VariantHelper.VarType(AValue);
         }
 
-        public static bool VarIsEmpty([global::System.Runtime.InteropServices.In()] [global::Elrevia.Delphi.Variant()] object AValue) {
+        public static bool VarIsEmpty([global::System.Runtime.InteropServices.In()] [global::Elrevia.Vcl.Variants.Variant()] object AValue) {
             return global::Elrevia.Vcl.Variants.VariantHelper.IsEmpty(AValue);
         }
 
-        public static bool VarIsNull([global::System.Runtime.InteropServices.In()] [global::Elrevia.Delphi.Variant()] object AValue) {
+        public static bool VarIsNull([global::System.Runtime.InteropServices.In()] [global::Elrevia.Vcl.Variants.Variant()] object AValue) {
             return global::Elrevia.Vcl.Variants.VariantHelper.IsNull(AValue);
         }
 
-        public static bool VarIsClear([global::System.Runtime.InteropServices.In()] [global::Elrevia.Delphi.Variant()] object AValue) {
+        public static bool VarIsClear([global::System.Runtime.InteropServices.In()] [global::Elrevia.Vcl.Variants.Variant()] object AValue) {
             return global::Elrevia.Vcl.Variants.VariantHelper.IsClear(AValue);
         }
 
-        public static string VarToStr([global::System.Runtime.InteropServices.In()] [global::Elrevia.Delphi.Variant()] object AValue) {
+        public static string VarToStr([global::System.Runtime.InteropServices.In()] [global::Elrevia.Vcl.Variants.Variant()] object AValue) {
             // Null is converted using the shared NullAsStringValue setting, so changing that
             // setting changes the result for every caller.
             return global::Elrevia.Vcl.Variants.VariantHelper.ToStr(AValue, global::Elrevia.Vcl.Variants.VariantHelper.NullAsStringValue);
         }
 
-        public static bool VarSameValue([global::System.Runtime.InteropServices.In()] [global::Elrevia.Delphi.Variant()] object ALeft, [global::System.Runtime.InteropServices.In()] [global::Elrevia.Delphi.Variant()] object ARight) {
+        public static bool VarSameValue([global::System.Runtime.InteropServices.In()] [global::Elrevia.Vcl.Variants.Variant()] object ALeft, [global::System.Runtime.InteropServices.In()] [global::Elrevia.Vcl.Variants.Variant()] object ARight) {
             return global::Elrevia.Vcl.Variants.VariantHelper.SameValue(ALeft, ARight);
         }
 
-        public static global::Elrevia.Vcl.Variants.TVariantRelationship VarCompareValue([global::System.Runtime.InteropServices.In()] [global::Elrevia.Delphi.Variant()] object ALeft, [global::System.Runtime.InteropServices.In()] [global::Elrevia.Delphi.Variant()] object ARight) {
+        public static global::Elrevia.Vcl.Variants.TVariantRelationship VarCompareValue([global::System.Runtime.InteropServices.In()] [global::Elrevia.Vcl.Variants.Variant()] object ALeft, [global::System.Runtime.InteropServices.In()] [global::Elrevia.Vcl.Variants.Variant()] object ARight) {
             return global::Elrevia.Vcl.Variants.VariantHelper.CompareValue(ALeft, ARight);
         }
 
-        public static bool VarIsArray([global::System.Runtime.InteropServices.In()] [global::Elrevia.Delphi.Variant()] object AValue) {
+        public static bool VarIsArray([global::System.Runtime.InteropServices.In()] [global::Elrevia.Vcl.Variants.Variant()] object AValue) {
             return global::Elrevia.Vcl.Variants.VariantHelper.IsArray(AValue);
         }
 
-        public static int VarArrayElementsType([global::System.Runtime.InteropServices.In()] [global::Elrevia.Delphi.Variant()] object AValue) {
+        public static int VarArrayElementsType([global::System.Runtime.InteropServices.In()] [global::Elrevia.Vcl.Variants.Variant()] object AValue) {
             return global::Elrevia.Vcl.Variants.VariantHelper.ArrayElementsType(AValue);
         }
 
@@ -100,42 +100,42 @@ namespace Elrevia.Vcl.Variants {
         /// This is false both when AValue is not an array the helper can type and when the element
         /// type differs from AVarType.
         /// </summary>
-        public static bool VarArrayElementsIsType([global::System.Runtime.InteropServices.In()] [global::Elrevia.Delphi.Variant()] object AValue, int AVarType) {
+        public static bool VarArrayElementsIsType([global::System.Runtime.InteropServices.In()] [global::Elrevia.Vcl.Variants.Variant()] object AValue, int AVarType) {
             int vt;
             return global::Elrevia.Vcl.Variants.VariantHelper.ArrayElementsType(AValue, out vt) && vt == AVarType;
         }
 
-        [return: global::Elrevia.Delphi.Variant()]
+        [return: global::Elrevia.Vcl.Variants.Variant()]
         public static object VarArrayCreate([global::System.Runtime.InteropServices.In()] int[] ABounds, int AVarType) {
             return global::Elrevia.Vcl.Variants.VariantHelper.ArrayCreate(ABounds, AVarType);
         }
 
-        [return: global::Elrevia.Delphi.Variant()]
+        [return: global::Elrevia.Vcl.Variants.Variant()]
         public static object VarArrayOf([global::System.Runtime.InteropServices.In()] params object[] AValues) {
             return global::Elrevia.Vcl.Variants.VariantHelper.ArrayOf(AValues);
         }
 
-        public static int VarArrayDimCount([global::System.Runtime.InteropServices.In()] [global::Elrevia.Delphi.Variant()] object AValue) {
+        public static int VarArrayDimCount([global::System.Runtime.InteropServices.In()] [global::Elrevia.Vcl.Variants.Variant()] object AValue) {
             return global::Elrevia.Vcl.Variants.VariantHelper.ArrayDimCount(AValue);
         }
 
         /// <summary>
         /// ADim is the dimension number passed through unchanged to the helper.
         /// </summary>
-        public static int VarArrayLowBound([global::System.Runtime.InteropServices.In()] [global::Elrevia.Delphi.Variant()] object AValue, int ADim) {
+        public static int VarArrayLowBound([global::System.Runtime.InteropServices.In()] [global::Elrevia.Vcl.Variants.Variant()] object AValue, int ADim) {
             return global::Elrevia.Vcl.Variants.VariantHelper.ArrayLowBound(AValue, ADim);
         }
 
-        public static int VarArrayHighBound([global::System.Runtime.InteropServices.In()] [global::Elrevia.Delphi.Variant()] object AValue, int ADim) {
+        public static int VarArrayHighBound([global::System.Runtime.InteropServices.In()] [global::Elrevia.Vcl.Variants.Variant()] object AValue, int ADim) {
             return global::Elrevia.Vcl.Variants.VariantHelper.ArrayHighBound(AValue, ADim);
         }
 
-        [return: global::Elrevia.Delphi.Variant()]
+        [return: global::Elrevia.Vcl.Variants.Variant()]
         public static object Unassigned() {
             return global::Elrevia.Vcl.Variants.VariantHelper.Unassigned();
         }
 
-        [return: global::Elrevia.Delphi.Variant()]
+        [return: global::Elrevia.Vcl.Variants.Variant()]
         public static object Null() {
             return global::Elrevia.Vcl.Variants.VariantHelper.Null();
         }
@@ -144,7 +144,7 @@ namespace Elrevia.Vcl.Variants {
         /// Destination is overwritten with a new value built from Source; when the cast fails the
         /// exception comes from the helper and Destination keeps its old value.
         /// </summary>
-        public static void VarCast([global::Elrevia.Delphi.Variant()] ref object Destination, [global::System.Runtime.InteropServices.In()] [global::Elrevia.Delphi.Variant()] object Source, [global::System.Runtime.InteropServices.In()] int AVarType) {
+        public static void VarCast([global::Elrevia.Vcl.Variants.Variant()] ref object Destination, [global::System.Runtime.InteropServices.In()] [global::Elrevia.Vcl.Variants.Variant()] object Source, [global::System.Runtime.InteropServices.In()] int AVarType) {
             Destination = global::Elrevia.Vcl.Variants.VariantHelper.CopyAsVarType(Source, AVarType);
         }
 

@@ -250,15 +250,15 @@ namespace Elrevia.Vcl.Variants
 					catch (Exception E)
 					{
 						// A non-Exception throw arrives wrapped in RuntimeWrappedException. It is
-						// unwrapped so Unit.bfr holds the thrown object itself. Unit.bfr is set
+						// unwrapped so Elrevia.Delphi.System.Unit.bfr holds the thrown object itself. Elrevia.Delphi.System.Unit.bfr is set
 						// only while the fallback runs and cleared right after, but only if the
 						// fallback returns normally.
 						ExceptObject = ((!(E is RuntimeWrappedException)) ? ((object)E) : ((RuntimeWrappedException)E).WrappedException);
-						Unit.bfr = ExceptObject;
+						Elrevia.Delphi.System.Unit.bfr = ExceptObject;
 						// If the date cannot be built or AddDays goes out of range, the operands
 						// are added by the general routine instead of failing here.
 						Result = Add__any__any__any(ALeft, ARight);
-						Unit.bfr = null;
+						Elrevia.Delphi.System.Unit.bfr = null;
 					}
 					break;
 				case TSimpleType.stStr:
@@ -348,9 +348,9 @@ namespace Elrevia.Vcl.Variants
 							catch (Exception E)
 							{
 								ExceptObject = ((!(E is RuntimeWrappedException)) ? ((object)E) : ((RuntimeWrappedException)E).WrappedException);
-								Unit.bfr = ExceptObject;
+								Elrevia.Delphi.System.Unit.bfr = ExceptObject;
 								Result = Subtract__any__any__any(ALeft, ARight);
-								Unit.bfr = null;
+								Elrevia.Delphi.System.Unit.bfr = null;
 							}
 							break;
 					}
@@ -1015,10 +1015,10 @@ namespace Elrevia.Vcl.Variants
 					catch (Exception E)
 					{
 						object ExceptObject = ((!(E is RuntimeWrappedException)) ? ((object)E) : ((RuntimeWrappedException)E).WrappedException);
-						Unit.bfr = ExceptObject;
+						Elrevia.Delphi.System.Unit.bfr = ExceptObject;
 						// If the boolean conversion fails, the values are compared as int instead.
 						Result = Equal__any__any__int(ALeft, ARight);
-						Unit.bfr = null;
+						Elrevia.Delphi.System.Unit.bfr = null;
 					}
 					break;
 				case TSimpleType.stI32:
@@ -1044,11 +1044,11 @@ namespace Elrevia.Vcl.Variants
 					catch (Exception E)
 					{
 						object ExceptObject = ((!(E is RuntimeWrappedException)) ? ((object)E) : ((RuntimeWrappedException)E).WrappedException);
-						Unit.bfr = ExceptObject;
+						Elrevia.Delphi.System.Unit.bfr = ExceptObject;
 						// If either value cannot be read as a date, the general equality routine
 						// decides.
 						Result = Equal__any__any__any(ALeft, ARight);
-						Unit.bfr = null;
+						Elrevia.Delphi.System.Unit.bfr = null;
 					}
 					break;
 				case TSimpleType.stDbl:
@@ -1071,7 +1071,7 @@ namespace Elrevia.Vcl.Variants
 						catch (Exception E)
 						{
 							object ExceptObject = ((!(E is RuntimeWrappedException)) ? ((object)E) : ((RuntimeWrappedException)E).WrappedException);
-							Unit.bfr = ExceptObject;
+							Elrevia.Delphi.System.Unit.bfr = ExceptObject;
 							try
 							{
 								// Last resort when the typed comparison throws: fall back to
@@ -1081,16 +1081,16 @@ namespace Elrevia.Vcl.Variants
 							}
 							catch (Exception InnerE)
 							{
-								// Unit.bfr now holds the inner exception, replacing the one from
+								// Elrevia.Delphi.System.Unit.bfr now holds the inner exception, replacing the one from
 								// the first attempt, until the handler returns. It is cleared here
 								// and again on line 1018, so neither path leaves it set.
-								Unit.bfr = InnerE;
+								Elrevia.Delphi.System.Unit.bfr = InnerE;
 								OpError = InnerE;
 								UnhandledOperationException(OpError, "Equal", ALeft, ARight);
 								Result = false;
-								Unit.bfr = null;
+								Elrevia.Delphi.System.Unit.bfr = null;
 							}
-							Unit.bfr = null;
+							Elrevia.Delphi.System.Unit.bfr = null;
 						}
 					}
 					break;

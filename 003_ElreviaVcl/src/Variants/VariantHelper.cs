@@ -4,7 +4,7 @@ using Elrevia.Vcl.SysUtils;
 
 namespace Elrevia.Vcl.Variants
 {
-    public static partial class VariantHelper
+    public partial class VariantHelper
     {
 
         /// <summary>
