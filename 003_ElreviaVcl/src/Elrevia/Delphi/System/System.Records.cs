@@ -192,10 +192,8 @@ namespace Elrevia.Vcl.SysInit { }
 namespace Elrevia.Vcl.Constraints { }
 namespace Elrevia.Vcl.Design { }
 namespace Elrevia.Vcl.MidasLib { }
-namespace Elrevia.Delphi.Windows { }
-// Namespaces whose code is not in this build yet (the operating-system stand-in, Classes, Graphics,
-// Messages); declaring them lets the units that only name them in usings compile meanwhile.
-namespace Elrevia.Vcl.Windows { }
+// Namespaces whose code is not in this build yet (Classes, Graphics, Messages); declaring them lets
+// the units that only name them in usings compile meanwhile.
 namespace Elrevia.Vcl.Classes { }
 namespace Elrevia.Vcl.Graphics { }
 namespace Elrevia.Vcl.Messages { }
