@@ -13,6 +13,12 @@ namespace Tests.Vcl
 		public string Name { get; set; } = "";
 		public int Weight { get; set; }
 
+		public override void Assign(MarshalByRefObject Source)
+		{
+			TFruit f = (TFruit)Source;
+			Name = f.Name; Weight = f.Weight;
+		}
+
 		public class FruitClass : CollectionItemMetaClass
 		{
 			public static FruitClass Instance = new FruitClass();
@@ -116,6 +122,10 @@ namespace Tests.Vcl
 			Assert.Equal(2, back.Count);
 			Assert.Equal("plum:40 quince \u00e9:70000", ((TFruit)back[0]).Name + ":" + ((TFruit)back[0]).Weight + " " + ((TFruit)back[1]).Name + ":" + ((TFruit)back[1]).Weight);
 			Assert.Equal(ms.Size, ms.Position);
+			TOwnedCollection copy = new TOwnedCollection(null, TFruit.FruitClass.Instance);
+			copy.Assign(back);
+			Assert.Equal("quince \u00e9", ((TFruit)copy[1]).Name);
+			Assert.NotSame(back[1], copy[1]);
 		}
 	}
 }
