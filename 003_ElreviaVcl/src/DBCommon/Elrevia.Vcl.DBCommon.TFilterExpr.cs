@@ -165,7 +165,7 @@ namespace Elrevia.Vcl.DBCommon
 			int Result = 0;
 			TDateTime D = VariantHelper.op_Implicit(Value);
 			// Stored as the timestamp's millisecond count in 8 bytes.
-			VL = Elrevia.Vcl.SysUtils.Unit.TimeStampToMSecs(Elrevia.Vcl.SysUtils.Unit.DateTimeToTimeStamp(D));
+			VL = (long)Elrevia.Vcl.SysUtils.Unit.TimeStampToMSecs(Elrevia.Vcl.SysUtils.Unit.DateTimeToTimeStamp(D));
 			Result = this.PutConstNode(Elrevia.Vcl.Db.TFieldType.ftDateTime, BitConverter.GetBytes(VL), 8);
 			return Result;
 		}

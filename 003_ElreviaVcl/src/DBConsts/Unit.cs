@@ -7,7 +7,7 @@ namespace Elrevia.Vcl.DBConsts
 	/// constant's own name, repeated in its TResourceKeyString attribute. The texts are looked up
 	/// through LoadResString; with no resource the key itself comes back.
 	/// </summary>
-	public class Unit
+	public partial class Unit
 	{
 		[TResourceKeyString("Elrevia.Vcl.DBConsts:SAggActive")]
 		public const string SAggActive = "Elrevia.Vcl.DBConsts:SAggActive";

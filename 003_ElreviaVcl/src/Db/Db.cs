@@ -28,7 +28,7 @@ namespace Elrevia.Vcl.Db
             // Lazily rebuilds so an index is always taken against a current list; an out-of-range
             // index is left to the underlying string list.
             if (!Updated) Update();
-            return Objects[Index] as TFieldDef;
+            return get_Objects(Index) as TFieldDef;
         }
         
         /// <summary>
@@ -304,7 +304,7 @@ namespace Elrevia.Vcl.Db
         internal TField GetField(int Index)
         {
             if (!Updated) Update();
-            return Objects[Index] as TField;
+            return get_Objects(Index) as TField;
         }
         
         public TField FieldByName([In] string Name)

@@ -1049,7 +1049,7 @@ namespace Elrevia.Vcl.Db
 					return;
                 case 12: AsVariant = Value;
 					return;
-				case 14: AsBCD = (Elrevia.Vcl.FMTBcd.TBcd)Convert.ToDecimal(Value);
+				case 14: AsBCD = Elrevia.Vcl.FMTBcd.TBcd.FromObject(Value);
 					return;
 			}
 
@@ -1063,7 +1063,7 @@ namespace Elrevia.Vcl.Db
             }
 			else if (Variants.Unit.VarType(Value) == FMTBcd.Unit.VarFMTBcd())
             {
-                AsBCD = (Elrevia.Vcl.FMTBcd.TBcd)Convert.ToDecimal(Value);
+                AsBCD = Elrevia.Vcl.FMTBcd.TBcd.FromObject(Value);
             }
 			else
             {
@@ -1329,14 +1329,10 @@ namespace Elrevia.Vcl.Db
 			get => GetCurValue();
         }
 
-		public TDataSet get_DataSet()
+		public TDataSet DataSet
 		{
-			return FDataSet;
-		}
-
-		public void set_DataSet(TDataSet ADataSet)
-		{
-			SetDataSet(ADataSet);
+			get { return FDataSet; }
+			set { SetDataSet(value); }
 		}
 
 		public bool stored_DataSet()
@@ -1518,14 +1514,10 @@ namespace Elrevia.Vcl.Db
             set => FDefaultExpression = value;
         }
 
-		public string get_DisplayLabel()
+		public string DisplayLabel
 		{
-			return GetDisplayLabel();
-		}
-
-		public void set_DisplayLabel(string Value)
-		{
-			SetDisplayLabel(Value);
+			get { return GetDisplayLabel(); }
+			set { SetDisplayLabel(value); }
 		}
 
 		public bool stored_DisplayLabel()
@@ -1533,14 +1525,10 @@ namespace Elrevia.Vcl.Db
 			return IsDisplayLabelStored();
 		}
 
-		public int get_DisplayWidth()
+		public int DisplayWidth
 		{
-			return GetDisplayWidth();
-		}
-
-		public void set_DisplayWidth(int Value)
-		{
-			SetDisplayWidth(Value);
+			get { return GetDisplayWidth(); }
+			set { SetDisplayWidth(value); }
 		}
 
 		public bool stored_DisplayWidth()
@@ -1570,14 +1558,10 @@ namespace Elrevia.Vcl.Db
 			get => GetHasConstraints();
         }
 
-		public int get_Index()
+		public int Index
 		{
-			return GetIndex();
-		}
-
-		public void set_Index(int Value)
-		{
-			SetIndex(Value);
+			get { return GetIndex(); }
+			set { SetIndex(value); }
 		}
 
 		public bool stored_Index()
@@ -1760,9 +1744,10 @@ namespace Elrevia.Vcl.Db
 			return TComponentHelper.GetName(this);
 		}
 
-		public string get_Name()
+		public string Name
 		{
-			return GetName();
+			get { return GetName(); }
+			set { SetName(value); }
 		}
 
 		protected internal virtual void SetName(string NewName)
@@ -1775,7 +1760,7 @@ namespace Elrevia.Vcl.Db
 			SetName(NewName);
 		}
 
-		public void set_Name(string NewName)
+		void Elrevia.Vcl.Classes.IComponentService.set_Name(string NewName)
 		{
 			SetName(NewName);
 		}

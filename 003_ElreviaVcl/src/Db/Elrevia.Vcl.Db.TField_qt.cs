@@ -8,7 +8,7 @@ namespace Elrevia.Vcl.Db
 	{
 		[CLSCompliant(false)]
 		[System.Runtime.InteropServices.ComVisible(false)]
-        public class TFieldClass : Elrevia.Delphi.System.DelphiClass
+        public partial class TFieldClass : Elrevia.Delphi.System.DelphiClass
 		{
             /// <summary>
             /// Non-blob field classes allow only size 0. Blob classes accept any size here.
@@ -28,7 +28,7 @@ namespace Elrevia.Vcl.Db
 
             public virtual object CreateComponent(System.ComponentModel.Component AOwner)
 			{
-				return new TField(AOwner);
+				return CreateInstance(AOwner);
 			}
 
 			public virtual bool IsBlob()

@@ -4526,16 +4526,12 @@ namespace Elrevia.Vcl.Db
             return TComponentHelper.GetName(this);
         }
 
-        [return: TComponentName()]
-        public string get_Name()
+        public string Name
         {
-            return GetName();
+            get { return GetName(); }
+            set { SetName(value); }
         }
-
-        public void set_Name([TComponentName()] string Value)
-        {
-            SetName(Value);
-        }
+        void IComponentService.set_Name(string Value) { SetName(Value); }
 
         public bool stored_Name()
         {

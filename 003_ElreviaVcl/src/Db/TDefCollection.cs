@@ -91,7 +91,7 @@ static TDefCollectionMetaclass()
 System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Elrevia.Vcl.Db.TDefCollection).TypeHandle);
 }
 
-public override object CreateInstance(Elrevia.Vcl.Db.TDataSet ADataSet, System.MarshalByRefObject AOwner, Elrevia.Vcl.Classes.TCollectionItem.CollectionItemMetaClass AClass)
+public virtual object CreateInstance(Elrevia.Vcl.Db.TDataSet ADataSet, System.MarshalByRefObject AOwner, Elrevia.Vcl.Classes.TCollectionItem.CollectionItemMetaClass AClass)
 {
 return new Elrevia.Vcl.Db.TDefCollection(ADataSet, AOwner, AClass);
 }

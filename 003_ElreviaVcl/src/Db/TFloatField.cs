@@ -3,7 +3,7 @@ namespace Elrevia.Vcl.Db {
     /// A double field held as 8 raw bytes, with optional range checks, display precision and
     /// currency formatting.
     /// </summary>
-    public class TFloatField : TNumericField {
+    public partial class TFloatField : TNumericField {
         internal bool FCurrency;
         internal bool FCheckRange;
         internal int FPrecision;

@@ -114,7 +114,7 @@ namespace Elrevia.Vcl.Db {
         result.CloneFraction();
       }
       else {
-        result = Elrevia.Vcl.FMTBcd.TBcd.op_Implicit(op_Implicit: this.FData);
+        result = Elrevia.Vcl.FMTBcd.TBcd.op_Implicit(this.FData);
         result.CloneFraction();
       };
       return result;
@@ -130,7 +130,7 @@ namespace Elrevia.Vcl.Db {
         result = (Elrevia.Delphi.System.Currency)(0);
       }
       else {
-        result = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: this.FData);
+        result = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(this.FData);
       };
       return result;
     }
@@ -141,7 +141,7 @@ namespace Elrevia.Vcl.Db {
         result = false;
       }
       else {
-        result = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: this.FData);
+        result = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(this.FData);
       };
       return result;
     }
@@ -152,7 +152,7 @@ namespace Elrevia.Vcl.Db {
         result = (Elrevia.Delphi.System.TDateTime)(0);
       }
       else {
-        result = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: this.FData);
+        result = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(this.FData);
       };
       return result;
     }
@@ -163,7 +163,7 @@ namespace Elrevia.Vcl.Db {
         result = Elrevia.Vcl.SqlTimSt.TSQLTimeStamp.Empty();
       }
       else {
-        result = Elrevia.Vcl.SqlTimSt.TSQLTimeStamp.op_Implicit(op_Implicit: this.FData);
+        result = Elrevia.Vcl.SqlTimSt.TSQLTimeStamp.op_Implicit(this.FData);
       };
       return result;
     }
@@ -174,7 +174,7 @@ namespace Elrevia.Vcl.Db {
         result = (Elrevia.Delphi.System.Currency)(0);
       }
       else {
-        result = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: this.FData);
+        result = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(this.FData);
       };
       return result;
     }
@@ -185,7 +185,7 @@ namespace Elrevia.Vcl.Db {
         result = (double)(0.0);
       }
       else {
-        result = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: this.FData);
+        result = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(this.FData);
       };
       return result;
     }
@@ -196,7 +196,7 @@ namespace Elrevia.Vcl.Db {
         result = 0;
       }
       else {
-        result = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: this.FData);
+        result = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(this.FData);
       };
       return result;
     }
@@ -207,7 +207,7 @@ namespace Elrevia.Vcl.Db {
         result = "";
       }
       else {
-        result = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: this.FData);
+        result = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(this.FData);
       };
       return result;
     }
@@ -231,7 +231,7 @@ namespace Elrevia.Vcl.Db {
           };
         }
         else {
-          result = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: this.FData);
+          result = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(this.FData);
         };
       };
       return result;
@@ -250,7 +250,7 @@ namespace Elrevia.Vcl.Db {
     /// </summary>
     protected internal bool GetIsNull() {
       bool result;
-      if (!FNull&&!Elrevia.Vcl.Variants.Unit.VarIsNull(V: FData)&&!Elrevia.Vcl.Variants.Unit.VarIsClear(V: FData)) result = false;
+      if (!FNull&&!Elrevia.Vcl.Variants.Unit.VarIsNull(FData)&&!Elrevia.Vcl.Variants.Unit.VarIsClear(FData)) result = false;
       else result = true;
       return result;
     }
@@ -262,7 +262,7 @@ namespace Elrevia.Vcl.Db {
     /// </summary>
     protected internal bool IsEqual(Elrevia.Vcl.Db.TParam Value) {
       bool result;
-      if (Elrevia.Vcl.Variants.Unit.VarType(V: FData)!=Elrevia.Vcl.Variants.Unit.VarType(V: Value.FData)||!Elrevia.Vcl.Variants.Unit.VarIsClear(V: FData)&&!Elrevia.Vcl.Variants.VariantHelper.op_Equality(lhs: FData,rhs: Value.FData)||Elrevia.Delphi.System.Unit.bgv(Name,Value.Name)!=0||DataType!=Value.DataType||IsNull!=Value.IsNull||Bound!=Value.Bound||ParamType!=Value.ParamType) result = false;
+      if (Elrevia.Vcl.Variants.Unit.VarType(FData)!=Elrevia.Vcl.Variants.Unit.VarType(Value.FData)||!Elrevia.Vcl.Variants.Unit.VarIsClear(FData)&&!Elrevia.Vcl.Variants.VariantHelper.op_Equality(FData,Value.FData)||Elrevia.Delphi.System.Unit.bgv(Name,Value.Name)!=0||DataType!=Value.DataType||IsNull!=Value.IsNull||Bound!=Value.Bound||ParamType!=Value.ParamType) result = false;
       else result = true;
       return result;
     }
@@ -273,7 +273,7 @@ namespace Elrevia.Vcl.Db {
     /// </summary>
     protected internal void SetAsBCD([System.Runtime.InteropServices.In()] Elrevia.Delphi.System.Currency Value) {
       FDataType = Elrevia.Vcl.Db.TFieldType.ftBCD;
-      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: Value);
+      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(Value);
     }
 
     protected internal void SetAsFMTBCD([System.Runtime.InteropServices.In()] Elrevia.Vcl.FMTBcd.TBcd Value) {
@@ -283,47 +283,47 @@ namespace Elrevia.Vcl.Db {
 
     protected internal void SetAsBlob([System.Runtime.InteropServices.In()] string Value) {
       FDataType = Elrevia.Vcl.Db.TFieldType.ftBlob;
-      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: Value);
+      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(Value);
     }
 
     protected internal void SetAsBoolean(bool Value) {
       FDataType = Elrevia.Vcl.Db.TFieldType.ftBoolean;
-      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: Value);
+      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(Value);
     }
 
     protected internal void SetAsCurrency([System.Runtime.InteropServices.In()] Elrevia.Delphi.System.Currency Value) {
       FDataType = Elrevia.Vcl.Db.TFieldType.ftCurrency;
-      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: Value);
+      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(Value);
     }
 
     protected internal void SetAsDate([System.Runtime.InteropServices.In()] Elrevia.Delphi.System.TDateTime Value) {
       FDataType = Elrevia.Vcl.Db.TFieldType.ftDate;
-      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: Value);
+      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(Value);
     }
 
     protected internal void SetAsDateTime([System.Runtime.InteropServices.In()] Elrevia.Delphi.System.TDateTime Value) {
       FDataType = Elrevia.Vcl.Db.TFieldType.ftDateTime;
-      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: Value);
+      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(Value);
     }
 
     protected internal void SetAsSQLTimeStamp([System.Runtime.InteropServices.In()] Elrevia.Vcl.SqlTimSt.TSQLTimeStamp Value) {
       FDataType = Elrevia.Vcl.Db.TFieldType.ftTimeStamp;
-      this.Value = (object)Elrevia.Vcl.SqlTimSt.Unit.VarSQLTimeStampCreate(Value: Value);
+      this.Value = (object)Elrevia.Vcl.SqlTimSt.Unit.VarSQLTimeStampCreate(Value);
     }
 
     protected internal void SetAsFloat([System.Runtime.InteropServices.In()] double Value) {
       FDataType = Elrevia.Vcl.Db.TFieldType.ftFloat;
-      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: Value);
+      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(Value);
     }
 
     protected internal void SetAsInteger(int Value) {
       FDataType = Elrevia.Vcl.Db.TFieldType.ftInteger;
-      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: Value);
+      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(Value);
     }
 
     protected internal void SetAsMemo([System.Runtime.InteropServices.In()] string Value) {
       FDataType = Elrevia.Vcl.Db.TFieldType.ftMemo;
-      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: Value);
+      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(Value);
     }
 
     /// <summary>
@@ -334,17 +334,17 @@ namespace Elrevia.Vcl.Db {
       if (FDataType!=Elrevia.Vcl.Db.TFieldType.ftFixedChar) {
         FDataType = Elrevia.Vcl.Db.TFieldType.ftString;
       };
-      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: Value);
+      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(Value);
     }
 
     protected internal void SetAsSmallInt(int Value) {
       FDataType = Elrevia.Vcl.Db.TFieldType.ftSmallint;
-      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: Value);
+      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(Value);
     }
 
     protected internal void SetAsTime([System.Runtime.InteropServices.In()] Elrevia.Delphi.System.TDateTime Value) {
       FDataType = Elrevia.Vcl.Db.TFieldType.ftTime;
-      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: Value);
+      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(Value);
     }
 
     protected internal void SetAsVariant([System.Runtime.InteropServices.In()][Elrevia.Vcl.Variants.Variant()] object Value) {
@@ -354,18 +354,18 @@ namespace Elrevia.Vcl.Db {
       if (object.Equals(objA: ParamRef(),objB: this)) {
         // Bound becomes false only for an unassigned (clear) value; assigning a variant Null still
         // counts as bound, while both clear and Null mark the parameter as null below.
-        FBound = !Elrevia.Vcl.Variants.Unit.VarIsClear(V: Value);
+        FBound = !Elrevia.Vcl.Variants.Unit.VarIsClear(Value);
         {
           Elrevia.Vcl.Db.TParam param = this;
           bool isNull;
-          if (!Elrevia.Vcl.Variants.Unit.VarIsClear(V: Value)&&!Elrevia.Vcl.Variants.Unit.VarIsNull(V: Value)) isNull = false;
+          if (!Elrevia.Vcl.Variants.Unit.VarIsClear(Value)&&!Elrevia.Vcl.Variants.Unit.VarIsNull(Value)) isNull = false;
           else isNull = true;
           param.FNull = isNull;
         };
         // The data type is inferred from the variant only while it is still ftUnknown, so a type
         // set earlier by an AsXxx setter or by DataType is never overwritten here.
         if (FDataType==0) {
-          switch (Elrevia.Vcl.Variants.Unit.VarType(V: Value)) {
+          switch (Elrevia.Vcl.Variants.Unit.VarType(Value)) {
             case 2:
             case 16:
             case 17:
@@ -423,8 +423,8 @@ namespace Elrevia.Vcl.Db {
             // ftUnknown, which GetData and GetDataSize reject.
             default:
             {
-              if (Elrevia.Vcl.Variants.Unit.VarType(V: Value)==Elrevia.Vcl.SqlTimSt.Unit.VarSQLTimeStamp()) FDataType = Elrevia.Vcl.Db.TFieldType.ftTimeStamp;
-              else if (Elrevia.Vcl.Variants.Unit.VarType(V: Value)==Elrevia.Vcl.FMTBcd.Unit.VarFMTBcd()) FDataType = Elrevia.Vcl.Db.TFieldType.ftFMTBcd;
+              if (Elrevia.Vcl.Variants.Unit.VarType(Value)==Elrevia.Vcl.SqlTimSt.Unit.VarSQLTimeStamp()) FDataType = Elrevia.Vcl.Db.TFieldType.ftTimeStamp;
+              else if (Elrevia.Vcl.Variants.Unit.VarType(Value)==Elrevia.Vcl.FMTBcd.Unit.VarFMTBcd()) FDataType = Elrevia.Vcl.Db.TFieldType.ftFMTBcd;
               else FDataType = Elrevia.Vcl.Db.TFieldType.ftUnknown;
               break;
             };
@@ -442,7 +442,7 @@ namespace Elrevia.Vcl.Db {
 
     protected internal void SetAsWord(int Value) {
       FDataType = Elrevia.Vcl.Db.TFieldType.ftWord;
-      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: Value);
+      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(Value);
     }
 
     /// <summary>
@@ -488,7 +488,7 @@ namespace Elrevia.Vcl.Db {
     /// then infers one from the string value.
     /// </summary>
     protected internal void SetText([System.Runtime.InteropServices.In()] string Value) {
-      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: Value);
+      this.Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(Value);
     }
 
     protected internal override string GetDisplayName() {
@@ -550,7 +550,7 @@ namespace Elrevia.Vcl.Db {
         else DataType = Field.DataType;
         // A Null field value clears the parameter so it holds an unassigned value rather than a
         // variant Null.
-        if (Elrevia.Vcl.Variants.Unit.VarIsNull(V: Value)) Clear();
+        if (Elrevia.Vcl.Variants.Unit.VarIsNull(Value)) Clear();
         else this.Value = (object)Value;
         Size = Field.DataSize;
         // For BCD fields the field Size holds the scale, so it is copied to NumericScale.
@@ -575,7 +575,7 @@ namespace Elrevia.Vcl.Db {
       switch (DataType) {
         case Elrevia.Vcl.Db.TFieldType.ftUnknown:
         {
-          Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Fmt: Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit),"Elrevia.Vcl.DBConsts:SUnknownFieldType"),Args: new System.Object[] {Name},DataEvent: DataSet);
+          Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit),"Elrevia.Vcl.DBConsts:SUnknownFieldType"),new System.Object[] {Name},DataSet);
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftString:
@@ -586,7 +586,7 @@ namespace Elrevia.Vcl.Db {
           // Strings are written with a terminating zero; for example "abc" becomes four bytes,
           // which matches GetDataSize returning the byte count plus one.
           string text = GetAsString()+"\0";
-          byte[] bytes = Elrevia.Delphi.System.Unit.BytesOf(s: text);
+          byte[] bytes = Elrevia.Delphi.System.Unit.BytesOf(text);
           System.Runtime.InteropServices.Marshal.Copy(source: bytes,startIndex: 0,destination: Buffer,length: (bytes!=null) ? bytes.Length : 0);
           break;
         };
@@ -622,7 +622,7 @@ namespace Elrevia.Vcl.Db {
         {
           // BCD and FMTBcd are both written as the 34-byte BCD representation, the same size
           // GetDataSize reports.
-          System.Runtime.InteropServices.Marshal.Copy(source: Elrevia.Vcl.FMTBcd.TBcd.ToBytes(bcd: this.AsFMTBCD),startIndex: 0,destination: Buffer,length: 34);
+          System.Runtime.InteropServices.Marshal.Copy(Elrevia.Vcl.FMTBcd.TBcd.ToBytes(this.AsFMTBCD),0,Buffer,34);
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftDate:
@@ -651,7 +651,7 @@ namespace Elrevia.Vcl.Db {
         {
           // Byte data is copied only when the stored value is an array; otherwise nothing is
           // written.
-          if (Elrevia.Vcl.Variants.Unit.VarIsArray(A: FData)) {
+          if (Elrevia.Vcl.Variants.Unit.VarIsArray(FData)) {
             byte[] bytes = FData as byte[];
             System.Runtime.InteropServices.Marshal.Copy(source: bytes,startIndex: 0,destination: Buffer,length: (bytes!=null) ? bytes.Length : 0);
           };
@@ -669,7 +669,7 @@ namespace Elrevia.Vcl.Db {
           string text = GetAsString();
           // Blob text is copied with its character count as length, with no terminator, matching
           // the size GetDataSize gives for blobs.
-          System.Runtime.InteropServices.Marshal.Copy(source: Elrevia.Delphi.System.Unit.BytesOf(s: text),startIndex: 0,destination: Buffer,length: (text!=null) ? text.Length : 0);
+          System.Runtime.InteropServices.Marshal.Copy(Elrevia.Delphi.System.Unit.BytesOf(text),0,Buffer,(text!=null) ? text.Length : 0);
           break;
         };
         // Cursor, array, reference and dataset types carry no buffer data.
@@ -687,12 +687,12 @@ namespace Elrevia.Vcl.Db {
         };
         case Elrevia.Vcl.Db.TFieldType.ftFMTBcd:
         {
-          System.Runtime.InteropServices.Marshal.Copy(source: Elrevia.Vcl.FMTBcd.TBcd.ToBytes(bcd: this.AsFMTBCD),startIndex: 0,destination: Buffer,length: 34);
+          System.Runtime.InteropServices.Marshal.Copy(Elrevia.Vcl.FMTBcd.TBcd.ToBytes(this.AsFMTBCD),0,Buffer,34);
           break;
         };
         default:
         {
-          Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Fmt: Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit),"Elrevia.Vcl.DBConsts:SBadFieldType"),Args: new System.Object[] {Name},DataEvent: DataSet);
+          Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit),"Elrevia.Vcl.DBConsts:SBadFieldType"),new System.Object[] {Name},DataSet);
           break;
         };
       };
@@ -707,7 +707,7 @@ namespace Elrevia.Vcl.Db {
       switch (DataType) {
         case Elrevia.Vcl.Db.TFieldType.ftUnknown:
         {
-          Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Fmt: Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit),"Elrevia.Vcl.DBConsts:SUnknownFieldType"),Args: new System.Object[] {Name},DataEvent: DataSet);
+          Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit),"Elrevia.Vcl.DBConsts:SUnknownFieldType"),new System.Object[] {Name},DataSet);
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftString:
@@ -715,7 +715,7 @@ namespace Elrevia.Vcl.Db {
         case Elrevia.Vcl.Db.TFieldType.ftFixedChar:
         case Elrevia.Vcl.Db.TFieldType.ftADT:
         {
-          byte[] bytes = Elrevia.Delphi.System.Unit.BytesOf(s: Elrevia.Vcl.Variants.Unit.VarToStr(V: FData));
+          byte[] bytes = Elrevia.Delphi.System.Unit.BytesOf(Elrevia.Vcl.Variants.Unit.VarToStr(FData));
           result = ((bytes!=null) ? bytes.Length : 0)+1;
           break;
         };
@@ -763,10 +763,10 @@ namespace Elrevia.Vcl.Db {
         case Elrevia.Vcl.Db.TFieldType.ftBytes:
         case Elrevia.Vcl.Db.TFieldType.ftVarBytes:
         {
-          if (Elrevia.Vcl.Variants.Unit.VarIsArray(A: FData)) {
+          if (Elrevia.Vcl.Variants.Unit.VarIsArray(FData)) {
             // With a zero-based array the high bound plus one is the element count; for example
             // bounds 0..15 give 16 bytes.
-            result = Elrevia.Vcl.Variants.Unit.VarArrayHighBound(V: FData,Dim: 1)+1;
+            result = Elrevia.Vcl.Variants.Unit.VarArrayHighBound(FData,1)+1;
           }
           else result = 0;
           break;
@@ -780,7 +780,7 @@ namespace Elrevia.Vcl.Db {
         case Elrevia.Vcl.Db.TFieldType.ftOraBlob:
         case Elrevia.Vcl.Db.TFieldType.ftOraClob:
         {
-          string text = Elrevia.Vcl.Variants.Unit.VarToStr(V: FData);
+          string text = Elrevia.Vcl.Variants.Unit.VarToStr(FData);
           result = (text!=null) ? text.Length : 0;
           break;
         };
@@ -794,7 +794,7 @@ namespace Elrevia.Vcl.Db {
         };
         default:
         {
-          Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Fmt: Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit),"Elrevia.Vcl.DBConsts:SBadFieldType"),Args: new System.Object[] {Name},DataEvent: DataSet);
+          Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit),"Elrevia.Vcl.DBConsts:SBadFieldType"),new System.Object[] {Name},DataSet);
           break;
         };
       };
@@ -827,7 +827,7 @@ namespace Elrevia.Vcl.Db {
       Len = (int)Stream.Size;
       Buf = new byte[Len<0 ? 0 : Len];
       Stream.ReadBuffer(Buffer: Buf,Count: Len);
-      Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: Elrevia.Delphi.System.Unit.StringOf(Value: Elrevia.Delphi.System.Unit.AnsiEncoding.GetBytes(s: Elrevia.Delphi.System.Unit.bhj(Buf))));
+      Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(Elrevia.Delphi.System.Unit.StringOf(Elrevia.Delphi.System.Unit.AnsiEncoding.GetBytes(Elrevia.Delphi.System.Unit.bhj(Buf))));
     }
 
     /// <summary>
@@ -853,13 +853,13 @@ namespace Elrevia.Vcl.Db {
       switch (DataType) {
         case Elrevia.Vcl.Db.TFieldType.ftUnknown:
         {
-          Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Fmt: Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit),"Elrevia.Vcl.DBConsts:SUnknownFieldType"),Args: new System.Object[] {Name},DataEvent: DataSet);
+          Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit),"Elrevia.Vcl.DBConsts:SUnknownFieldType"),new System.Object[] {Name},DataSet);
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftString:
         case Elrevia.Vcl.Db.TFieldType.ftFixedChar:
         {
-          Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: Elrevia.Delphi.System.Unit.StringOf(Value: Buffer));
+          Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(Elrevia.Delphi.System.Unit.StringOf(Buffer));
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftSmallint:
@@ -895,7 +895,7 @@ namespace Elrevia.Vcl.Db {
         };
         case Elrevia.Vcl.Db.TFieldType.ftBCD:
         {
-          AsBCD = (Elrevia.Delphi.System.Currency)(Elrevia.Vcl.FMTBcd.TBcd.FromBytes(Buffer: Buffer));
+          AsBCD = (Elrevia.Delphi.System.Currency)(Elrevia.Vcl.FMTBcd.TBcd.FromBytes(Buffer));
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftDate:
@@ -945,23 +945,23 @@ namespace Elrevia.Vcl.Db {
         case Elrevia.Vcl.Db.TFieldType.ftCursor:
         {
           {
-            this.FData = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: (sbyte)0);
+            this.FData = Elrevia.Vcl.Variants.VariantHelper.op_Implicit((sbyte)0);
           };
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftTimeStamp:
         {
-          AsSQLTimeStamp = Elrevia.Vcl.SqlTimSt.TSQLTimeStamp.FromBytes(Buffer: Buffer);
+          AsSQLTimeStamp = Elrevia.Vcl.SqlTimSt.TSQLTimeStamp.FromBytes(Buffer);
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftFMTBcd:
         {
-          AsFMTBCD = Elrevia.Vcl.FMTBcd.TBcd.FromBytes(Buffer: Buffer);
+          AsFMTBCD = Elrevia.Vcl.FMTBcd.TBcd.FromBytes(Buffer);
           break;
         };
         default:
         {
-          Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Fmt: Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit),"Elrevia.Vcl.DBConsts:SBadFieldType"),Args: new System.Object[] {Name},DataEvent: DataSet);
+          Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit),"Elrevia.Vcl.DBConsts:SBadFieldType"),new System.Object[] {Name},DataSet);
           break;
         };
       };
@@ -977,13 +977,13 @@ namespace Elrevia.Vcl.Db {
       switch (DataType) {
         case Elrevia.Vcl.Db.TFieldType.ftUnknown:
         {
-          Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Fmt: Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit),"Elrevia.Vcl.DBConsts:SUnknownFieldType"),Args: new System.Object[] {Name},DataEvent: DataSet);
+          Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit),"Elrevia.Vcl.DBConsts:SUnknownFieldType"),new System.Object[] {Name},DataSet);
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftString:
         case Elrevia.Vcl.Db.TFieldType.ftFixedChar:
         {
-          Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: System.Runtime.InteropServices.Marshal.PtrToStringAnsi(ptr: Buffer));
+          Value = (object)Elrevia.Vcl.Variants.VariantHelper.op_Implicit(System.Runtime.InteropServices.Marshal.PtrToStringAnsi(Buffer));
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftSmallint:
@@ -1021,7 +1021,7 @@ namespace Elrevia.Vcl.Db {
         {
           Buff = new byte[34];
           System.Runtime.InteropServices.Marshal.Copy(source: Buffer,destination: Buff,startIndex: 0,length: Buff.Length);
-          AsBCD = (Elrevia.Delphi.System.Currency)(Elrevia.Vcl.FMTBcd.TBcd.FromBytes(Buffer: Buff));
+          AsBCD = (Elrevia.Delphi.System.Currency)(Elrevia.Vcl.FMTBcd.TBcd.FromBytes(Buff));
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftDate:
@@ -1067,7 +1067,7 @@ namespace Elrevia.Vcl.Db {
         case Elrevia.Vcl.Db.TFieldType.ftCursor:
         {
           {
-            this.FData = Elrevia.Vcl.Variants.VariantHelper.op_Implicit(op_Implicit: (sbyte)0);
+            this.FData = Elrevia.Vcl.Variants.VariantHelper.op_Implicit((sbyte)0);
           };
           break;
         };
@@ -1080,12 +1080,12 @@ namespace Elrevia.Vcl.Db {
         {
           Buff = new byte[34];
           System.Runtime.InteropServices.Marshal.Copy(source: Buffer,destination: Buff,startIndex: 0,length: Buff.Length);
-          AsFMTBCD = Elrevia.Vcl.FMTBcd.TBcd.FromBytes(Buffer: Buff);
+          AsFMTBCD = Elrevia.Vcl.FMTBcd.TBcd.FromBytes(Buff);
           break;
         };
         default:
         {
-          Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Fmt: Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit),"Elrevia.Vcl.DBConsts:SBadFieldType"),Args: new System.Object[] {Name},DataEvent: DataSet);
+          Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit),"Elrevia.Vcl.DBConsts:SBadFieldType"),new System.Object[] {Name},DataSet);
           break;
         };
       };
@@ -1429,7 +1429,7 @@ namespace Elrevia.Vcl.Db {
         return result;
       }
 
-      public override object CreateItem(Elrevia.Vcl.Db.TParams AParams,Elrevia.Vcl.Db.TParamType AParamType) {
+      public virtual object CreateItem(Elrevia.Vcl.Db.TParams AParams,Elrevia.Vcl.Db.TParamType AParamType) {
         object result;
         result = new Elrevia.Vcl.Db.TParam(AParams: AParams,AParamType: AParamType);
         return result;

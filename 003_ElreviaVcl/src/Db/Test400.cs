@@ -201,7 +201,7 @@ namespace Elrevia.Vcl.Db
 			}
 		}
 	}
-	public class TLargeintField
+	public partial class TLargeintField
 		: TNumericField
 	{
 		internal Int64 FMinValue;
@@ -465,7 +465,7 @@ namespace Elrevia.Vcl.Db
 		{
 			// The handler must be hooked up before the field is used so that later changes to the
 			// child fields invalidate the cached size.
-			FFields.OnChange = FieldsChanged;
+			FFields.OnChange += FieldsChanged;
 			SetDataType(TFieldType.ftADT);
 		}
 		static TADTField()
@@ -1026,6 +1026,7 @@ namespace Elrevia.Vcl.Db
 }
 namespace Elrevia.Vcl.DBLogDlg
 {
+#if VCL_FORMS
 	public class TLoginDialog
 		: Elrevia.Vcl.Forms.TForm
 	{
@@ -1082,6 +1083,7 @@ namespace Elrevia.Vcl.DBLogDlg
 			}
 		}
 	}
+#endif
 }
 namespace Elrevia.Vcl.Db
 {

@@ -10,7 +10,7 @@ using Elrevia.Vcl.DBCommon;
 
 namespace Elrevia.Vcl.Db
 {
-public class Unit
+public partial class Unit
 {
     public static TField.TFieldClass[] DefaultFieldClasses;
 

@@ -72,7 +72,7 @@ namespace Elrevia.Vcl.Db {
                 }
                 else {
                     Result.DataSet = ((Elrevia.Vcl.Db.TFieldDefs)(this.Collection)).DataSet;
-                    Result.FFieldNo = this.get_FieldNo();
+                    Result.FFieldNo = this.FieldNo;
                 }
                 // Fixed width comes from either the faFixed attribute or the ftFixedChar type, but
                 // applies only when the created field is a string field.
@@ -164,7 +164,7 @@ namespace Elrevia.Vcl.Db {
         }
         
         internal void SetChildDefs(TFieldDefs Value) {
-            this.get_ChildDefs().Assign(((Elrevia.Vcl.Classes.TPersistent)(Value)));
+            this.ChildDefs.Assign(((System.MarshalByRefObject)(Value)));
         }
         
         internal void SetDataType(TFieldType Value) {
@@ -238,7 +238,7 @@ namespace Elrevia.Vcl.Db {
         }
         
         public Elrevia.Vcl.Db.TFieldDef AddChild() {
-            return this.get_ChildDefs().AddFieldDef();
+            return this.ChildDefs.AddFieldDef();
         }
         
         /// <summary>
@@ -262,14 +262,14 @@ namespace Elrevia.Vcl.Db {
                     // Existing children are cleared before copying so the result mirrors the
                     // source rather than merging with it.
                     if (this.HasChildDefs()) {
-                        this.get_ChildDefs().Clear();
+                        this.ChildDefs.Clear();
                     }
                     if (S.HasChildDefs()) {
                         // Each child is copied recursively, so a whole nested tree of definitions
                         // is duplicated.
-                        for (int I = 0; (I <= (S.get_ChildDefs().Count - 1)); I++) {
+                        for (int I = 0; (I <= (S.ChildDefs.Count - 1)); I++) {
                             Elrevia.Vcl.Db.TFieldDef Def = this.AddChild();
-                            Def.Assign(((System.MarshalByRefObject)(S.get_ChildDefs()[I])));
+                            Def.Assign(((System.MarshalByRefObject)(S.ChildDefs[I])));
                         }
                     }
                 }
@@ -302,15 +302,15 @@ namespace Elrevia.Vcl.Db {
                         J = this.Size;
                     }
                     for (I = 0; (I <= (J - 1)); I++) {
-                        this.get_ChildDefs()[0].CreateField(null, ((Elrevia.Vcl.Db.TObjectField)(Result)), Elrevia.Vcl.SysUtils.Unit.Format("%s[%d]", new System.Object[] {
+                        this.ChildDefs[0].CreateField(null, ((Elrevia.Vcl.Db.TObjectField)(Result)), Elrevia.Vcl.SysUtils.Unit.Format("%s[%d]", new System.Object[] {
                                             Result.FieldName, I}), true);
                     }
                 }
                 else {
                     // A non-array structured type gets one child field per child definition, each
                     // named after its own definition.
-                    for (IDX = 0; (IDX <= (this.get_ChildDefs().Count - 1)); IDX++) {
-                        this.get_ChildDefs()[IDX].CreateField(null, ((Elrevia.Vcl.Db.TObjectField)(Result)), "", true);
+                    for (IDX = 0; (IDX <= (this.ChildDefs.Count - 1)); IDX++) {
+                        this.ChildDefs[IDX].CreateField(null, ((Elrevia.Vcl.Db.TObjectField)(Result)), "", true);
                     }
                 }
             }
@@ -332,12 +332,10 @@ namespace Elrevia.Vcl.Db {
             }
         }
         
-        public int get_FieldNo() {
-            return this.GetFieldNo();
-        }
-        
-        public void set_FieldNo(int Value) {
-            this.FFieldNo = Value;
+        public int FieldNo
+        {
+            get { return this.GetFieldNo(); }
+            set { this.FFieldNo = value; }
         }
         
         /// <summary>
@@ -385,12 +383,10 @@ namespace Elrevia.Vcl.Db {
             }
         }
         
-        public Elrevia.Vcl.Db.TFieldDefs get_ChildDefs() {
-            return this.GetChildDefs();
-        }
-        
-        public void set_ChildDefs(Elrevia.Vcl.Db.TFieldDefs Value) {
-            this.SetChildDefs(Value);
+        public Elrevia.Vcl.Db.TFieldDefs ChildDefs
+        {
+            get { return this.GetChildDefs(); }
+            set { this.SetChildDefs(value); }
         }
         
         /// <summary>
@@ -457,7 +453,7 @@ namespace Elrevia.Vcl.Db {
                 System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TFieldDef).TypeHandle);
             }
             
-            public override object CreateInstance(Elrevia.Vcl.Db.TFieldDefs Owner, [System.Runtime.InteropServices.In()] string Name, Elrevia.Vcl.Db.TFieldType DataType, int Size, bool Required, int FieldNo) {
+            public virtual object CreateInstance(Elrevia.Vcl.Db.TFieldDefs Owner, [System.Runtime.InteropServices.In()] string Name, Elrevia.Vcl.Db.TFieldType DataType, int Size, bool Required, int FieldNo) {
                 return new Elrevia.Vcl.Db.TFieldDef(Owner, Name, DataType, Size, Required, FieldNo);
             }
             
