@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using Elrevia.Vcl.Windows;
 using Elrevia.Vcl.Classes;
 using Elrevia.Vcl.Db;
+using Elrevia.Vcl.DBXpress;
 
 namespace Elrevia.Vcl.SqlExpr
 {

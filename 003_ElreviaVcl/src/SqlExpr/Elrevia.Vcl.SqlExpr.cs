@@ -2159,6 +2159,9 @@ namespace Elrevia.Vcl.SqlExpr
             };
             if ((eStatus == 0) && (iLen > 0))
                 CmdMsg = Elrevia.Vcl.SysUtils.Unit.Format(Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.SqlConst.Unit), "Elrevia.Vcl.SqlConst:SSQLServerError"), new object[] {OpBuff.ToString()});
+            // A key without its resource text has no place for the server's message, so it follows the key.
+            if ((eStatus == 0) && (iLen > 0) && CmdMsg.IndexOf(OpBuff.ToString()) < 0)
+                CmdMsg = CmdMsg + ": " + OpBuff.ToString();
             if (OpMessage.Length > 0)
                 resString = OpMessage;
             if (CmdMsg.Length > 0)

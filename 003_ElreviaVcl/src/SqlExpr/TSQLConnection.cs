@@ -10,6 +10,7 @@ using Elrevia.Vcl.IniFiles;
 using Elrevia.Vcl.Variants;
 using Elrevia.Vcl.Windows;
 using Elrevia.Vcl.DBXpress;
+using TCursor = Elrevia.Vcl.Controls.TCursor;
 
 namespace Elrevia.Vcl.SqlExpr
 {
@@ -209,11 +210,10 @@ namespace Elrevia.Vcl.SqlExpr
                 for (int i = 0, iStop = FParams.Count - 1; i <= iStop; i++)
                 {
                     // Only PASSWORD, USER_NAME and Database are copied into the login list; every
-                    // other parameter is left out. SameText compares whole lines, so a line only
-                    // matches when it holds just the key name.
+                    // other parameter is left out. SameText compares the line's name, in any case.
                     if (LoginParams.IndexOf(FParams.get_Strings(i)) <= -1)
                     {
-                        String lS_ = FParams[i];
+                        String lS_ = FParams.get_Names(i);
                         if (Elrevia.Vcl.SysUtils.Unit.SameText(lS_, "PASSWORD")) LoginParams.Add(Elrevia.Vcl.SysUtils.Unit.Format("%s=%s", new Object[] { "PASSWORD", FParams.get_Values("PASSWORD") }));
                         else if (Elrevia.Vcl.SysUtils.Unit.SameText(lS_, "USER_NAME")) LoginParams.Add(Elrevia.Vcl.SysUtils.Unit.Format("%s=%s", new Object[] { "USER_NAME", FParams.get_Values("USER_NAME") }));
                         else if (Elrevia.Vcl.SysUtils.Unit.SameText(lS_, "Database")) LoginParams.Add(Elrevia.Vcl.SysUtils.Unit.Format("%s=%s", new Object[] { "Database", Elrevia.Vcl.SysUtils.Unit.Trim(FParams.get_Values("Database")) }));
@@ -791,6 +791,8 @@ namespace Elrevia.Vcl.SqlExpr
                     break;
             }
             if (lh == 0 && l1 > 0) Msg2 = Elrevia.Vcl.SysUtils.Unit.Format(Elrevia.Delphi.System.Unit.bft(typeof(SqlConst.Unit), "Elrevia.Vcl.SqlConst:SSQLServerError"), new Object[] { MaybeNull.ToString() });
+            // A key without its resource text has no place for the server's message, so it follows the key.
+            if (lh == 0 && l1 > 0 && Msg2.IndexOf(MaybeNull.ToString()) < 0) Msg2 = Msg2 + ": " + MaybeNull.ToString();
             if (Msg1.Length > 0) RealMsg = Msg1;
             if (Msg2.Length > 0)
             {
@@ -898,7 +900,7 @@ namespace Elrevia.Vcl.SqlExpr
             {
                 if (!Disposed_)
                 {
-                    Destroying();
+                    TComponentHelper.Destroying(this);
                     // Datasets are detached before Close and monitors handled after it. On a clone
                     // the monitors go back to the parent instead of being deactivated.
                     ClearConnectionUsers();
@@ -1016,7 +1018,7 @@ namespace Elrevia.Vcl.SqlExpr
         {
             int Result;
             {
-                Object lv = Elrevia.Vcl.Variants.Unit.Null();
+                Object lv = null;
                 Result = Execute(SQL, Params, ref lv);
                 // With no result set requested, lv must stay null so the overload runs the
                 // statement directly. A non-null lv would be the dataset it created, which is
@@ -1139,7 +1141,13 @@ namespace Elrevia.Vcl.SqlExpr
                     // did not return a command, nothing runs and 0 is returned.
                     if (GenCommand == IntPtr.Zero) Elrevia.Vcl.DBXpress.Unit.ISQLCommand_close(SQLCommand);
                 }
-                if (lh != 0) SQLError(lh, TSQLExceptionType.exceptCommand, SQLCommand);
+                try { if (lh != 0) SQLError(lh, TSQLExceptionType.exceptCommand, SQLCommand); }
+                finally
+                {
+                    // The handles count no references, so the cursor and command are released here.
+                    if (GenCommand != IntPtr.Zero) Elrevia.Vcl.DBXpress.Unit.ISQLCursor_release(GenCommand);
+                    Elrevia.Vcl.DBXpress.Unit.ISQLCommand_release(SQLCommand);
+                }
             }
             return Result;
         }

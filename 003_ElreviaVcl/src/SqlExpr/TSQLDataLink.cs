@@ -23,7 +23,7 @@ namespace Elrevia.Vcl.SqlExpr {
 			static SQLDataLinkMetaclass() {
 				System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TSQLDataLink).TypeHandle);
 			}
-			public override System.Object CreateInstance(TCustomSQLDataSet ADataSet) {
+			public virtual System.Object CreateInstance(TCustomSQLDataSet ADataSet) {
 				return new TSQLDataLink(ADataSet);
 			}
 		}

@@ -189,6 +189,8 @@ namespace Elrevia.Vcl.SqlExpr {
 			return Statement;
 		}
 
+		internal bool Disposed_;
+
 		public TSQLParams(System.MarshalByRefObject Owner) : base(Owner) {
 			FBindAllFields = false;
 			FFieldName = new TStringList();

@@ -115,7 +115,7 @@ namespace Elrevia.Vcl.SqlExpr {
                 int I = 0;
                 for (int stop = ProcParams.Count - 1; I <= stop; I++) {
                     SPParamDesc Param = ProcParams[I] as SPParamDesc;
-                    Param.Free();
+                    TObjectHelper.Free(Param);
                 }
                 object List = ProcParams;
                 SysUtils.Unit.FreeAndNil(ref List);
@@ -231,7 +231,7 @@ namespace Elrevia.Vcl.SqlExpr {
                 Registry.Free();
             }
             if (Result == "") {
-                Result = Elrevia.Vcl.SysUtils.Unit.ExtractFileDir(Elrevia.Delphi.System.Unit.ParamStr(0)) + @"\" + Default;
+                Result = Elrevia.Vcl.SysUtils.Unit.ExtractFileDir(Elrevia.Delphi.System.Unit.ParamStr(0)) + global::System.IO.Path.DirectorySeparatorChar + Default;
             }
             return Result;
         }
