@@ -113,13 +113,24 @@ namespace Tests.Vcl
 		{
 			// The Database parameter reaches the driver: a system that does not exist fails.
 			Assert.Throws<EDatabaseError>(() => Connection("/nonexistent").Connected = true);
-			TSQLConnection byName = new TSQLConnection(null);
-			byName.LoginPrompt = false;
-			byName.ConnectionName = "iSeriesConnection";
-			byName.LoadParamsOnConnect = true;
-			byName.Connected = true;
-			Assert.Equal("dbexpca400.dll", byName.LibraryName);
-			byName.Connected = false;
+			// The test host is not the program, so the registry names the ini files shipped in bin/.
+			string dir = AppDomain.CurrentDomain.BaseDirectory;
+			using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Elrevia\BDS\dbExpress"))
+			{
+				k.SetValue("Connection Registry File", System.IO.Path.Combine(dir, "dbxconnections.ini"));
+				k.SetValue("Driver Registry File", System.IO.Path.Combine(dir, "dbxdrivers.ini"));
+			}
+			try
+			{
+				TSQLConnection byName = new TSQLConnection(null);
+				byName.LoginPrompt = false;
+				byName.ConnectionName = "iSeriesConnection";
+				byName.LoadParamsOnConnect = true;
+				byName.Connected = true;
+				Assert.Equal("dbexpca400.dll", byName.LibraryName);
+				byName.Connected = false;
+			}
+			finally { Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\Elrevia\BDS"); }
 		}
 	}
 }
