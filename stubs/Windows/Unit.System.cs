@@ -77,7 +77,8 @@ namespace Elrevia.Vcl.Windows
         {
             IntPtr P;
             lock (Modules) if (!Modules.TryGetValue(hLibModule, out P)) return false; else Modules.Remove(hLibModule);
-            return dlclose(P) == 0;
+            // No dlclose: objects the library handed out may still be released by finalizers later.
+            return true;
         }
 
         // ---- registry ----

@@ -180,7 +180,7 @@ public class TInplaceEdit : TCustomMaskEdit
         try
         {
             Marshal.StructureToPtr(r, pointer, false);
-            SendMessage(Handle, EM_SETRECTNP, 0, (System.Int32)pointer);
+            SendMessage(Handle, EM_SETRECTNP, 0, pointer);
         }
         finally
         {

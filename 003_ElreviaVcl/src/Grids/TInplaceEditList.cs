@@ -336,7 +336,7 @@ namespace Elrevia.Vcl.Grids
       try
       {
         Marshal.StructureToPtr(R, Buffer, false);
-        SendMessage(Handle, 180, 0, Buffer.ToInt32());
+        SendMessage(Handle, 180, 0, Buffer);
       }
       finally
       {

@@ -19,7 +19,7 @@ namespace Elrevia.Vcl.Messages
 		/// Narrowing to int keeps only the low 32 bits, so on a 64-bit process a pointer above that
 		/// range is not kept whole.
 		/// </summary>
-		protected internal void SetTimerProc([In] IntPtr Value) { LParam = (int) Value; }
+		protected internal void SetTimerProc([In] IntPtr Value) { LParam = Value; }
 		[Browsable(false)]
 		public int TimerID { get { return GetWParam(); } [param: In] set { SetWParam(value); } }
 		[Browsable(false)]

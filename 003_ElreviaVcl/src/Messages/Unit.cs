@@ -12,7 +12,7 @@ namespace Elrevia.Vcl.Messages {
     /// Helpers that marshal managed data into unmanaged memory for SendMessage. Every buffer is
     /// freed in a finally block, so it is released even if the send throws.
     /// </summary>
-    public class Unit {
+    public partial class Unit {
         /// <summary>
         /// Unwrap TMessage() from a TMessageCracker
         /// </summary>
@@ -34,7 +34,7 @@ namespace Elrevia.Vcl.Messages {
             try {
                 // The pointer is cast to int for the call, so an address above the 32-bit range
                 // does not fit the cast.
-                return Windows.Unit.SendMessage(hWnd, Msg, wParam, (int) lParamPtr);
+                return Windows.Unit.SendMessage(hWnd, Msg, wParam, lParamPtr);
             }
             finally {
                 // The receiver may only read the string during the send. The buffer is freed as
@@ -54,7 +54,7 @@ namespace Elrevia.Vcl.Messages {
             try {
                 // Sizes above short.MaxValue wrap when cast to short.
                 Marshal.WriteInt16(lParamPtr, 0, ((short) BufferSize)); //The first word of the buffer specifies the maximum size, in TCHARs, of the string that can be copied to the buffer.
-                Result = Windows.Unit.SendMessage(hWnd, Msg, wParam, (int) lParamPtr);
+                Result = Windows.Unit.SendMessage(hWnd, Msg, wParam, lParamPtr);
                 // The returned count becomes the read length. Without this, BufferSize characters
                 // would be read, including whatever follows the text.
                 if (ResultIsLen) BufferSize = Result;
@@ -79,7 +79,7 @@ namespace Elrevia.Vcl.Messages {
                 // false means the new block is not treated as holding an old structure, because it
                 // is freshly allocated.
                 Marshal.StructureToPtr(LParam, DataStoragePtr, false);
-                return Windows.Unit.SendMessage(Handle, Msg, WParam, (int) DataStoragePtr);
+                return Windows.Unit.SendMessage(Handle, Msg, WParam, DataStoragePtr);
             }
             finally {
                 // Frees memory that the structure's reference fields hold, such as marshalled
@@ -100,7 +100,7 @@ namespace Elrevia.Vcl.Messages {
             try {
                 // If the flag is off, the buffer holds unset memory until the window fills it.
                 if (InitFromLParam) Marshal.StructureToPtr(LParam, DataStoragePtr, false);
-                int Result = Windows.Unit.SendMessage(Handle, Msg, WParam, (int) DataStoragePtr);
+                int Result = Windows.Unit.SendMessage(Handle, Msg, WParam, DataStoragePtr);
 
                 LParam = Marshal.PtrToStructure(DataStoragePtr, LParam.GetType());
                 return Result;

@@ -95,7 +95,7 @@ namespace Elrevia.Vcl.StdCtrls
 			IntPtr PRect = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(TRect)));
 			try
 			{
-				Perform(Unit.LB_GETITEMRECT, Index, (int) PRect);
+				Perform(Unit.LB_GETITEMRECT, Index, PRect);
 				return (TRect) Marshal.PtrToStructure(PRect, typeof(TRect));
 			}
 			finally
@@ -584,7 +584,7 @@ namespace Elrevia.Vcl.StdCtrls
 				try
 				{
 					Marshal.WriteInt32(P, FTabWidth);
-					Windows.Unit.SendMessage(Handle, Unit.LB_SETTABSTOPS, 1, (int) P);
+					Windows.Unit.SendMessage(Handle, Unit.LB_SETTABSTOPS, 1, P);
 				}
 				finally
 				{
@@ -1455,7 +1455,7 @@ namespace Elrevia.Vcl.StdCtrls
 				DrawItem = new TWMDrawItem();
 				DrawItem.Msg = (uint) Controls.Unit.CN_DRAWITEM;
 				DIS_ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(tagDRAWITEMSTRUCT)));
-				DrawItem.OriginalMessage.LParam = (int) DIS_ptr;
+				DrawItem.OriginalMessage.LParam = DIS_ptr;
 				DrawItem.Ctl = Self.Handle;
 				DrawItemStruct.CtlType = Unit.ODT_LISTBOX;
 				DrawItemStruct.itemAction = Unit.ODA_DRAWENTIRE;
@@ -1468,7 +1468,7 @@ namespace Elrevia.Vcl.StdCtrls
 				MeasureItem.Msg = (uint) Controls.Unit.CN_MEASUREITEM;
 				MeasureItem.IDCtl = Self.Handle;
 				MIS_ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(tagMEASUREITEMSTRUCT)));
-				MeasureItem.OriginalMessage.LParam = (int) MIS_ptr;
+				MeasureItem.OriginalMessage.LParam = MIS_ptr;
 				MeasureItemStruct.CtlType = Unit.ODT_LISTBOX;
 				MeasureItemStruct.CtlID = Self.Handle;
 				I = 0;

@@ -542,7 +542,7 @@ namespace Elrevia.Vcl.StdCtrls {
             try {
                 IntPtr SelEndPtr = Marshal.AllocHGlobal(4);
                 try {
-                    Elrevia.Vcl.Windows.Unit.SendMessage(this.Handle, 176, (int)SelStartPtr, (int)SelEndPtr);
+                    Elrevia.Vcl.Windows.Unit.SendMessage(this.Handle, 176, SelStartPtr, SelEndPtr);
                     SelStart = Marshal.ReadInt32(SelStartPtr);
                     SelEnd = Marshal.ReadInt32(SelEndPtr);
                 } finally {
