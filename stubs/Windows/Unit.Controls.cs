@@ -26,6 +26,7 @@ namespace Elrevia.Vcl.Windows
         protected override void WndProc(ref Message M) { if (!Unit.Route(W, ref M)) base.WndProc(ref M); }
         public void Base(ref Message M) => base.WndProc(ref M);
         protected override void OnPaint(PaintEventArgs E) => Unit.Paint(W, E);
+        protected override void OnClientSizeChanged(EventArgs E) { base.OnClientSizeChanged(E); Unit.Resized(W); }
     }
 
     internal sealed class FormWnd : Form, IWnd
@@ -44,6 +45,7 @@ namespace Elrevia.Vcl.Windows
         protected override void WndProc(ref Message M) { if (!Unit.Route(W, ref M)) base.WndProc(ref M); }
         public void Base(ref Message M) => base.WndProc(ref M);
         protected override void OnPaint(PaintEventArgs E) => Unit.Paint(W, E);
+        protected override void OnClientSizeChanged(EventArgs E) { base.OnClientSizeChanged(E); Unit.Resized(W); }
     }
 
     internal sealed class EditWnd : TextBox, IWnd

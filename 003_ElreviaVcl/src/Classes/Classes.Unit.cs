@@ -11,7 +11,7 @@ namespace Elrevia.Vcl.Classes
     /// The Classes unit's routines: the registry of streamable classes, hex conversion, collection
     /// comparison and the application's exception hook.
     /// </summary>
-    public class Unit
+    public partial class Unit
     {
         /// <summary>
         /// Mode for TFileStream: create the file (or empty it when it exists).

@@ -491,14 +491,14 @@ namespace Elrevia.Vcl.Classes
             string[] Parts = FullName.Split('.');
             for (int I = 0; I < Parts.Length - 1; I++)
             {
-                MemberInfo P = TypInfo.Unit.GetPropInfo(Instance.GetType(), Parts[I]);
+                MemberInfo P = TypInfo.Unit.GetPropInfo(Instance.GetType(), Parts[I]) ?? TMethodPairProperty.Find(Instance.GetType(), Parts[I]);
                 if (P == null) PropertyError(FullName);
                 object Sub = TypInfo.Unit.GetPropValue(Instance, P);
                 if (!(Sub is MarshalByRefObject)) PropertyError(FullName);
                 Instance = Sub;
             }
             FPropName = Parts[Parts.Length - 1];
-            MemberInfo PropInfo = TypInfo.Unit.GetPropInfo(Instance.GetType(), FPropName);
+            MemberInfo PropInfo = TypInfo.Unit.GetPropInfo(Instance.GetType(), FPropName) ?? TMethodPairProperty.Find(Instance.GetType(), FPropName);
             if (PropInfo != null)
             {
                 ReadPropValue(Instance, (PropertyInfo)PropInfo);

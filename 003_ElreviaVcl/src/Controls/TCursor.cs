@@ -6,7 +6,12 @@ namespace Elrevia.Vcl.Controls
     /// </summary>
     public enum TCursor : short
     {
+        crSQLWait = -17,
+        crVSplit = -15,
+        crHSplit = -14,
+        crDrag = -12,
         crHourGlass = -11,
+        crArrow = -2,
         crDefault = 0
     }
 }

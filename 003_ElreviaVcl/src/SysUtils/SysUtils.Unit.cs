@@ -214,7 +214,7 @@ namespace Elrevia.Vcl.SysUtils
         public static void CheckThreadingModel(ApartmentState Model)
         {
             // The apartment can only be set before the thread runs; a running thread keeps its own.
-            Thread.CurrentThread.TrySetApartmentState(Model);
+            try { Thread.CurrentThread.TrySetApartmentState(Model); } catch (ThreadStateException) { } // Mono throws for a running thread
         }
 
         //-- strings -------------------------------------------------------------------------------
