@@ -128,7 +128,7 @@ namespace Elrevia.Vcl.Classes
 
         public int IndexOf(object Item)
         {
-            for (int I = 0; I < FList.Count; I++) if (FList[I] == Item) return I;
+            for (int I = 0; I < FList.Count; I++) if (FList[I] == Item || (Item is ValueType && Item.Equals(FList[I]))) return I; // a boxed pointer compares by value
             return -1;
         }
 

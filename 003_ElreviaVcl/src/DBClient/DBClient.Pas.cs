@@ -182,7 +182,7 @@ public class TCustomRemoteServer : TCustomConnection
 			Int32 highBound = Elrevia.Vcl.Variants.Unit.VarArrayHighBound(OleVariantHelper.op_Implicit(Provids), 1);
 			for (Int32 I = lowBound; I <= highBound; I++)
 			{
-				Proc.Invoke(OleVariantHelper.op_Implicit(OleVariantHelper.get_Items(Provids, new Int32[] {I})));
+				Proc.Invoke(VariantHelper.op_Implicit(OleVariantHelper.get_Items(Provids, new Int32[] {I})));
 			}
 		}
 	}
@@ -219,7 +219,7 @@ public class EReconcileError : EDBClient
 		}
 
 
-		public override Object CreateInstance(String NativeError, String Context, System.UInt16 ErrorCode, System.UInt16 PreviousError)
+		public virtual Object CreateInstance(String NativeError, String Context, System.UInt16 ErrorCode, System.UInt16 PreviousError)
 		{
 			return new EReconcileError(NativeError, Context, ErrorCode, PreviousError);
 		}

@@ -25,7 +25,7 @@
         /// One aggregate on a client dataset: its definition is held here and turned into a cursor
         /// aggregate by Activate.
         /// </summary>
-        public class TAggregate : Elrevia.Vcl.Classes.TCollectionItem
+        public partial class TAggregate : Elrevia.Vcl.Classes.TCollectionItem
         {
             internal string FExpression;
             
@@ -650,7 +650,7 @@
                         typeof(TAggregate).TypeHandle);
                 }
                 
-                public override object CreateItem(TAggregates Aggregates, 
+                public virtual object CreateItem(TAggregates Aggregates, 
                     TCustomClientDataSet ADataSet)
                 {
                     return new TAggregate(Aggregates, ADataSet);

@@ -219,7 +219,7 @@ namespace Elrevia.Vcl.DBClient
                     FieldDef.Attributes = (TFieldAttributes)((byte)FieldDesc.iFldAttr & 1 | ((byte)FieldDesc.iFldAttr & 2));
 
                     if (FieldDesc.iFldSubType == 31) FieldDef.Attributes |= TFieldAttributes.faFixed;
-                    FieldDef.InternalCalcField = FieldDesc.bCalculated != 0;
+                    FieldDef.InternalCalcField = (int)FieldDesc.bCalculated != 0;
                     switch (DataType)
                     {
                         case TFieldType.ftADT:
@@ -622,7 +622,7 @@ namespace Elrevia.Vcl.DBClient
                     {
                         // The first 16-bit value in the aggregate slot is a null flag; the value
                         // itself starts one byte after it.
-                        if (Marshal.ReadInt16(Buf, FAggFieldsOfs + Agg.RecBufOfs) == 1) Result = Elrevia.Vcl.Variants.Unit.Null();
+                        if (Marshal.ReadByte(Buf, FAggFieldsOfs + Agg.RecBufOfs) == 1) Result = Elrevia.Vcl.Variants.Unit.Null();
                         else Result = Unit.AggValueAsVariant(Agg, Buf + FAggFieldsOfs + Agg.RecBufOfs + 1);
                     }
                     else Result = Elrevia.Vcl.Variants.Unit.Null();
@@ -639,6 +639,7 @@ namespace Elrevia.Vcl.DBClient
                 // provider component of the same name on the owner.
                 if (!string.IsNullOrEmpty(ProviderName)) if (RemoteServer != null) FAppServer = RemoteServer.GetServer();
                     else if (ConnectionBroker != null) FAppServer = ConnectionBroker.GetServer();
+#if PROVIDER // the provider classes (issue 10) are not in the build yet
                     else if (TComponentHelper.get_Owner(this) != null)
                     {
                         System.ComponentModel.Component provider = TComponentHelper.FindComponent(TComponentHelper.get_Owner(this), ProviderName);
@@ -652,6 +653,7 @@ namespace Elrevia.Vcl.DBClient
                             FAppServer = new TLocalAppServer(provider as TCustomProvider);
                         }
                     }
+#endif
                 // If no source was found, this raises, so a null server is never returned.
                 if (!HasAppServer) Elrevia.Vcl.Db.Unit.DatabaseError(MidConst.RTLConsts.SNoDataProvider, this);
             }

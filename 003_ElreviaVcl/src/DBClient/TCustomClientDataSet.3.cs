@@ -284,7 +284,7 @@ namespace Elrevia.Vcl.DBClient
 	protected internal override void InternalSetToRecord(IntPtr Buffer)
 	{
 	    // The bookmark is stored inside the record buffer at FBookmarkOfs.
-	    InternalGotoBookmark(new IntPtr(((int)Buffer)+FBookmarkOfs));
+	    InternalGotoBookmark(IntPtr.Add(Buffer, FBookmarkOfs));
 	}
 	protected internal override bool IsCursorOpen()
 	{
@@ -318,7 +318,7 @@ namespace Elrevia.Vcl.DBClient
 	    UpdateCursorPos();
 	    CursorPosChanged();
 	    CheckProviderEOF();
-            TObjectList FieldList = new TObjectList();
+            TObjectList FieldList = new TObjectList(false);
 	    try
 	    {
 	      GetFieldList(FieldList, KeyFields);
@@ -604,7 +604,7 @@ namespace Elrevia.Vcl.DBClient
 	protected internal override void SetBookmarkFlag(IntPtr Buffer, TBookmarkFlag Value)
 	{
             TRecInfo RecInfo;
-            IntPtr P = new IntPtr(((int)Buffer) + FRecInfoOfs);
+            IntPtr P = IntPtr.Add(Buffer, FRecInfoOfs);
 	    RecInfo = (TRecInfo)Marshal.PtrToStructure(P, typeof(TRecInfo));
 	    RecInfo.BookmarkFlag = Value;
 	    Marshal.StructureToPtr(RecInfo, P, false);
@@ -729,7 +729,7 @@ namespace Elrevia.Vcl.DBClient
 		}
 		// Calculated values sit after the record data: one flag byte, then Field.DataSize bytes.
 		// For example DataSize 4 writes the flag at +0 and the data at +1..+4.
-		TempBuf = new IntPtr(((int)TempBuf) + FRecordSize + Field.Offset);
+		TempBuf = IntPtr.Add(TempBuf, FRecordSize + Field.Offset);
 		if (Buffer != IntPtr.Zero) Data = Marshal.ReadInt32(Buffer) != 0;
 		Marshal.WriteByte(TempBuf, (byte)(Data ? 1 : 0));
 		if (Data)

@@ -309,7 +309,7 @@ namespace Elrevia.Vcl.DBClient
                     ClearSavedPacket();
                     // FreeNotification tells this component when the server is destroyed, so the
                     // reference can be cleared.
-                    Value.FreeNotification(this);
+                    TComponentHelper.FreeNotification(Value, this);
                 }
                 FRemoteServer = Value;
             }
@@ -449,7 +449,7 @@ namespace Elrevia.Vcl.DBClient
                                 LocalIndexDef.Options = LocalOptions;
                                 // The pointer is advanced through an int, which assumes addresses
                                 // fit in 32 bits.
-                                pCurrIDXDesc = (IntPtr)((int)(IntPtr)pCurrIDXDesc + Marshal.SizeOf(typeof(DSIDXDesc)));
+                                pCurrIDXDesc = IntPtr.Add(pCurrIDXDesc, Marshal.SizeOf(typeof(DSIDXDesc)));
                                 I = I + 1;
                             }
                             while (!(I == UpperBound));

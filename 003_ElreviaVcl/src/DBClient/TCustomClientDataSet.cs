@@ -494,7 +494,7 @@ public partial class TCustomClientDataSet : TDataSet
             // application handler and accept keeps whatever value it had when the exception
             // happened.
             accept = true;
-            OnFilterRecord(this, ref accept);
+            get_OnFilterRecord()(this, ref accept);
         }
         catch (Exception exception)
         {
@@ -515,8 +515,8 @@ public partial class TCustomClientDataSet : TDataSet
             TAggregate aggregate = FAggregates[index];
             // When IsUpdate is set, an aggregate's OnUpdate runs only if one of its dependent
             // fields changed. All update bits are then cleared for the next edit.
-            if (aggregate.OnUpdate != null && aggregate.Active && aggregate.InUse && (!IsUpdate || BitsIntersect(FAggFieldsUpdated, aggregate.DependentFields)))
-                aggregate.OnUpdate(aggregate);
+            if (aggregate.get_OnUpdate() != null && aggregate.Active && aggregate.InUse && (!IsUpdate || BitsIntersect(FAggFieldsUpdated, aggregate.DependentFields)))
+                aggregate.get_OnUpdate()(aggregate);
         }
         int lastBit = FAggFieldsUpdated.Size - 1;
         for (int index = 0; index <= lastBit; index++)
@@ -599,8 +599,8 @@ public partial class TCustomClientDataSet : TDataSet
                 // Each aggregate slot is one null flag byte followed by the value. The value goes
                 // in at offset +1, and byte 0 is 0 when a value is present and 1 when it is blank,
                 // not in use or failed.
-                IntPtr valueBuffer = (IntPtr)((int)Buffer + FAggFieldsOfs + aggregate.RecBufOfs);
-                if (aggregate.InUse && aggregate.Active && DSCursor.GetAggregateValue(aggregate.AggHandle, (IntPtr)((int)valueBuffer + 1), ref isBlank) == 0 && (int)isBlank == 0)
+                IntPtr valueBuffer = IntPtr.Add(Buffer, FAggFieldsOfs + aggregate.RecBufOfs);
+                if (aggregate.InUse && aggregate.Active && DSCursor.GetAggregateValue(aggregate.AggHandle, IntPtr.Add(valueBuffer, 1), ref isBlank) == 0 && (int)isBlank == 0)
                     Marshal.WriteByte(valueBuffer, 0);
                 else
                     Marshal.WriteByte(valueBuffer, 1);

@@ -85,14 +85,14 @@ namespace Elrevia.Vcl.DBClient {
               // Entries with only Name and Value keep the default DataType and ParamType of a new
               // TParam.
               if (Variants.Unit.VarArrayHighBound(OleVariantHelper.op_Implicit(LItem), 1) > 1) {
-                int LDataType = OleVariantHelper.op_Implicit(OleVariantHelper.get_Items(LItem, new int[]{2}));
+                int LDataType = VariantHelper.op_Implicit(OleVariantHelper.get_Items(LItem, new int[]{2}));
                 LParam.DataType = (TFieldType)(byte)LDataType;
               }
               if (Variants.Unit.VarArrayHighBound(OleVariantHelper.op_Implicit(LItem), 1) > 2) {
-                int LParamType = OleVariantHelper.op_Implicit(OleVariantHelper.get_Items(LItem, new int[]{3}));
+                int LParamType = VariantHelper.op_Implicit(OleVariantHelper.get_Items(LItem, new int[]{3}));
                 LParam.ParamType = (TParamType)(byte)LParamType;
               }
-              LParam.Name = OleVariantHelper.op_Implicit(OleVariantHelper.get_Items(LItem, new int[]{0}));
+              LParam.Name = VariantHelper.op_Implicit(OleVariantHelper.get_Items(LItem, new int[]{0}));
               LParam.Value = OleVariantHelper.op_Implicit(OleVariantHelper.get_Items(LItem, new int[]{1}));
             }
             // The parameters are built in a temporary list and copied into Dest only after every

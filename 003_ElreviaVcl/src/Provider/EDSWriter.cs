@@ -60,6 +60,7 @@ namespace Elrevia.Vcl.Provider
             }
        
             public static ProviderErrorKind Instance;
+            public static ProviderErrorKind beq => Instance;
 
 
             /// <summary>
