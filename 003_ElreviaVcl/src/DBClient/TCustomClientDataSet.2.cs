@@ -639,7 +639,6 @@ namespace Elrevia.Vcl.DBClient
                 // provider component of the same name on the owner.
                 if (!string.IsNullOrEmpty(ProviderName)) if (RemoteServer != null) FAppServer = RemoteServer.GetServer();
                     else if (ConnectionBroker != null) FAppServer = ConnectionBroker.GetServer();
-#if PROVIDER // the provider classes (issue 10) are not in the build yet
                     else if (TComponentHelper.get_Owner(this) != null)
                     {
                         System.ComponentModel.Component provider = TComponentHelper.FindComponent(TComponentHelper.get_Owner(this), ProviderName);
@@ -653,7 +652,6 @@ namespace Elrevia.Vcl.DBClient
                             FAppServer = new TLocalAppServer(provider as TCustomProvider);
                         }
                     }
-#endif
                 // If no source was found, this raises, so a null server is never returned.
                 if (!HasAppServer) Elrevia.Vcl.Db.Unit.DatabaseError(MidConst.RTLConsts.SNoDataProvider, this);
             }

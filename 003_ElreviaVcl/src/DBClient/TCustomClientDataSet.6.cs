@@ -572,7 +572,6 @@ namespace Elrevia.Vcl.DBClient
         Elrevia.Vcl.Db.Unit.DatabaseError(MidConst.Unit.SInvalidOptParamType, this);
       }
     }
-#if PROVIDER // the provider classes (issue 10) are not in the build yet
     public void SetProvider(Component Provider)
     {
       if (Provider is TCustomProvider)
@@ -583,7 +582,6 @@ namespace Elrevia.Vcl.DBClient
       else
       this.AppServer = null;
     }
-#endif
     public void SetRange(object[] StartValues, object[] EndValues)
     {
       this.CheckBrowseMode();
@@ -828,10 +826,8 @@ namespace Elrevia.Vcl.DBClient
         Component Provider = TComponentHelper.FindComponent(TComponentHelper.get_Owner(Self), Self.ProviderName);
         // If the provider named by ProviderName reads the same dataset that is this set's master
         // source, the links form a loop, so an error is raised.
-#if PROVIDER // the provider classes (issue 10) are not in the build yet
         if (Provider != null && Provider is TDataSetProvider && Self.MasterSource.DataSet != null && (Provider as TDataSetProvider).DataSet != null && object.Equals((Provider as TDataSetProvider).DataSet, Self.MasterSource.DataSet))
         Elrevia.Vcl.Db.Unit.DatabaseError(Elrevia.Vcl.DBConsts.Unit.SCircularDataLink, Self.MasterSource.DataSet);
-#endif
       }
     }
     private static void ApplyObjectFieldTypes(TCustomClientDataSet Self, TObjectField Field)

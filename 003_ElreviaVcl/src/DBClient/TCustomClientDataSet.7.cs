@@ -135,7 +135,7 @@ public partial class TCustomClientDataSet : TDataSet
             return Variants.Unit.Unassigned();
         else if (blank == 1)
             return Variants.Unit.Null();
-        else return Self.GetStateFieldValue(FieldState.State, FieldState.Field);
+        else return Self.InheritedGetStateFieldValue(FieldState.State, FieldState.Field);
     }
 
     /// <summary>

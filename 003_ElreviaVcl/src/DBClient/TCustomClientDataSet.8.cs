@@ -349,11 +349,6 @@ namespace Elrevia.Vcl.DBClient {
 		}
 	}
 
-	/// <summary>Reads the published properties of a field from the FIELDPROPS parameter.</summary>
-	internal class TPropReader : TReader {
-		public TPropReader(TStream Stream, int BufSize) : base(Stream, BufSize) { }
-	}
-
 	public partial class TAggregate {
 		protected internal bool Disposed_;
 

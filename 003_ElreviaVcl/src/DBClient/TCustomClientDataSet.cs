@@ -270,7 +270,7 @@ public partial class TCustomClientDataSet : TDataSet
                     stream.Write(value as byte[], (int)stream.Size);
                     stream.Position = 0L;
                     value = Variants.Unit.Null();
-                    TPropReader reader = new TPropReader(stream, 1024);
+                    Elrevia.Vcl.Provider.TPropReader reader = new Elrevia.Vcl.Provider.TPropReader(stream, 1024);
                     try
                     {
                         reader.ReadListBegin();

@@ -9,7 +9,7 @@ namespace Elrevia.Vcl.Provider
     /// Exception raised by the dataset writer. ErrorCode keeps the numeric status passed with the
     /// message, and ProviderErrorKind serves as its class reference.
     /// </summary>
-    public class EDSWriter  : Exception 
+    public partial class EDSWriter  : Exception 
     {
         public EDSWriter(string ErrMsg, int Status) : base(ErrMsg) { FErrorCode = Status; }
         [System.ComponentModel.BrowsableAttribute (false)]
@@ -51,7 +51,7 @@ namespace Elrevia.Vcl.Provider
         } // EDSWriter
         
         [System.Runtime.InteropServices.ComVisible(false), System.CLSCompliant(false)]
-        public class ProviderErrorKind : Elrevia.Delphi.System.DelphiClass  
+        public partial class ProviderErrorKind : Elrevia.Delphi.System.DelphiClass  
         {
             public ProviderErrorKind()
             {

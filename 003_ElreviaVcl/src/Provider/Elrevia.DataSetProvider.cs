@@ -111,7 +111,7 @@ namespace Elrevia.Vcl.Provider
             {
                 // The writer's cached state belongs to the open cursor, so it is reset before the
                 // close.
-                FDSWriter.Reset();
+                FDSWriter?.Reset();
                 DataSet.Close();
                 FDataSetOpened = false;
             }
@@ -485,7 +485,7 @@ namespace Elrevia.Vcl.Provider
                 // and the sent count starts again from 0.
                 if (Count == 0 || !((Options & TGetRecordOptions.grMetaData) == 0))
                 {
-                    FDataDS.Free();
+                    FDataDS?.Free();
                     FDataDS = null;
                     FRecordsSent = 0;
                 }

@@ -278,7 +278,7 @@ namespace Elrevia.Vcl.Provider
 			((!((Field.DataType == TFieldType.ftUnknown) ||
 			(Field.DataType == TFieldType.ftCursor) ||
 			(((Field.DataType >= TFieldType.ftADT) && (Field.DataType < TFieldType.ftOraBlob))) ||
-			(Field.IsBlob()) || (Field.FieldKind != TFieldKind.fkData))) &&
+			((Elrevia.Delphi.System.Unit.bgf(Field) as TField.TFieldClass).IsBlob()) || (Field.FieldKind != TFieldKind.fkData))) &&
 			Variants.VariantHelper.op_Inequality(Field.Tag, Variants.VariantHelper.op_Implicit((sbyte)1))) &&
 			(Mode switch {
 				TUpdateMode.upWhereAll => (Field.ProviderFlags & TProviderFlags.pfInWhere) != 0,
@@ -610,7 +610,7 @@ namespace Elrevia.Vcl.Provider
 		public TSQLResolver(TDataSetProvider AProvider) : base(AProvider)
 		{
 			FSQL = new TStringList();
-			FParams = new TParams(null);
+			FParams = new TParams((global::System.MarshalByRefObject)null);
 		}
 
 		public override void Dispose()
@@ -678,8 +678,8 @@ namespace Elrevia.Vcl.Provider
 				FClassParent = TCustomResolver.ResolverClass.Shared;
 			}
 
-			public override object CreateResolver(TDataSetProvider AProvider) => 
-				new TSQLResolver(AProvider);
+			public override object CreateResolver(TBaseProvider AProvider) => 
+				new TSQLResolver(AProvider as TDataSetProvider);
 		}
 	}
 }

@@ -99,7 +99,7 @@ public class TDataPacketWriter : TCustomPacketWriter
     				try
     				{
     					Marshal.WriteInt32(Attr, (int)MS.Size);
-    					Marshal.Copy(MS.Memory, 0, new IntPtr(Attr.ToInt32() + 4), (int)MS.Size);
+    					Marshal.Copy(MS.Memory, 0, Attr + 4, (int)MS.Size);
     					IntPtr AttrName  = Marshal.StringToHGlobalAnsi("FIELDPROPS");
     					try
     					{
@@ -138,7 +138,7 @@ public class TDataPacketWriter : TCustomPacketWriter
     	TObjectList DetailDataSets;
     	int I;
     	LocalIdx = 1;
-    	DetailDataSets = new TObjectList();
+    	DetailDataSets = new TObjectList(false);
     	try
     	{
     		ADataSet.GetDetailDataSets(DetailDataSets);
@@ -163,7 +163,7 @@ public class TDataPacketWriter : TCustomPacketWriter
     private void RefreshFieldInfos(TDataSet ADataSet, ref Array Info) {
     	TObjectList DetailDataSets;
     	int I;
-    	DetailDataSets = new TObjectList();
+    	DetailDataSets = new TObjectList(false);
     	try
     	{
     		ADataSet.GetDetailDataSets(DetailDataSets);
@@ -589,10 +589,10 @@ public class TDataPacketWriter : TCustomPacketWriter
     	TObjectList MasterLinkFields = null;
     	TObjectList DetailLinkFields = null;
     	Object FieldLinksArray = null;
-    	MasterLinkFields = new TObjectList();
+    	MasterLinkFields = new TObjectList(false);
     	try
     	{
-    		DetailLinkFields = new TObjectList();
+    		DetailLinkFields = new TObjectList(false);
     		try
     		{
     			for (I = 0; I <= Info?.Length - 1; I++)
@@ -642,13 +642,13 @@ public class TDataPacketWriter : TCustomPacketWriter
     	Keys = "";
     	State.Info = Info;
     	State.DataSet = DataSet;
-    	State.FieldList = new TObjectList();
+    	State.FieldList = new TObjectList(false);
     	try
     	{
-    		State.CaseList = new TObjectList();
+    		State.CaseList = new TObjectList(false);
     		try
     		{
-    			State.DescList = new TObjectList();
+    			State.DescList = new TObjectList(false);
     			try
     			{
     				// With poRetainServerOrder set, no default order is sent, so the client keeps
@@ -712,7 +712,7 @@ public class TDataPacketWriter : TCustomPacketWriter
     				}
     				finally
     				{
-    					IndexDefs.Free();
+    					IndexDefs?.Free();
     				}
     			}
     			finally
@@ -998,7 +998,7 @@ public class TDataPacketWriter : TCustomPacketWriter
     			// Variable-length bytes start with a 2-byte length prefix. The data after the
     			// prefix is written with that length.
     			Size = unchecked((ushort)Marshal.ReadInt16(Data));
-    			FIDSWriter.PutField(TPcktFldStatus.fldIsChanged, Size, new IntPtr(Data.ToInt32() + 2));
+    			FIDSWriter.PutField(TPcktFldStatus.fldIsChanged, Size, Data + 2);
     		}
     		else
     			FIDSWriter.PutField(TPcktFldStatus.fldIsNull, 0, IntPtr.Zero);
@@ -1351,13 +1351,13 @@ public class TDataPacketWriter : TCustomPacketWriter
     	IntPtr ConstTypeStr = IntPtr.Zero;
     	int BufSize = 0;
     	IntPtr Attr = IntPtr.Zero;
-    	if (ExprText != "") {
+    	if (!string.IsNullOrEmpty(ExprText)) {
     		BufSize = 8192;
     		Attr = Marshal.AllocHGlobal(BufSize);
     		try
     		{
     			BufSize -= 4;
-    			AddSQLExprAttr(ExprParser, ExprText, ExprErrMsg, FieldName, FieldIndex, ConstraintType, Required, new IntPtr(Attr.ToInt32() + 4), ref BufSize);
+    			AddSQLExprAttr(ExprParser, ExprText, ExprErrMsg, FieldName, FieldIndex, ConstraintType, Required, Attr + 4, ref BufSize);
     			Marshal.WriteInt32(Attr, BufSize);
     			ConstTypeStr = Marshal.StringToHGlobalAnsi(ConstraintAttrs.TypeStr[(int)ConstraintType]);
     			try

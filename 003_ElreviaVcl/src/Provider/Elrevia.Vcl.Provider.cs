@@ -117,7 +117,7 @@ namespace Elrevia.Vcl.Provider
 			FDeltaDS.Data = Variants.Unit.Null();
 			if (Parent == null)
 			{
-				FErrorDS.Free();
+				FErrorDS?.Free();
 				FErrorDS = null;
 			}
 		}  // Clear
@@ -394,7 +394,7 @@ namespace Elrevia.Vcl.Provider
 					if ((Variants.Unit.VarIsNull(Params1) == false) && (Variants.Unit.VarIsClear(Params1) == false))
 					{
 						// The delta's packed flag byte is remapped into the TProviderFlags layout.
-						FDeltaDS.Fields[I].ProviderFlags = (TProviderFlags) (byte) Elrevia.Delphi.System.Unit.bgj((uint) (byte) Params1, 1, 0, 1, 0);
+						FDeltaDS.Fields[I].ProviderFlags = (TProviderFlags) (byte) Elrevia.Delphi.System.Unit.bgj((uint) Convert.ToByte(Params1), 1, 0, 1, 0);
 					}
 					Params1 = FDeltaDS.InternalGetOptionalParam(sOrigin, FDeltaDS.Fields[I].FieldNo);
 					if ((Variants.Unit.VarIsNull(Params1) == false) && (Variants.Unit.VarIsClear(Params1) == false))
