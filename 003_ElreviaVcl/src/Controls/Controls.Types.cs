@@ -163,7 +163,7 @@ namespace Elrevia.Vcl.Controls
     }
 
     /// <summary>An image list of controls (images themselves are kept by the ImgList unit's later parts).</summary>
-    public class TCustomImageList : Component, IDisposable
+    public partial class TCustomImageList : Component, IDisposable
     {
         internal int FWidth = 16, FHeight = 16;
         public TCustomImageList(Component AOwner) { TComponentHelper.Create(this, AOwner); }

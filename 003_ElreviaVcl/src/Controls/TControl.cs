@@ -513,6 +513,7 @@ namespace Elrevia.Vcl.Controls
 
         public void WMLButtonDown(ref TWMMouse Message)
         {
+            { object O = Message.OriginalMessage; DefaultHandler(ref O); }
             if ((FControlStyle & TControlStyle.csCaptureMouse) != 0) MouseCapture = true;
             if ((FControlStyle & TControlStyle.csClickEvents) != 0) FControlState |= TControlState.csClicked;
             DoMouseDown(Message, TMouseButton.mbLeft, 0);
@@ -520,6 +521,7 @@ namespace Elrevia.Vcl.Controls
 
         public void WMLButtonDblClk(ref TWMMouse Message)
         {
+            { object O = Message.OriginalMessage; DefaultHandler(ref O); }
             if ((FControlStyle & TControlStyle.csCaptureMouse) != 0) MouseCapture = true;
             if ((FControlStyle & TControlStyle.csClickEvents) != 0) DblClick();
             DoMouseDown(Message, TMouseButton.mbLeft, TShiftState.ssDouble);
@@ -528,6 +530,7 @@ namespace Elrevia.Vcl.Controls
         /// <summary>A click is a button release over the control after a press on it.</summary>
         public void WMLButtonUp(ref TWMMouse Message)
         {
+            { object O = Message.OriginalMessage; DefaultHandler(ref O); }
             if ((FControlStyle & TControlStyle.csCaptureMouse) != 0) MouseCapture = false;
             if ((FControlState & TControlState.csClicked) != 0)
             {
@@ -543,6 +546,7 @@ namespace Elrevia.Vcl.Controls
 
         public void WMMouseMove(ref TWMMouse Message)
         {
+            { object O = Message.OriginalMessage; DefaultHandler(ref O); }
             if ((FControlStyle & TControlStyle.csNoStdEvents) == 0)
                 MouseMove(Forms.Unit.KeysToShiftState((ushort)Message.Keys), Message.XPos, Message.YPos);
         }

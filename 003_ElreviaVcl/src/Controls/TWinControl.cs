@@ -173,7 +173,9 @@ namespace Elrevia.Vcl.Controls
                 Params.WindowClass.lpszClassName = Params.WinClassName;
                 WinApi.RegisterClass(Params.WindowClass);
             }
+            lock (Windows_) CreationControl = this;
             CreateWindowHandle(Params);
+            lock (Windows_) { if (CreationControl == this) CreationControl = null; if (FHandle != 0) Windows_[FHandle] = this; }
             if (FHandle == 0) throw new EOutOfResources(Elrevia.Delphi.System.Unit.bft(typeof(Consts.Unit), "Elrevia.Vcl.Consts:SWindowDCError"));
             WinApi.SendMessage(FHandle, (uint)Messages.Unit.WM_SETFONT, (int)FFont.Handle, 0);
         }
@@ -267,7 +269,7 @@ namespace Elrevia.Vcl.Controls
             base.WndProc(ref Message);
         }
 
-        bool IsControlMouseMsg(TMessage Message)
+        internal bool IsControlMouseMsg(TMessage Message)
         {
             TControl Target = Unit.GetCaptureControl();
             if (Target != null && Target.FParent != this) Target = null;

@@ -16,6 +16,7 @@ using System.Drawing;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System;
+#if DBCTRLS // TNavDataLink joins with TDBNavigator (DBCtrls, a later issue); TSplitter below builds now.
 namespace Elrevia.Vcl.DBCtrls
 {
 	/// <summary>
@@ -265,6 +266,7 @@ namespace Elrevia.Vcl.DBCtrls
 		}
     }
 }
+#endif
 namespace Elrevia.Vcl.ExtCtrls
 {
 	/// <summary>

@@ -685,18 +685,18 @@ namespace Elrevia.Vcl.ExtCtrls
         }
 
         [MethodImpl(MethodImplOptions.Synchronized)]
-        public TCanResizeEvent get_OnCanResize()
+        public Controls.TCanResizeEvent get_OnCanResize()
         {
             return base.get_OnCanResize();
         }
 
         [MethodImpl(MethodImplOptions.Synchronized)]
-        public void set_OnCanResize(TCanResizeEvent Value)
+        public void set_OnCanResize(Controls.TCanResizeEvent Value)
         {
             base.set_OnCanResize(Value);
         }
 
-        public event TCanResizeEvent OnCanResize
+        public event Controls.TCanResizeEvent OnCanResize
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
             add

@@ -14,7 +14,8 @@ namespace Elrevia.Vcl.Forms
     public enum TBorderStyle : byte
     {
         MinValue = 0,
-        MaxValue = 1
+        MaxValue = 1,
+        bsNone = 0, bsSingle = 1
     }
 
     public enum TFormBorderStyle : byte { bsNone, bsSingle, bsSizeable, bsDialog, bsToolWindow, bsSizeToolWin }

@@ -6,6 +6,7 @@ using Elrevia.Vcl.Classes;
 using Elrevia.Vcl.Graphics;
 using Elrevia.Vcl.Windows;
 using Elrevia.Vcl.ImgList;
+using Elrevia.Vcl.Controls;
 
 namespace Elrevia.Vcl.Menus
 {

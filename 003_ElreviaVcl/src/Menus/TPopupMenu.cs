@@ -8,7 +8,7 @@ namespace Elrevia.Vcl.Menus
     /// A menu that pops up over a control (TControl.PopupMenu). Only the component itself is here;
     /// its items and showing it belong to the Menus unit's later parts.
     /// </summary>
-    public class TPopupMenu : Component, IDisposable
+    public partial class TPopupMenu : Component, IDisposable
     {
         public TPopupMenu(Component AOwner) { TComponentHelper.Create(this, AOwner); }
 

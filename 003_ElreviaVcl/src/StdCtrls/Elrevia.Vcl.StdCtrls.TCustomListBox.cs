@@ -168,9 +168,9 @@ namespace Elrevia.Vcl.StdCtrls
 					FCount = Value;
 					return ;
 				}
-				throw ExceptionHelper.CreateFmt(Elrevia.Delphi.System.Unit.bge(typeof(System.Exception).TypeHandle), Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.Consts.Unit), "Elrevia.Vcl.Consts:SErrorSettingCount"), new object[] { Name });
+				throw ExceptionHelper.CreateFmt(Elrevia.Delphi.System.Unit.bge(typeof(System.Exception).TypeHandle), Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.Consts.Unit), "Elrevia.Vcl.Consts:SErrorSettingCount"), new object[] { get_Name() });
 			}
-			throw ExceptionHelper.CreateFmt(Elrevia.Delphi.System.Unit.bge(typeof(System.Exception).TypeHandle), Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.Consts.Unit), "Elrevia.Vcl.Consts:SListBoxMustBeVirtual"), new object[] { Name });
+			throw ExceptionHelper.CreateFmt(Elrevia.Delphi.System.Unit.bge(typeof(System.Exception).TypeHandle), Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.Consts.Unit), "Elrevia.Vcl.Consts:SListBoxMustBeVirtual"), new object[] { get_Name() });
 		}
 		
 		internal void SetExtendedSelect(bool Value)

@@ -542,8 +542,8 @@ namespace Elrevia.Vcl.StdCtrls {
             try {
                 IntPtr SelEndPtr = Marshal.AllocHGlobal(4);
                 try {
-                    Elrevia.Vcl.Windows.Unit.SendMessage(this.Handle, 176, SelStartPtr, SelEndPtr);
-                    SelStart = Marshal.ReadInt32(SelStartPtr);
+                    // WParam is an int on its way through the window procedure, so only LParam carries a pointer; the start comes back in the low word.
+                    SelStart = Elrevia.Vcl.Windows.Unit.SendMessage(this.Handle, 176, IntPtr.Zero, SelEndPtr) & 0xFFFF;
                     SelEnd = Marshal.ReadInt32(SelEndPtr);
                 } finally {
                     Marshal.FreeHGlobal(SelEndPtr);

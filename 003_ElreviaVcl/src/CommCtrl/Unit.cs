@@ -1,0 +1,7 @@
+namespace Elrevia.Vcl.CommCtrl
+{
+    /// <summary>The CommCtrl unit.</summary>
+    public partial class Unit
+    {
+    }
+}

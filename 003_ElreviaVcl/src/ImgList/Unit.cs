@@ -1,0 +1,7 @@
+namespace Elrevia.Vcl.ImgList
+{
+    /// <summary>The ImgList unit.</summary>
+    public partial class Unit
+    {
+    }
+}
