@@ -19,21 +19,58 @@ namespace Tests.Vcl
 			d.FieldByName("BALDUE").AsFloat = 12.5; d.FieldByName("CDTDUE").AsFloat = 0;
 		}
 
-		[Fact]
-		public void PacketsComeFromTheQueryAndUpdatesGoBackToTheDatabase()
+		TSQLConnection c;
+		TSQLQuery q;
+		TDataSetProvider prov;
+		TClientDataSet cds;
+
+		public ProviderTests()
 		{
 			SampleData.Use();
 			TDataModule owner = new TDataModule(null);
-			TSQLConnection c = new TSQLConnection(owner);
+			c = new TSQLConnection(owner);
 			c.DriverName = "iSeries"; c.LibraryName = "dbexpca400.dll"; c.VendorLib = "dbexpca400.dll";
 			c.GetDriverFunc = "getSQLDriverISERIES"; c.LoginPrompt = false;
 			c.Params.Add("Database=*");
-			TSQLQuery q = new TSQLQuery(owner); q.SQLConnection = c; q.Name = "qry";
+			q = new TSQLQuery(owner); q.SQLConnection = c; q.Name = "qry";
 			q.SQL.Text = "select * from QIWS.QCUSTCDT where STATE = :STATE";
-			TDataSetProvider prov = new TDataSetProvider(owner); prov.Name = "prov"; prov.DataSet = q;
-			TClientDataSet cds = new TClientDataSet(owner); cds.Name = "cds";
+			prov = new TDataSetProvider(owner); prov.Name = "prov"; prov.DataSet = q;
+			cds = new TClientDataSet(owner); cds.Name = "cds";
 			cds.ProviderName = "prov";
 			cds.Params.CreateParam(TFieldType.ftString, "STATE", TParamType.ptInput).AsString = "TX";
+		}
+
+		/// <summary>The WHERE clause of the UPDATE the provider writes for one edited row.</summary>
+		string UpdateWhere()
+		{
+			cds.Open();
+			TSQLMonitor mon = new TSQLMonitor(null); mon.SQLConnection = c; mon.Active = true;
+			cds.First(); cds.Edit(); cds.FieldByName("LSTNAM").AsString = "Edited"; cds.Post();
+			Assert.Equal(0, cds.ApplyUpdates(0));
+			// The statement as traced, folded onto one line: update ... set ... where ...
+			string trace = System.Text.RegularExpressions.Regex.Replace(mon.TraceList.Text, @"\s+", " ");
+			string update = trace.Substring(trace.IndexOf("update"));
+			update = update.Substring(update.IndexOf(" where ") + 7);
+			return update.Substring(0, update.IndexOf(" update ") < 0 ? update.Length : update.IndexOf(" update ")).Trim();
+		}
+
+		[Fact]
+		public void WhereAllMatchesEveryColumn()
+		{
+			Assert.StartsWith("\"CUSNUM\" = ? and \"LSTNAM\" = ? and", UpdateWhere());
+		}
+
+		[Fact]
+		public void WhereKeyOnlyMatchesTheColumnsFlaggedInKey()
+		{
+			prov.UpdateMode = TUpdateMode.upWhereKeyOnly;
+			q.AfterOpen += ds => ds.FieldByName("CUSNUM").ProviderFlags |= TProviderFlags.pfInKey;
+			Assert.Equal("\"CUSNUM\" = ?", UpdateWhere());
+		}
+
+		[Fact]
+		public void PacketsComeFromTheQueryAndUpdatesGoBackToTheDatabase()
+		{
 			cds.Open();
 			Assert.Equal(4, cds.RecordCount);
 			Assert.IsType<TBCDField>(cds.FieldByName("BALDUE"));

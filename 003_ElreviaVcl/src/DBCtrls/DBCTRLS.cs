@@ -1062,7 +1062,7 @@ namespace Elrevia.Vcl.ExtCtrls
 		{
 			if (!Disposed_)
 			{
-				FBrush.Free();
+				FBrush?.Free();
 				base.Dispose();
 				Disposed_ = true;
 			}
