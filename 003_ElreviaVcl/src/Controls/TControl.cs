@@ -392,7 +392,7 @@ namespace Elrevia.Vcl.Controls
         protected internal TBiDiMode BiDiMode { get { return FBiDiMode; } set { FBiDiMode = value; FParentBiDiMode = false; } }
         protected internal bool stored_BiDiMode() => !FParentBiDiMode;
         protected internal bool ParentBiDiMode { get { return FParentBiDiMode; } set { FParentBiDiMode = value; if (value) ParentChanged(); } }
-        public bool UseRightToLeftAlignment() => false;
+        public virtual bool UseRightToLeftAlignment() => false;
         public bool UseRightToLeftReading() => false;
         public bool IsRightToLeft() => false;
 

@@ -266,6 +266,13 @@ namespace Elrevia.Vcl.Controls
         {
             uint Msg = Message.Msg;
             if (Msg >= Messages.Unit.WM_MOUSEMOVE && Msg <= WM_MOUSELAST && Msg != Messages.Unit.WM_MOUSEWHEEL && IsControlMouseMsg(Message)) return;
+            if (Msg == Messages.Unit.WM_SETFOCUS)
+            {
+                // The form learns of the focus here, before the control's own handler; a control
+                // that takes WM_SETFOCUS in its own WndProc (the grid's editor) reports itself.
+                Forms.TCustomForm F = Forms.Unit.GetParentForm(this);
+                if (F != null && F != this && !F.SetFocusedControl(this)) return;
+            }
             base.WndProc(ref Message);
         }
 
@@ -666,8 +673,6 @@ namespace Elrevia.Vcl.Controls
         public void WMSetFocus(ref TWMSetFocus Message)
         {
             DefaultHandler(ref Message.OriginalMessage);
-            Forms.TCustomForm F = Forms.Unit.GetParentForm(this);
-            if (F != null && F != this) F.SetFocusedControl(this);
         }
 
         public void WMKillFocus(ref TWMKillFocus Message) { DefaultHandler(ref Message.OriginalMessage); }

@@ -16,7 +16,7 @@ using System.Drawing;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System;
-#if DBCTRLS // TNavDataLink joins with TDBNavigator (DBCtrls, a later issue); TSplitter below builds now.
+// TNavDataLink joins with TDBNavigator (DBCtrls); TSplitter below builds too.
 namespace Elrevia.Vcl.DBCtrls
 {
 	/// <summary>
@@ -88,7 +88,7 @@ namespace Elrevia.Vcl.DBCtrls
 				RuntimeHelpers.RunClassConstructor(typeof(TNavDataLink).TypeHandle);
 			}
 
-			public override object CreateInstance(TDBNavigator ANav)
+			public virtual object CreateInstance(TDBNavigator ANav)
 			{
 				return new TNavDataLink(ANav);
 			}
@@ -266,7 +266,7 @@ namespace Elrevia.Vcl.DBCtrls
 		}
     }
 }
-#endif
+
 namespace Elrevia.Vcl.ExtCtrls
 {
 	/// <summary>

@@ -24,7 +24,7 @@ namespace Elrevia.Vcl.DBCtrls
 	/// in FKeyValue; in lookup mode the list source, key field and master field all come from the
 	/// lookup field's own definition.
 	/// </summary>
-	public class TDBLookupControl : Elrevia.Vcl.Controls.TCustomControl, Elrevia.Vcl.Db.IDataControl
+	public class TDBLookupControl : Elrevia.Vcl.Controls.TCustomControl, IDataControl
 	{
 		public TDBLookupControl(System.ComponentModel.Component AOwner) : base(AOwner)
 		{
@@ -307,7 +307,7 @@ namespace Elrevia.Vcl.DBCtrls
 			return FDataLink;
 		}
 		
-		Elrevia.Vcl.Db.TDataLink Elrevia.Vcl.Db.IDataControl.GetDataLink()
+		Elrevia.Vcl.Db.TDataLink IDataControl.GetDataLink()
 		{
 			return this.GetDataLink();
 		}
@@ -551,7 +551,7 @@ namespace Elrevia.Vcl.DBCtrls
 				{
 					object E = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException : ex;
 					Elrevia.Delphi.System.Unit.bfr = E;
-					Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldNotFound"), new object[]{Name, FListFieldName}, null);
+					Elrevia.Vcl.Db.Unit.DatabaseErrorFmt(Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldNotFound"), new object[]{get_Name(), FListFieldName}, null);
 					Elrevia.Delphi.System.Unit.bfr = null;
 				};
 				if (FLookupMode)

@@ -911,14 +911,14 @@ namespace Elrevia.Vcl.DBCtrls
 
 		[ComVisible(false)]
 		[CLSCompliant(false)]
-		public class DBNavigatorFactory : TCustomPanel.sz
+		public class DBNavigatorFactory : TCustomPanel.PanelFactoryBase
 		{
 			public static DBNavigatorFactory DefaultFactory;
 
 			public DBNavigatorFactory()
 			{
 				FInstanceTypeHandle = typeof(TDBNavigator).TypeHandle;
-				FClassParent = TCustomPanel.sz.bbd;
+				FClassParent = TCustomPanel.PanelFactoryBase.bbd;
 			}
 
 			static DBNavigatorFactory()

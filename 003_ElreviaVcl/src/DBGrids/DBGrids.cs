@@ -6,7 +6,7 @@ using System.Security.Permissions;
 using Elrevia.Delphi;
 using Elrevia.Delphi.System;
 using Elrevia.Delphi.Windows;
-using Elrevia.Vcl.Actnlist;
+using Elrevia.Vcl.ActnList;
 using Elrevia.Vcl.Buttons;
 using Elrevia.Vcl.Clipbrd;
 using Elrevia.Vcl.Consts;
@@ -223,7 +223,7 @@ namespace Elrevia.Vcl.DBGrids
 			public TGridDataLinkTypeInfo() { FInstanceTypeHandle = typeof(TGridDataLink).TypeHandle; FClassParent = TDataLink.DataLinkClass.DataLinkInstance; }
 			static TGridDataLinkTypeInfo() { DefaultInstance = new TGridDataLink.TGridDataLinkTypeInfo();
 			RuntimeHelpers.RunClassConstructor(typeof(TGridDataLink).TypeHandle); }
-			public override object CreateInstance(TCustomDBGrid AGrid) { return new TGridDataLink(AGrid); }
+			public virtual object CreateInstance(TCustomDBGrid AGrid) { return new TGridDataLink(AGrid); }
 		}
 	}
 	/// <summary>
@@ -280,7 +280,7 @@ namespace Elrevia.Vcl.DBGrids
 		public TColumn Add() { return base.Add() as TColumn; }
 		public void LoadFromFile([In] string Filename)
 		{
-			TFileStream S = new TFileStream(Filename, fmOpenRead);
+			TFileStream S = new TFileStream(Filename, Elrevia.Vcl.SysUtils.Unit.fmOpenRead);
 			try
 			{
 				LoadFromStream(S);
@@ -345,7 +345,7 @@ namespace Elrevia.Vcl.DBGrids
 		}
 		public void SaveToFile([In] string Filename)
 		{
-			TStream S = new TFileStream(Filename, fmCreate);
+			TStream S = new TFileStream(Filename, Elrevia.Vcl.Classes.Unit.fmCreate);
 			try
 			{
 				SaveToStream(S);
@@ -401,7 +401,7 @@ namespace Elrevia.Vcl.DBGrids
 			public TDBGridColumnsTypeInfo() { FInstanceTypeHandle = typeof(TDBGridColumns).TypeHandle; FClassParent = TCollection.CollectionMetaClass.DefaultInstance; }
 			static TDBGridColumnsTypeInfo() { DefaultInstance = new TDBGridColumns.TDBGridColumnsTypeInfo();
 			RuntimeHelpers.RunClassConstructor(typeof(TDBGridColumns).TypeHandle); }
-			public override object CreateInstance(TCustomDBGrid Grid, TColumn.ColumnClassInfo ColumnClass) { return new TDBGridColumns(Grid, ColumnClass); }
+			public virtual object CreateInstance(TCustomDBGrid Grid, TColumn.ColumnClassInfo ColumnClass) { return new TDBGridColumns(Grid, ColumnClass); }
 		}
 	}
 }

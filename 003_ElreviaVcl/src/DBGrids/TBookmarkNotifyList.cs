@@ -42,7 +42,7 @@ namespace Elrevia.Vcl.DBGrids
         NotifyListInstance = new NotifyListClass();
         System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TBookmarkNotifyList).TypeHandle);
       }
-      public override Object CreateInstance(TBookmarkList AList) { return new TBookmarkNotifyList(AList); }
+      public virtual Object CreateInstance(TBookmarkList AList) { return new TBookmarkNotifyList(AList); }
     }
   }
 }

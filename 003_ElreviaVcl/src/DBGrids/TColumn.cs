@@ -26,7 +26,7 @@ namespace Elrevia.Vcl.DBGrids
 			/// <summary>
 			/// The class info creates new TColumn instances for the owning collection.
 			/// </summary>
-			public override object CreateColumn(
+			public virtual object CreateColumn(
 				Elrevia.Vcl.Classes.TCollection Collection)
 			{
 				return new TColumn(Collection);
@@ -728,7 +728,7 @@ namespace Elrevia.Vcl.DBGrids
 			// defaults.
 			this.FAssignedValues = 0;
 			this.RefreshDefaultFont();
-			this.FPickList.Free();
+			this.FPickList?.Free();
 			this.FPickList = null;
 			this.ButtonStyle = Elrevia.Vcl.DBGrids.TColumnButtonStyle.cbsAuto;
 			this.Changed(WasAssigned);

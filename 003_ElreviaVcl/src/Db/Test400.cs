@@ -1026,7 +1026,7 @@ namespace Elrevia.Vcl.Db
 }
 namespace Elrevia.Vcl.DBLogDlg
 {
-#if VCL_FORMS
+
 	public class TLoginDialog
 		: Elrevia.Vcl.Forms.TForm
 	{
@@ -1068,7 +1068,7 @@ namespace Elrevia.Vcl.DBLogDlg
 			{
 				return new TLoginDialog(AOwner);
 			}
-			public override object CreateInstance(System.ComponentModel.Component AOwner, [DefaultParameterValue((int) 0)] int Dummy, [In()] [DefaultParameterValue((Elrevia.Vcl.Forms.xl) 0)] Elrevia.Vcl.Forms.xl Options)
+			public override object CreateInstanceWithArgs(System.ComponentModel.Component AOwner, [DefaultParameterValue((int) 0)] int Dummy, [In()] [DefaultParameterValue((Elrevia.Vcl.Forms.xl) 0)] Elrevia.Vcl.Forms.xl Options)
 			{
 				return new TLoginDialog(AOwner, Dummy, Options);
 			}
@@ -1083,7 +1083,7 @@ namespace Elrevia.Vcl.DBLogDlg
 			}
 		}
 	}
-#endif
+
 }
 namespace Elrevia.Vcl.Db
 {

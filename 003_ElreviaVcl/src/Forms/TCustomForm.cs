@@ -396,7 +396,7 @@ namespace Elrevia.Vcl.Forms
     }
 
     /// <summary>The form a control floats in when it is undocked (docking itself is not done here).</summary>
-    public class TCustomDockForm : TCustomForm
+    public partial class TCustomDockForm : TCustomForm
     {
         public TCustomDockForm(Component AOwner) : base(AOwner, 0, xl.__n010c8ec51f9f497990a784cda4f941b6)
         {

@@ -6,7 +6,7 @@ using System.Security.Permissions;
 using Elrevia.Delphi;
 using Elrevia.Delphi.System;
 using Elrevia.Delphi.Windows;
-using Elrevia.Vcl.Actnlist;
+using Elrevia.Vcl.ActnList;
 using Elrevia.Vcl.Buttons;
 using Elrevia.Vcl.Clipbrd;
 using Elrevia.Vcl.Consts;

@@ -33,7 +33,7 @@ namespace Elrevia.Vcl.Grids
 			Elrevia.Vcl.Windows.Unit.SetParent(Handle, 0u);
 			// Message 7 is sent straight to the default window procedure, so the list box handles
 			// it without this control's own processing.
-			Elrevia.Vcl.Windows.Unit.CallWindowProc(get_DefWndProc(), Handle, 7, 0, 0);
+			Elrevia.Vcl.Windows.Unit.CallWindowProc(DefWndProc, Handle, 7, 0, 0);
 		}
 
 		protected internal override void KeyPress(ref char Key)

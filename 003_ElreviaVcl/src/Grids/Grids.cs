@@ -148,7 +148,7 @@ public class TInplaceEdit : TCustomMaskEdit
         ValidateRect(this.Handle, IntPtr.Zero);
         InvalidateRect(this.Handle, IntPtr.Zero, (LongBool)(-1));
         TRect Rect = default(TRect);
-        GetClientRect(this.Handle, out Rect);
+        Elrevia.Vcl.Windows.Unit.GetClientRect(this.Handle, out Rect);
         // The client rectangle is mapped into grid coordinates, so both points (count 2) refer to
         // the grid's window.
         MapWindowPoints(this.Handle, this.Grid.Handle, ref Rect, 2u);
@@ -351,7 +351,7 @@ public class TInplaceEdit : TCustomMaskEdit
 
     private void ControlKeyDown(ref System.UInt16 Key, TShiftState Shift)
     {
-        TKeyEvent Event = Grid.OnKeyDown;
+        TKeyEvent Event = Grid.get_OnKeyDown();
         if (Event != null)
         {
             Event(Grid, ref Key, Shift);
@@ -468,8 +468,8 @@ public class TInplaceEdit : TCustomMaskEdit
     {
         switch (Message.Msg)
         {
-            case WM_KILLFOCUS:
-                // When the form refuses to move focus to the grid, the kill-focus message is
+            case Elrevia.Vcl.Messages.Unit.WM_SETFOCUS:
+                // When the form refuses to move focus to the grid, the set-focus message is
                 // dropped entirely.
                 if (Elrevia.Vcl.Forms.Unit.GetParentForm(this, true) != null && Elrevia.Vcl.Forms.Unit.GetParentForm(this, true).SetFocusedControl(Grid) == false)
                 {

@@ -286,7 +286,7 @@ namespace Elrevia.Vcl.Grids
     
     public virtual void WMPaint(ref TWMPaint Message)
     {
-      PaintHandler(ref Message);
+      PaintHandler(Message);
     }
   
     public virtual void WMSetCursor(ref TWMSetCursor Message)
@@ -344,7 +344,7 @@ namespace Elrevia.Vcl.Grids
       }
       
       SendMessage(Handle, 183, 0, 0);
-      if (SysLocale.FarEast) SetImeCompositionWindow(Font, R.Left, R.Top);
+      if (SysLocale.FarEast) Controls.Unit.SetImeCompositionWindow(Font, R.Left, R.Top);
     }
     
     protected internal TRect ButtonRect()
@@ -502,7 +502,7 @@ namespace Elrevia.Vcl.Grids
         Invalidate();
         // Focus returns to the editor so that keys keep arriving in WndProc, which forwards them
         // to the open list.
-        SetFocus(Handle);
+        Windows.Unit.SetFocus(Handle);
       }
     }
   

@@ -144,7 +144,7 @@ namespace Elrevia.Vcl.Grids
 		public override void Dispose()
 		{
 			if (!Disposed_) {
-				FInplaceEdit.Free();
+				FInplaceEdit?.Free();
 				base.Dispose();
 				Disposed_ = true;
 			}
@@ -2269,7 +2269,7 @@ namespace Elrevia.Vcl.Grids
 		/// </summary>
 		public virtual void CMDesignHitTest(ref  TWMMouse Msg)
 		{
-			Msg.Result = -(Sizing(Msg.Pos.X, Msg.Pos.Y) ? 1 : 0);
+			Msg.Result = -(Sizing(Msg.Pos.x, Msg.Pos.y) ? 1 : 0);
 		}
 		public virtual void CMWantSpecialKey(ref  TWMKey Msg)
 		{

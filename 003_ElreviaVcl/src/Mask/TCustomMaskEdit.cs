@@ -17,7 +17,7 @@ namespace Elrevia.Vcl.Mask
     /// every mask position: typing overwrites the position at the caret when the character fits it
     /// (and is refused with a beep when it does not), literals are stepped over, backspace blanks.
     /// </summary>
-    public class TCustomMaskEdit : TCustomEdit
+    public partial class TCustomMaskEdit : TCustomEdit
     {
         internal string FEditMask = "";
         internal TMaskedState FMaskState;

@@ -918,7 +918,7 @@ namespace Elrevia.Vcl.StdCtrls
 				base.Dispose();
 				FCanvas.Free();
 				FItems.Free();
-				FSaveItems.Free();
+				FSaveItems?.Free();
 				Disposed_ = true;
 			}
 		}

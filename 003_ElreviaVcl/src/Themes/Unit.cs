@@ -21,7 +21,7 @@ namespace Elrevia.Vcl.Themes
     /// The visual-styles services. This platform has no visual styles, so ThemesEnabled is false and
     /// the controls take their classic drawing paths; the drawing members then leave the rect as is.
     /// </summary>
-    public class TThemeServices
+    public partial class TThemeServices
     {
         public bool ThemesEnabled => false;
 
