@@ -234,6 +234,17 @@ namespace Elrevia.Vcl.Windows
 
         public static LongBool IsClipboardFormatAvailable(uint format) { lock (ClipData) return ClipData.ContainsKey(format); }
 
+        // ---- message box: a modal Windows Forms message box; only OK is offered (the answer is IDOK, 1) ----
+
+        public const uint MB_OK = 0, MB_ICONSTOP = 0x10;
+
+        public static int MessageBox([HWND] uint hWnd, string lpText, string lpCaption, uint uType)
+        {
+            System.Windows.Forms.MessageBox.Show(lpText, lpCaption, MessageBoxButtons.OK,
+                (uType & MB_ICONSTOP) != 0 ? MessageBoxIcon.Error : MessageBoxIcon.None);
+            return 1;
+        }
+
         // ---- system metrics ----
 
         public static int GetSystemMetrics(int nIndex)

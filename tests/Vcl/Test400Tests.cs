@@ -81,9 +81,14 @@ namespace Tests.Vcl
 			Assert.True(mon.Active);
 			Assert.Contains("QIWS.QCUSTCDT", mon.TraceList.Text);
 
-			// A wrong query text: the driver's error ends the click, the dataset stays closed, the form goes on.
+			// A wrong query text: the driver's error ends the click and reaches the application (which would show it in a
+			// message box), the dataset stays closed, the form goes on.
+			string shown = null;
+			Elrevia.Vcl.Forms.Unit.Application.OnException = (sender, e) => shown = e.Message;
 			MU.SendTextMessage(form.mnQuery.Handle, (uint)MU.WM_SETTEXT, 0, "select * from QIWS.NOSUCH where STATE = :STATE");
 			Click(form, 465, 79);
+			Elrevia.Vcl.Forms.Unit.Application.OnException = null;
+			Assert.EndsWith("no such table: QIWS.NOSUCH", shown);
 			Assert.False(c.Active);
 			form.mnQuery.Lines.Text = "select * from QIWS.QCUSTCDT where STATE = :STATE";
 			Click(form, 465, 79);

@@ -112,7 +112,7 @@ namespace Elrevia.Vcl.Forms
         public TExceptionEvent OnException { get { return FOnException; } set { FOnException = value; } }
         public TNotifyEvent OnIdle { get { return FOnIdle; } set { FOnIdle = value; } }
 
-        /// <summary>An exception a message handler did not catch: OnException gets it, or it is written to the error output.</summary>
+        /// <summary>An exception a message handler did not catch: OnException gets it, or a message box shows it.</summary>
         public void HandleException(object Sender)
         {
             Exception E = Sender as Exception;
@@ -121,7 +121,10 @@ namespace Elrevia.Vcl.Forms
             else ShowException(E);
         }
 
-        public void ShowException(Exception E) { Console.Error.WriteLine(E.Message); }
+        public void ShowException(Exception E)
+        {
+            Windows.Unit.MessageBox(Handle, E.Message, FTitle, Windows.Unit.MB_OK | Windows.Unit.MB_ICONSTOP);
+        }
     }
 
     /// <summary>The screen: its size, the cursor shown over the application, the cursors by index, the forms.</summary>
