@@ -429,6 +429,7 @@ namespace Elrevia.Vcl.Controls
             FControls.Add(AControl);
             if (AControl is TWinControl W) { FWinControls.Add(W); FTabList.Add(W); }
             AControl.ParentChanged();
+            if (AControl is TWinControl W1 && W1.FHandle != 0 && WinApi.GetParent(W1.FHandle) == 0) W1.DestroyHandle(); // made without a parent (TCustomGroupBox measures its caption in its constructor): made again as a child
             if (AControl is TWinControl W2 && FHandle != 0 && W2.FVisible) W2.HandleNeeded();
             AControl.InvalidateControl(AControl.FVisible);
             Realign();
