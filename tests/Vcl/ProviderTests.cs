@@ -40,18 +40,24 @@ namespace Tests.Vcl
 			cds.Params.CreateParam(TFieldType.ftString, "STATE", TParamType.ptInput).AsString = "TX";
 		}
 
-		/// <summary>The WHERE clause of the UPDATE the provider writes for one edited row.</summary>
-		string UpdateWhere()
+		/// <summary>The UPDATE the provider writes for one row, edited by edit, folded onto one line.</summary>
+		string Update(int cusnum, Action<TDataSet> edit)
 		{
 			cds.Open();
 			TSQLMonitor mon = new TSQLMonitor(null); mon.SQLConnection = c; mon.Active = true;
-			cds.First(); cds.Edit(); cds.FieldByName("LSTNAM").AsString = "Edited"; cds.Post();
+			Assert.True(cds.Locate("CUSNUM", cusnum, 0));
+			cds.Edit(); edit(cds); cds.Post();
 			Assert.Equal(0, cds.ApplyUpdates(0));
-			// The statement as traced, folded onto one line: update ... set ... where ...
 			string trace = System.Text.RegularExpressions.Regex.Replace(mon.TraceList.Text, @"\s+", " ");
 			string update = trace.Substring(trace.IndexOf("update"));
-			update = update.Substring(update.IndexOf(" where ") + 7);
-			return update.Substring(0, update.IndexOf(" update ") < 0 ? update.Length : update.IndexOf(" update ")).Trim();
+			return update.Substring(0, update.IndexOf(" update ", 1) < 0 ? update.Length : update.IndexOf(" update ", 1)).Trim();
+		}
+
+		/// <summary>The WHERE clause of the UPDATE the provider writes for one edited row.</summary>
+		string UpdateWhere()
+		{
+			string update = Update(204518, d => d.FieldByName("LSTNAM").AsString = "Edited");
+			return update.Substring(update.IndexOf(" where ") + 7);
 		}
 
 		[Fact]
@@ -66,6 +72,54 @@ namespace Tests.Vcl
 			prov.UpdateMode = TUpdateMode.upWhereKeyOnly;
 			q.AfterOpen += ds => ds.FieldByName("CUSNUM").ProviderFlags |= TProviderFlags.pfInKey;
 			Assert.Equal("\"CUSNUM\" = ?", UpdateWhere());
+		}
+
+		[Fact]
+		public void PostThatChangesNothingLeavesNoChange()
+		{
+			cds.Open();
+			cds.First(); cds.Edit(); cds.FieldByName("LSTNAM").AsString = cds.FieldByName("LSTNAM").AsString; cds.Post();
+			Assert.Equal(0, cds.ChangeCount);
+			Assert.Equal(0, cds.ApplyUpdates(0));
+		}
+
+		[Fact]
+		public void StringSetToItsOwnValueIsNotSent()
+		{
+			Assert.StartsWith("update \"QIWS\".\"QCUSTCDT\" set \"CITY\" = ? where", Update(217733, d =>
+			{
+				d.FieldByName("LSTNAM").AsString = d.FieldByName("LSTNAM").AsString; d.FieldByName("CITY").AsString = "Elgin";
+			}));
+			// The packet writer sizes a string by Translate: what a driver leaves after the terminator is not text.
+			string s = null;
+			Assert.Equal(6, cds.Translate("Okafor\0n\0", ref s, false));
+		}
+
+		[Fact]
+		public void RolledBackChangesStayPending()
+		{
+			cds.OnReconcileError += (TCustomClientDataSet ds, EReconcileError e, TUpdateKind k, ref TReconcileAction a) => a = TReconcileAction.raSkip;
+			TSQLQuery check = new TSQLQuery(null); check.SQLConnection = c;
+			check.SQL.Text = "select LSTNAM from QIWS.QCUSTCDT where CUSNUM = 204518";
+			cds.Open();
+			// A duplicate key with MaxErrors 0 rolls the edit back with it.
+			cds.First(); cds.Edit(); cds.FieldByName("LSTNAM").AsString = "Rolled"; cds.Post();
+			cds.Append(); Set(cds, 217733, "Dup"); cds.Post();
+			Assert.Equal(1, cds.ApplyUpdates(0));
+			Assert.Equal(2, cds.ChangeCount);
+			Assert.True(cds.Locate("LSTNAM", "Dup", 0));
+			cds.Delete();
+			Assert.Equal(0, cds.ApplyUpdates(0));
+			check.Open(); Assert.Equal("Rolled", check.Fields[0].AsString); check.Close();
+
+			// An update that matches five rows (no key, WHERE CHGCOD = 1) makes the resolver roll back the edit before it.
+			prov.UpdateMode = TUpdateMode.upWhereChanged;
+			cds.First(); cds.Edit(); cds.FieldByName("LSTNAM").AsString = "Lost"; cds.Post();
+			Assert.True(cds.Locate("CUSNUM", 229046, 0));
+			cds.Edit(); cds.FieldByName("CHGCOD").AsInteger = 3; cds.Post();
+			Assert.Equal(1, cds.ApplyUpdates(-1));
+			Assert.Equal(2, cds.ChangeCount);
+			check.Open(); Assert.Equal("Rolled", check.Fields[0].AsString);
 		}
 
 		[Fact]

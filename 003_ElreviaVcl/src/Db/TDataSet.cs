@@ -3483,7 +3483,7 @@ namespace Elrevia.Vcl.Db
         }
 
         /// <summary>
-        /// Copies Src to Dest and returns the byte count of Dest with null characters trimmed. An
+        /// Copies Src to Dest and returns the byte count of Dest up to its first null character. An
         /// empty source returns 0 and leaves Dest unchanged.
         /// </summary>
         public virtual int Translate(string Src, ref string Dest, bool ToOem)
@@ -3495,7 +3495,7 @@ namespace Elrevia.Vcl.Db
                 string localValue = Dest;
                 char[] chars = new char[] { '\0' };
                 byte[] _local316;
-                _local316 = SystemUnit.BytesOf(localValue.Trim(chars));
+                _local316 = SystemUnit.BytesOf(localValue.Split(chars)[0]);
                 return _local316 != null ? _local316.Length : 0;
             }
             else

@@ -544,6 +544,8 @@ namespace Elrevia.Vcl.Provider
 			{
 				((IProviderSupport)Provider.DataSet).PSEndTransaction(false);
 				Provider.FTransactionStarted = false;
+				// The rollback undid the records applied before this one too, so the error aborts the batch.
+				FMaxErrors = FErrorCount;
 				Db.Unit.DatabaseError(STooManyRecordsModified, null);
 			}
 			if (RowsAffected < 1)

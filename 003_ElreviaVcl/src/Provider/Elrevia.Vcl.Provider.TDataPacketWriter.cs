@@ -950,7 +950,7 @@ public class TDataPacketWriter : TCustomPacketWriter
     			{
     				Array.Resize(ref Bytes, Info.Size + 1);
     				Marshal.Copy(Data, Bytes, 0, Info.Size);
-    				s = StringOf(Bytes);
+    				s = StringOf(Bytes).Split('\0')[0];
     				Info.Size = s?.Length ?? 0;
     			}
     			// The size sent is the trimmed string length, not the declared width, so unused

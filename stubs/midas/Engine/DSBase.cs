@@ -325,6 +325,13 @@ namespace MidasEngine
 			return r;
 		}
 
+		/// <summary>A record image whose fields all equal those of another: a Post that changes nothing.</summary>
+		internal bool Unchanged(byte[] cur, byte[] old)
+		{
+			byte[] c = ChangedOnly(cur, old);
+			return Fields.All(f => f.Type == T.TABLE || c[f.NullOfs] == 2);
+		}
+
 		/// <summary>Builds the delta rows of a list: a modified record as its original followed by its changed values, an
 		/// inserted or deleted record once; a record whose nested rows changed is included with those changes.</summary>
 		internal void DeltaRows(DSBase delta, List<Row> src, List<Row> dst)

@@ -375,7 +375,7 @@ namespace MidasEngine
 			byte[] img = Rec.Read(pRecBuf, B.RecSize);
 			B.CalcFields(img);
 			if (B.KeyViolation(B.List(), img, r)) return DBIErrorConsts.DBIERR_KEYVIOL;
-			if (B.LogChanges)
+			if (B.LogChanges && !B.Unchanged(img, r.Data))
 			{
 				B.Log.Add(new LogEntry { Kind = LogEntry.Modify, Row = r, Before = r.Data, PrevAttr = r.Attr, PrevOrig = r.Orig });
 				if (r.Attr == 0) { r.Orig = r.Data; r.Attr = 8; }

@@ -48,8 +48,8 @@ namespace MidasEngine
 		public int LockServer(LongBool fLock) => 0;
 	}
 
-	/// <summary>IDSBase.Reconcile_MD: the changes the error packet does not report become final; for each reported one
-	/// the callback decides (TReconcileAction ordinals: skip, abort, merge, correct, cancel, refresh).</summary>
+	/// <summary>IDSBase.Reconcile_MD: the changes the error packet does not report become final, unless it reports an
+	/// abort (response 2: the provider rolled the whole batch back); for each reported one the callback decides (TReconcileAction ordinals: skip, abort, merge, correct, cancel, refresh).</summary>
 	static class Reconciler
 	{
 		public static ushort Run(DSBase b, DSBase rec, DSBase delta, DSBase err, uint clientData, pfDSReconcile_MD callback)
@@ -58,6 +58,7 @@ namespace MidasEngine
 			if (err.Fields.Count >= 6)
 				foreach (Row e in err.Rows)
 					if (!e.Dead && e.Data[err.Fields[0].NullOfs] == 0) errors[Rec.I32(e.Data, err.Fields[0].Ofs)] = e;
+			bool aborted = errors.Values.Any(e => e.Data[err.Fields[1].NullOfs] == 0 && Rec.I32(e.Data, err.Fields[1].Ofs) == 2);
 			var done = new HashSet<Row>();
 			foreach (Row d in delta.Rows)
 			{
@@ -66,11 +67,11 @@ namespace MidasEngine
 				var pair = delta.Rows.Where(x => x.SrcId == d.SrcId).ToList();
 				Row e = pair.Select(x => errors.TryGetValue(x.Id, out Row y) ? y : null).FirstOrDefault(y => y != null);
 				done.Add(r);
-				if (e == null) { AcceptAll(b, r); continue; }
+				if (e == null) { if (!aborted) AcceptAll(b, r); continue; }
 				Fld resp = err.Fields[1], msg = err.Fields[2], code = err.Fields[5];
 				if (e.Data[resp.NullOfs] != 0) continue;
 				string message = Rec.Str(e.Data, msg.Ofs, msg.Len);
-				if (Rec.I32(e.Data, resp.Ofs) == 0 && message == "") { AcceptAll(b, r); continue; }
+				if (Rec.I32(e.Data, resp.Ofs) == 0 && message == "") { if (!aborted) AcceptAll(b, r); continue; }
 				if (callback == null) continue;
 				int action = Call(b, rec, err, e, r, message, e.Data[code.NullOfs] == 0 ? Rec.I32(e.Data, code.Ofs) : 0, clientData, callback, out byte[] corrected);
 				if (action == 1) break;
