@@ -205,6 +205,11 @@ namespace Elrevia.Vcl.Windows
                 case 0x301: T.Copy(); return 0;                                     // WM_COPY
                 case 0x302: T.Paste(); return 0;                                    // WM_PASTE
                 case 0x303: T.SelectedText = ""; return 0;                          // WM_CLEAR
+                case 0x102:                                                         // WM_CHAR sent, not typed
+                    Held H = W.Pending;
+                    if (H != null && !H.Done && H.M.Msg == (int)Msg) break;
+                    if (WP >= 32 && !T.ReadOnly) T.SelectedText = ((char)WP).ToString();
+                    return 0;
             }
             return DefWindowProc(hWnd, Msg, wParam, lParam);
         }

@@ -86,16 +86,16 @@ namespace Tests.Vcl
 			WU.SendMessage(grid, (uint)MU.WM_KEYDOWN, WU.VK_UP, 0);
 			Assert.Equal("Jones", c.FieldByName("LSTNAM").AsString);
 
-			// Typing in the LSTNAM cell goes through the in-place editor; the navigator's Post stores it.
+			// A character typed in the LSTNAM cell opens the in-place editor with it; the navigator's Post stores the text.
 			WU.SendMessage(grid, (uint)MU.WM_KEYDOWN, WU.VK_RIGHT, 0);
 			Assert.Equal("LSTNAM", form.DBGrid1.SelectedField.FieldName);
-			WU.SendMessage(grid, (uint)MU.WM_KEYDOWN, WU.VK_F2, 0);
+			WU.SendMessage(grid, (uint)MU.WM_CHAR, 'Z', 0);
+			app.ProcessMessages();
 			Assert.True(form.DBGrid1.EditorMode);
 			uint ed = WU.GetFocus();
 			Assert.NotEqual(grid, ed);
-			WU.SendMessage(ed, (uint)MU.WM_CHAR, 'Z', 0);
-			WU.SendMessage(ed, (uint)MU.EM_SETSEL, 0, -1);
-			MU.SendTextMessage(ed, (uint)MU.EM_REPLACESEL, 0, "Zed");
+			WU.SendMessage(ed, (uint)MU.WM_CHAR, 'e', 0);
+			WU.SendMessage(ed, (uint)MU.WM_CHAR, 'd', 0);
 			Assert.Equal(TDataSetState.dsEdit, c.State);
 			form.DBNavigator1.BtnClick(NavBtn("nbPost"));
 			Assert.Equal(TDataSetState.dsBrowse, c.State);
