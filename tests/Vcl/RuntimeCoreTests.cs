@@ -23,6 +23,9 @@ namespace Tests.Vcl
 			Assert.Equal("b a", SU.Format("%1:s %0:s", "a", "b"));
 			Assert.Equal("1,234,567.89|0.1|($12.50)", SU.Format("%n|%g|%m", 1234567.891, 0.1, -12.5));
 			Assert.Throws<EConvertError>(() => SU.Format("%d", "x"));
+			// Decimal text past the Int32 range is an error, not a wrap.
+			Assert.StartsWith("Elrevia.Vcl.SysConst:SInvalidInteger", Assert.Throws<EConvertError>(() => SU.StrToInt("3000000000")).Message);
+			Assert.Throws<EConvertError>(() => SU.StrToInt("2147483648"));
 			Assert.Equal("(2.3)", SU.FormatFloat("0.0;(0.0);'zero'", -2.25));
 		}
 
@@ -55,6 +58,9 @@ namespace Tests.Vcl
 			Assert.Equal("AB-123", Elrevia.Vcl.MaskUtils.Unit.FormatMaskText(">LL-000;1; ", "ab-123"));
 			Assert.Equal("ef", Elrevia.Vcl.StrUtils.Unit.RightStr("abcdef", 2));
 			Assert.Equal(4, Elrevia.Vcl.StrUtils.Unit.PosEx("b", "abcb", 3));
+			Assert.Equal("R163", Elrevia.Vcl.StrUtils.Unit.Soundex("ROBERT"));
+			Assert.Equal("T522", Elrevia.Vcl.StrUtils.Unit.Soundex("TYMCZAK"));
+			Assert.Equal("R163", Elrevia.Vcl.StrUtils.Unit.Soundex("Robert"));
 			Assert.Equal(29, Elrevia.Vcl.DateUtils.Unit.DaysInAMonth(2000, 2));
 			Assert.Equal(28, Elrevia.Vcl.DateUtils.Unit.DaysInAMonth(1900, 2));
 		}

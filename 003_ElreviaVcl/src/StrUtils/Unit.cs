@@ -16,9 +16,10 @@ namespace Elrevia.Vcl.StrUtils {
         public static TCompareTextProc ResemblesProc;
         internal static byte[] AlphaNumeric;
         /// <summary>
-        /// Soundex codes indexed by letter, 'A' to 'Z'. -1 marks letters with no code.
+        /// Soundex codes indexed by letter, 'A' to 'Z'. 0 marks the vowels (and Y), -1 marks H and
+        /// W, which have no code.
         /// </summary>
-        internal static readonly sbyte[] CSoundexTable = new sbyte[] {1, 2, 3, -1, 1, 2, -1, -1, -1, 2, 2, 4, 5, 5, -1, 1, 2, 6, 2, 3, -1, 1, -1, 2, -1, 2};
+        internal static readonly sbyte[] CSoundexTable = new sbyte[] {0, 1, 2, 3, 0, 1, 2, -1, 0, 2, 2, 4, 5, 5, 0, 1, 2, 6, 2, 3, 0, 1, -1, 2, 0, 2};
 
         /// <summary>
         /// First tries a case-sensitive match, then repeats the test on upper-cased copies of both
@@ -83,8 +84,8 @@ namespace Elrevia.Vcl.StrUtils {
             int Result;
 
             Result = 0;
-            // Codes from 97 to 122 give index 32 to 57, which lies past the 26-entry table.
-            if (AChar >= 65 && AChar <= 122) Result = CSoundexTable[AChar - 65];
+            AChar = Elrevia.Delphi.System.Unit.UpCase((char)AChar);
+            if (AChar >= 65 && AChar <= 90) Result = CSoundexTable[AChar - 65];
 
             return Result;
         }

@@ -363,7 +363,9 @@ namespace Elrevia.Delphi.System
         public static int bfw(string S, ref int Code)
         {
             if (!ValCore(S, ref Code, out decimal V, true)) return 0;
-            if (V < int.MinValue || V > uint.MaxValue) { Code = (S ?? "").Length; return 0; }
+            // Only hexadecimal text may reach past int.MaxValue (up to $FFFFFFFF), and wraps.
+            bool Hex = (S ?? "").IndexOfAny(new[] { '$', 'x', 'X' }) >= 0;
+            if (V < int.MinValue || V > (Hex ? uint.MaxValue : int.MaxValue)) { Code = (S ?? "").Length; return 0; }
             return V > int.MaxValue ? unchecked((int)(uint)V) : (int)V;
         }
 
