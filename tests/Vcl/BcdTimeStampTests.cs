@@ -25,6 +25,13 @@ namespace Tests.Vcl
 			Assert.Equal("12345.678", TBcd.FromBytes(TBcd.ToBytes(a)).ToString());
 			Assert.Equal("12,345.68", a.Format("#,##0.00"));
 			Assert.Throws<EBcdDivByZero>(() => TBcd.Parse("1") / TBcd.Parse("0"));
+			// Values of different scales compare by value; text below 1 keeps its leading zero.
+			Assert.True(TBcd.Parse("1.5") > TBcd.Parse("1.25"));
+			Assert.True(TBcd.Parse("2.50") == TBcd.Parse("2.5"));
+			Assert.Equal(0, TBcd.Compare(TBcd.Parse("10"), TBcd.Parse("10.0")));
+			Assert.Equal("0.125", TBcd.Parse("0.125").ToString());
+			Assert.Equal("0.125", (TBcd.Parse("1") / TBcd.Parse("8")).ToString());
+			Assert.Equal("0.999", (TBcd.Parse("1") - TBcd.Parse("0.001")).ToString());
 		}
 
 		[Fact]
@@ -36,6 +43,10 @@ namespace Tests.Vcl
 			Assert.Equal("2024-1-1 0:0:15", sum.Year + "-" + sum.Month + "-" + sum.Day + " " + sum.Hour + ":" + sum.Minute + ":" + sum.Second);
 			TSQLTimeStamp feb1 = (TSQLTimeStamp)new TDateTime(2024, 1, 31, 0, 0, 0, 0) + new TSQLTimeStamp(1);
 			Assert.Equal("2/1", feb1.Month + "/" + feb1.Day);
+			TSQLTimeStamp dayBefore = (TSQLTimeStamp)new TDateTime(2024, 3, 1, 10, 0, 0, 0) - new TSQLTimeStamp(1);
+			Assert.Equal("2024-02-29 10:00:00", dayBefore.ToString("yyyy-mm-dd hh:nn:ss"));
+			TSQLTimeStamp thirty = new TSQLTimeStamp(); thirty.Second = 30;
+			Assert.Equal("09:59:45", ((TSQLTimeStamp)new TDateTime(2024, 3, 1, 10, 0, 15, 0) - thirty).ToString("hh:nn:ss"));
 			TDateTime back = t;
 			Assert.Equal(new TDateTime(2023, 12, 31, 23, 59, 30, 0).Value, back.Value);
 			Assert.Equal("2024-02-29 10:20:30", TSQLTimeStamp.Parse("2/29/2024 10:20:30").ToString("yyyy-mm-dd hh:nn:ss"));

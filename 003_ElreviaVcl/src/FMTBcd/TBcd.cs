@@ -1256,8 +1256,8 @@ namespace Elrevia.Vcl.FMTBcd {
 		}
 		
 		/// <summary>
-		/// Counts integer digits after removing leading zeros. It only trims whole zero bytes, so
-		/// an odd leading zero inside a nonzero byte is still counted.
+		/// Counts integer digits after removing leading zeros: whole zero bytes, then a zero high
+		/// nibble of the first nonzero byte.
 		/// </summary>
 		static ushort SignificantIntDigits([In] TBcd BcdIn, ushort Digits) {
 			ushort result = default;
@@ -1281,6 +1281,9 @@ namespace Elrevia.Vcl.FMTBcd {
 					break;
 				}
 				I += 1;
+			}
+			if (result > 0 && (BcdIn.FFraction[I] >> 4) == 0) {
+				result = (ushort)(result - 1);
 			}
 			return result;
 		}
@@ -2375,7 +2378,7 @@ namespace Elrevia.Vcl.FMTBcd {
 				I = 0;
 				while (I <= FPrecision - 1) {
 					if (I == ScalePos) {
-						if (I == 0) {
+						if (string.IsNullOrEmpty(result)) {
 							result = "0" + DS;
 						} else {
 							result += DS;

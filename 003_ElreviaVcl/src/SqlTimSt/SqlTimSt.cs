@@ -44,15 +44,16 @@ namespace Elrevia.Vcl.SqlTimSt
     private static void AdjustDays(ref TSQLTimeStamp AValue, bool Reverse)
     {
       // DaysInMonth is read again after each pass because the month, and possibly the year, has
-      // changed. Surplus days are carried across one month at a time.
+      // changed. Surplus days are carried across one month at a time: forward the old month's
+      // length is taken off, backward the length of the month stepped back to is added.
       for(int DaysInMonth = NDaysInMonth(AValue); ((AValue.Day < 1) || (AValue.Day > DaysInMonth)); DaysInMonth = NDaysInMonth(AValue))
       {
         AValue.Month = (ushort)(AValue.Month + Unit.IncrementAmount[Reverse ? 1 : 0]);
-        if (Reverse) AValue.Day = (ushort)(AValue.Day + (ushort)DaysInMonth);
-        else AValue.Day = (ushort)(AValue.Day - (ushort)DaysInMonth);
         // The month step can push Month outside 1..12, so it is normalized before the next day
         // count is read.
         AdjustMonths(ref AValue, Reverse);
+        if (Reverse) AValue.Day = (ushort)(AValue.Day + (ushort)NDaysInMonth(AValue));
+        else AValue.Day = (ushort)(AValue.Day - (ushort)DaysInMonth);
       }
     }
 
@@ -93,19 +94,13 @@ namespace Elrevia.Vcl.SqlTimSt
     }
     private static void AdjustDate(ref TSQLTimeStamp AValue, bool Reverse)
     {
-      // The reverse path starts at seconds and relies on each level carrying into the coarser
-      // ones. The forward path fixes months first, so that the days-in-month lookup sees a month
-      // within 1..12.
-      if (Reverse)
-        AdjustSeconds(ref AValue, Reverse);
-      else
-      {
-        AdjustMonths(ref AValue, Reverse);
-        AdjustDays(ref AValue, Reverse);
-        AdjustHours(ref AValue, Reverse);
-        AdjustMinutes(ref AValue, Reverse);
-        AdjustSeconds(ref AValue, Reverse);
-      }
+      // Both directions fix months first, so that the days-in-month lookup sees a month within
+      // 1..12, then each finer field; a carry or borrow cascades into the coarser ones.
+      AdjustMonths(ref AValue, Reverse);
+      AdjustDays(ref AValue, Reverse);
+      AdjustHours(ref AValue, Reverse);
+      AdjustMinutes(ref AValue, Reverse);
+      AdjustSeconds(ref AValue, Reverse);
     }
 
     private static bool IsTimeStampValid([In]TSQLTimeStamp AValue)
@@ -499,15 +494,16 @@ namespace Elrevia.Vcl.SqlTimSt
     {
       TSQLTimeStamp Result = new TSQLTimeStamp();
       TSQLTimeStamp Result1;
-      // Subtracts field by field and then normalizes in reverse direction. Every checked cast
-      // throws OverflowException when its difference does not fit the field type.
+      // Subtracts field by field and then normalizes in reverse direction. A negative month, day
+      // or time difference wraps in its 16-bit field, and the reverse normalization borrows it
+      // back; the checked casts of Year and Fractions throw OverflowException when out of range.
       int ResInt = Left.Year - Right.Year; Result1.Year = checked((short)(ResInt));
 
-      ResInt = Left.Month - Right.Month; Result1.Month = checked((ushort)(ResInt));
-      ResInt = Left.Day - Right.Day; Result1.Day = checked((ushort)(ResInt));
-      ResInt = Left.Hour - Right.Hour; Result1.Hour = checked((ushort)(ResInt));
-      ResInt = Left.Minute - Right.Minute; Result1.Minute = checked((ushort)(ResInt));
-      ResInt = Left.Second - Right.Second; Result1.Second = checked((ushort)(ResInt));
+      ResInt = Left.Month - Right.Month; Result1.Month = unchecked((ushort)(ResInt));
+      ResInt = Left.Day - Right.Day; Result1.Day = unchecked((ushort)(ResInt));
+      ResInt = Left.Hour - Right.Hour; Result1.Hour = unchecked((ushort)(ResInt));
+      ResInt = Left.Minute - Right.Minute; Result1.Minute = unchecked((ushort)(ResInt));
+      ResInt = Left.Second - Right.Second; Result1.Second = unchecked((ushort)(ResInt));
 
       long ResInt32 = (long)Left.Fractions - Right.Fractions;
       Result1.Fractions = checked((uint)(ResInt32));
