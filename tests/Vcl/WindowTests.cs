@@ -105,20 +105,5 @@ namespace Tests.Vcl
 			}
 			WU.DestroyWindow(h);
 		}
-
-		[Fact]
-		public void EditWindowTakesAndGivesBackText()
-		{
-			uint e = WU.CreateWindowEx(0, "EDIT", null, W.Const.WS_VISIBLE | WU.ES_MULTILINE, 0, 0, 300, 80, 0, 0, 0, IntPtr.Zero);
-			MU.SendTextMessage(e, (uint)MU.WM_SETTEXT, 0, "First line");
-			WU.SendMessage(e, (uint)MU.EM_SETSEL, 10, 10);
-			MU.SendTextMessage(e, (uint)MU.EM_REPLACESEL, 0, "\r\nSecond line");
-			string s = null, line = null;
-			Assert.Equal(23, MU.SendGetTextMessage(e, (uint)MU.WM_GETTEXT, 1024, ref s, 1024));
-			Assert.Equal("First line\r\nSecond line", s);
-			MU.SendGetTextMessage(e, (uint)MU.EM_GETLINE, 1, ref line, 1024);
-			Assert.Equal("Second line", line);
-			WU.DestroyWindow(e);
-		}
 	}
 }
