@@ -380,7 +380,8 @@ int ConConnect(int h, const char *database, const char *user, const char *passwd
 			char *alias = strdup(names[i]), *sql;
 			alias[strlen(alias) - 3] = 0;
 			for (char *p = alias; *p; p++) *p = toupper((unsigned char)*p);
-			sql = sqlite3_mprintf("ATTACH DATABASE '%q/%q' AS \"%w\"", dir, names[i], alias);
+			/* WAL: an open reader does not block another connection's write, as on a database server */
+			sql = sqlite3_mprintf("ATTACH DATABASE '%q/%q' AS \"%w\"; PRAGMA \"%w\".journal_mode=WAL", dir, names[i], alias, alias);
 			if (sqlite3_exec(c->db, sql, NULL, NULL, &msg) != SQLITE_OK)
 				rc = seterr(c->err, DBX_SQLERROR, "%s: %s", names[i], msg ? msg : "attach failed");
 			sqlite3_free(msg); msg = NULL; sqlite3_free(sql); free(alias);

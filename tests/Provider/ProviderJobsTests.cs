@@ -1,6 +1,8 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
 using System.Text;
 using Elrevia.Data.Common;
 using Elrevia.Data.Provider;
@@ -17,19 +19,23 @@ namespace Tests.Provider
 
 		public ProviderJobsTests()
 		{
-			SampleData.Use();
+			// Beside the sample, a library of our own: SHOP, an empty file (an empty SQLite database).
+			File.WriteAllBytes(Path.Combine(SampleData.Use(), "SHOP.db"), new byte[0]);
 			connection = ReaderTests.Open();
 			conn = connection.SQLConnection;
 			conn.SetProperty(ConnectionProps.DEFAULTSCHEMA, "QIWS");
 		}
 
-		void Exec(string sql)
+		int Exec(string sql, ISQLConnection on = null)
 		{
-			ISQLCommand cmd = conn.GetSQLCommand();
+			ISQLCommand cmd = (on ?? conn).GetSQLCommand();
 			ISQLCursor cur;
 			short cols = 0;
+			int rows = 0;
 			BdpErrorCode.BdpCheck(cmd, cmd.Prepare(sql, 0));
 			BdpErrorCode.BdpCheck(cmd, cmd.Execute(out cur, ref cols));
+			BdpErrorCode.BdpCheck(cmd, cmd.GetRowsAffected(ref rows));
+			return rows;
 		}
 
 		object Scalar(string sql)
@@ -188,6 +194,33 @@ namespace Tests.Provider
 			sc.DropObject(ObjectType.Table, "QIWS.P", null);
 			Assert.Equal(2, md.GetTables("", 0).Rows.Count);
 			Assert.Equal("FLOAT", sc.FillSQLTypeMapping("MSSQL", true).Select("SourceSQLType = 'DOUBLE'")[0]["DestinationSQLType"]);
+		}
+
+		// Issue 21: the stand-in's libraries as a database server would keep them.
+
+		[Fact]
+		public void AnotherConnectionWritesWhileAReaderIsOpen()
+		{
+			Exec("create table SHOP.PARTS (ID INTEGER NOT NULL PRIMARY KEY, NAME VARCHAR(20))");
+			Exec("insert into SHOP.PARTS values (1, 'Bolt'), (2, 'Nut')");
+			ISQLCommand read = conn.GetSQLCommand();
+			ISQLCursor cur;
+			short cols = 0;
+			read.Prepare("select NAME from SHOP.PARTS order by ID", 0);
+			read.Execute(out cur, ref cols);
+			BdpDataReader rdr = new BdpDataReader(cur, cols);
+			Assert.True(rdr.Read());
+			rdr.Close();   // early: the provider leaves the native command as it is
+			BdpConnection other = ReaderTests.Open();
+			Stopwatch watch = Stopwatch.StartNew();
+			Assert.Equal(1, Exec("update SHOP.PARTS set NAME = 'Washer' where ID = 2", other.SQLConnection));
+			Assert.InRange(watch.ElapsedMilliseconds, 0, 2000);
+			other.Close();
+			read.Execute(out cur, ref cols);   // A reads again
+			rdr = new BdpDataReader(cur, cols);
+			Assert.True(rdr.Read() && rdr.Read());
+			Assert.Equal("Washer", rdr[0]);
+			rdr.Close();
 		}
 
 		[Fact]
