@@ -273,9 +273,7 @@ static void xl_alter(Buf *o, const char *s) {
 				if ((t = findwords(s, c + 1, kw[i], 1, &k)) < next) next = t;
 			for (e = next; e > c && (isspace((unsigned char)e[-1]) || e[-1] == ',' || e[-1] == ';'); e--) ;
 			p = next;
-			if (e == c) continue;
-			if (words(s, c, "ALTER")) continue;   /* ALTER COLUMN c SET DATA TYPE: SQLite columns take any value
-			                                          whatever the declared type, so this is accepted as a no-op */
+			if (e == c) continue;   /* ALTER COLUMN c SET DATA TYPE stays as it is: settype carries it out */
 			BPUTS(o, "ALTER TABLE "); bput(o, name, nlen);
 			if ((k = words(s, c, "DROP")) && (k = skipws(k)) && !words(s, k, "COLUMN") && !words(s, k, "CONSTRAINT")
 			    && !words(s, k, "PRIMARY") && !words(s, k, "FOREIGN") && !words(s, k, "UNIQUE")) {
@@ -432,19 +430,103 @@ int ConGetMetadata(int h, int *met) {
 /* ---- commands ---- */
 int CmdSetOption(int h, int option, int value) { return h_get(h, K_CMD) ? DBX_OK : DBX_INVALIDHNDL; }
 
+/* Text from b to e as a name or a type: without surrounding blanks and double quotes. */
+static void ident(char *dst, size_t n, const char *b, const char *e) {
+	b = skipws(b);
+	while (e > b && isspace((unsigned char)e[-1])) e--;
+	if (e - b >= 2 && *b == '"' && e[-1] == '"') { b++; e--; }
+	snprintf(dst, n, "%.*s", (int)(e - b), b);
+}
+
+/* Where the declared type of column col starts (just after its name) in a CREATE TABLE text; NULL if not there. */
+static const char *coltype(const char *sql, const char *col) {
+	const char *p = sql, *e;
+	char name[256];
+	int depth = 0;
+	while (*p) {
+		if (*p == '\'' || *p == '"') { p = skipquote(p); continue; }
+		depth += *p == '(' ? 1 : *p == ')' ? -1 : 0;
+		if ((*p == '(' || *p == ',') && depth == 1) {
+			p = skipws(p + 1); e = nameend(p); ident(name, sizeof name, p, e);
+			if (!strcasecmp(name, col)) return skipws(e);
+			continue;
+		}
+		p++;
+	}
+	return NULL;
+}
+
+/* ALTER TABLE LIB.T ALTER [COLUMN] C SET DATA TYPE X, one clause as xl_alter leaves it. SQLite has no such statement:
+   the declared type is rewritten in the table's CREATE text, as SQLite documents for changes that leave the stored rows
+   as they are (writable_schema, then a new schema version); the schema is read back at once, so a text SQLite cannot
+   take fails the statement, which is then undone. Without a command, tells only whether p holds such a statement.
+   Returns the end of the statement, or NULL to leave it to SQLite (and its error): not this form, an unknown table or
+   column, or an INTEGER primary key given or taken away (that column is the rowid, stored apart from the row). */
+static const char *settype(Cmd *m, const char *p, int *rc) {
+	const char *s = p = skipws(p), *name, *dot = NULL, *col, *type, *end, *q, *at, *old, *cre;
+	char lib[256], tbl[256], cn[256], ty[256], *sql, *ns = NULL;
+	sqlite3 *db;
+	sqlite3_stmt *st = NULL;
+	long long ver = 0;
+	int r;
+	if (!(q = words(s, p, "ALTER TABLE"))) return NULL;
+	name = skipws(q); p = nameend(name);
+	if (!(q = words(s, skipws(p), "ALTER"))) return NULL;
+	if ((col = words(s, skipws(q), "COLUMN"))) q = col;
+	col = skipws(q);
+	if (!(q = words(s, skipws(nameend(col)), "SET DATA TYPE"))) return NULL;
+	type = skipws(q); end = type + strcspn(type, ";");
+	for (q = name; q < p; q = *q == '"' ? skipquote(q) : q + 1)
+		if (*q == '.') dot = q;
+	if (!dot) return NULL;
+	if (!m) return end;
+	db = m->con->db;
+	ident(lib, sizeof lib, name, dot); ident(tbl, sizeof tbl, dot + 1, p);
+	ident(cn, sizeof cn, col, nameend(col)); ident(ty, sizeof ty, type, end);
+	sql = sqlite3_mprintf("select m.sql, c.type, c.pk from \"%w\".sqlite_master m, pragma_table_info(m.name, ?1) c "
+	                      "where m.type = 'table' and m.name = ?2 collate nocase and c.name = ?3 collate nocase", lib);
+	if (sqlite3_prepare_v2(db, sql, -1, &st, NULL) == SQLITE_OK) {
+		sqlite3_bind_text(st, 1, lib, -1, SQLITE_STATIC); sqlite3_bind_text(st, 2, tbl, -1, SQLITE_STATIC);
+		sqlite3_bind_text(st, 3, cn, -1, SQLITE_STATIC);
+		if (sqlite3_step(st) == SQLITE_ROW && (cre = (const char *)sqlite3_column_text(st, 0))
+		    && (old = (const char *)sqlite3_column_text(st, 1))
+		    && !(sqlite3_column_int(st, 2) && (!strcasecmp(old, "INTEGER") || !strcasecmp(ty, "INTEGER")))
+		    && (at = coltype(cre, cn)) && !strncasecmp(at, old, strlen(old)))
+			ns = sqlite3_mprintf("%.*s%s%s%s", (int)(at - cre), cre, ty, *old ? "" : " ", at + strlen(old));
+	}
+	sqlite3_finalize(st); sqlite3_free(sql); st = NULL;
+	if (!ns) return NULL;
+	sql = sqlite3_mprintf("PRAGMA \"%w\".schema_version", lib);
+	if (sqlite3_prepare_v2(db, sql, -1, &st, NULL) == SQLITE_OK && sqlite3_step(st) == SQLITE_ROW) ver = sqlite3_column_int64(st, 0);
+	sqlite3_finalize(st); sqlite3_free(sql); st = NULL;
+	sqlite3_exec(db, "PRAGMA writable_schema=ON", NULL, NULL, NULL);
+	sql = sqlite3_mprintf("UPDATE \"%w\".sqlite_master SET sql = ?1 WHERE type = 'table' AND name = ?2 COLLATE NOCASE", lib);
+	if ((r = sqlite3_prepare_v2(db, sql, -1, &st, NULL)) == SQLITE_OK) {
+		sqlite3_bind_text(st, 1, ns, -1, SQLITE_STATIC); sqlite3_bind_text(st, 2, tbl, -1, SQLITE_STATIC);
+		sqlite3_free(sql);
+		sql = sqlite3_mprintf("PRAGMA \"%w\".schema_version = %lld; PRAGMA writable_schema=RESET; "
+		                      "SELECT 1 FROM \"%w\".sqlite_master LIMIT 0", lib, ver + 1, lib);
+		r = sqlite3_step(st) == SQLITE_DONE ? sqlite3_exec(db, sql, NULL, NULL, NULL) : SQLITE_ERROR;
+	}
+	*rc = r == SQLITE_OK ? DBX_OK : sqlerr(m);
+	sqlite3_finalize(st); sqlite3_free(sql); sqlite3_free(ns);
+	sqlite3_exec(db, "PRAGMA writable_schema=RESET", NULL, NULL, NULL);
+	return *end ? end + 1 : end;
+}
+
 int CmdPrepare(int h, const char *sql, int paramCount, int *colCount) {
 	const char *rest;
 	char *text;
-	int rc;
+	int rc = SQLITE_OK;
 	*colCount = 0;
 	HANDLE(Cmd, m, h, K_CMD);
 	cmd_clear(m);
 	if (!m->con->db) return seterr(m->err, DBX_SQLERROR, "not connected");
 	if (!sql) return seterr(m->err, DBX_INVALIDPARAM, "no SQL text");
 	if (!(text = translate(sql))) return DBX_NOMEMORY;
-	rest = text;
-	do rc = sqlite3_prepare_v2(m->con->db, rest, -1, &m->st, &rest);   /* skips empty statements */
-	while (rc == SQLITE_OK && !m->st && *rest);
+	rest = text;   /* skips empty statements; a type change is left for CmdExecute */
+	while (!settype(NULL, rest, NULL) && (rc = sqlite3_prepare_v2(m->con->db, rest, -1, &m->st, &rest)) == SQLITE_OK
+	       && !m->st && *rest) ;
 	if (rc != SQLITE_OK) { free(text); return sqlerr(m); }
 	while (isspace((unsigned char)*rest) || *rest == ';') rest++;
 	if (*rest && !(m->tail = strdup(rest))) rc = DBX_NOMEMORY;
@@ -479,9 +561,10 @@ int CmdExecute(int h, int *cursor) {
 	before = sqlite3_total_changes(m->con->db);
 	if (m->tail) sqlite3_exec(m->con->db, "SAVEPOINT dbx_multi", NULL, NULL, NULL);   /* all or nothing */
 	if (m->st) rc = run(m, m->st);
-	for (const char *p = m->tail; rc == DBX_OK && p && *p;) {
+	for (const char *p = m->tail, *e; rc == DBX_OK && p && *p;) {
 		sqlite3_stmt *s = NULL;
-		if (sqlite3_prepare_v2(m->con->db, p, -1, &s, &p) != SQLITE_OK) rc = sqlerr(m);
+		if ((e = settype(m, p, &rc))) { p = e; before++; }   /* its change of sqlite_master is no row of the caller's */
+		else if (sqlite3_prepare_v2(m->con->db, p, -1, &s, &p) != SQLITE_OK) rc = sqlerr(m);
 		else if (s) rc = run(m, s);
 		sqlite3_finalize(s);
 	}

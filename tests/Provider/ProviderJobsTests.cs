@@ -223,6 +223,48 @@ namespace Tests.Provider
 			rdr.Close();
 		}
 
+		// A table edited as rows (the form a designer grid keeps), made in SHOP and then changed.
+		DataTable Lots(ISQLSchemaCreate sc, string table)
+		{
+			DataTable t = new DataTable();
+			foreach (string c in new[] { "NAME", "DATATYPE" }) t.Columns.Add(c, typeof(string));
+			foreach (string c in new[] { "PRECISION", "SCALE", "MAXPRECISION" }) t.Columns.Add(c, typeof(int));
+			t.Columns.Add("NULLABLE", typeof(bool));
+			t.Rows.Add("LOTNAME", "VARCHAR", 24, 0, 32767, true);
+			t.Rows.Add("PRICE", "DECIMAL", 11, 4, 18, true);
+			sc.CreateObject(ObjectType.Table, table, null, t);
+			t.AcceptChanges();
+			Exec("insert into " + table + " values ('North', 1.2345), ('South', 2.5)");
+			return t;
+		}
+
+		[Fact]
+		public void AlterColumnSetDataTypeChangesTheTypeAndKeepsTheRows()
+		{
+			conn.SetProperty(ConnectionProps.DEFAULTSCHEMA, "SHOP");
+			ISQLMetaData md = conn.GetMetaData();
+			ISQLSchemaCreate sc = md.GetSchemaCreate();
+			DataTable t = Lots(sc, "SHOP.LOTS");
+			t.Rows[0]["PRECISION"] = 48;
+			t.Rows[1]["PRECISION"] = 13;
+			t.Rows[1]["SCALE"] = 5;
+			sc.CreateObject(ObjectType.Table, "SHOP.LOTS", null, t);
+			Assert.Equal(new[] { "VARCHAR(48)", "DECIMAL(13,5)" }, Array.ConvertAll(md.GetColumns("LOTS", "", ColumnType.ctCOLUMN).Select(),
+				r => r["ColumnTypeName"] + "(" + r["ColumnPrecision"] + (r["ColumnScale"].Equals(0) ? "" : "," + r["ColumnScale"]) + ")"));
+			Assert.Equal("North 1.2345,South 2.5", Scalar("select group_concat(LOTNAME || ' ' || PRICE) from SHOP.LOTS"));
+		}
+
+		[Fact]
+		public void AnAlterClauseTheStandInDoesNotTakeGivesTheDriversError()
+		{
+			ISQLSchemaCreate sc = conn.GetMetaData().GetSchemaCreate();
+			DataTable t = Lots(sc, "SHOP.LOTS2");
+			t.Rows[0]["NAME"] = "LOTLABEL";   // a change of name only: the schema code writes a bare ALTER
+			Assert.Equal(new[] { "", "ALTER TABLE SHOP.LOTS2  ALTER " }, sc.GetDDL(ObjectType.Table, "SHOP.LOTS2", null, t));
+			BdpException e = Assert.Throws<BdpException>(() => sc.CreateObject(ObjectType.Table, "SHOP.LOTS2", null, t));
+			Assert.Equal("near \"ALTER\": syntax error", e.Message);
+		}
+
 		[Fact]
 		public void ResolverWritesTheSqlForEachUpdateModeWithQuoting()
 		{
