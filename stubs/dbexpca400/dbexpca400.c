@@ -91,7 +91,8 @@ static void con_release(Con *c, int drop) {
 
 /* Ends the open cursors of a connection (other than one command's). SQLite refuses DROP TABLE and the like while
    another statement is still reading, and the provider never tells when it abandons a cursor, so a statement that
-   fails with SQLITE_LOCKED calls this and tries once more. */
+   fails with SQLITE_LOCKED calls this and tries once more; so does one that fails with SQLITE_BUSY, which an abandoned
+   cursor's old snapshot gives when another connection has written since. */
 static void reset_others(Con *c, Cmd *except) {
 	pthread_mutex_lock(&lock);
 	for (int i = 0; i < nslots; i++) {
@@ -539,7 +540,7 @@ static int run(Cmd *m, sqlite3_stmt *s) {
 	int rc, tries = 0;
 	for (;;) {
 		while ((rc = sqlite3_step(s)) == SQLITE_ROW) ;
-		if (rc != SQLITE_LOCKED || tries++) break;
+		if ((rc != SQLITE_LOCKED && rc != SQLITE_BUSY) || tries++) break;
 		sqlite3_reset(s); reset_others(m->con, m);
 	}
 	if (rc == SQLITE_DONE) return DBX_OK;

@@ -196,7 +196,7 @@ namespace Tests.Provider
 			Assert.Equal("FLOAT", sc.FillSQLTypeMapping("MSSQL", true).Select("SourceSQLType = 'DOUBLE'")[0]["DestinationSQLType"]);
 		}
 
-		// Issue 21: the stand-in's libraries as a database server would keep them.
+		// The stand-in's libraries as a database server keeps them.
 
 		[Fact]
 		public void AnotherConnectionWritesWhileAReaderIsOpen()
@@ -216,11 +216,9 @@ namespace Tests.Provider
 			Assert.Equal(1, Exec("update SHOP.PARTS set NAME = 'Washer' where ID = 2", other.SQLConnection));
 			Assert.InRange(watch.ElapsedMilliseconds, 0, 2000);
 			other.Close();
-			read.Execute(out cur, ref cols);   // A reads again
-			rdr = new BdpDataReader(cur, cols);
-			Assert.True(rdr.Read() && rdr.Read());
-			Assert.Equal("Washer", rdr[0]);
-			rdr.Close();
+			// A writes past its own abandoned reader and then reads B's change.
+			Assert.Equal(1, Exec("update SHOP.PARTS set NAME = 'Screw' where ID = 1"));
+			Assert.Equal("Screw,Washer", Scalar("select group_concat(NAME) from (select NAME from SHOP.PARTS order by ID)"));
 		}
 
 		// A table edited as rows (the form a designer grid keeps), made in SHOP and then changed.
