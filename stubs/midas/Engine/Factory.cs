@@ -49,7 +49,8 @@ namespace MidasEngine
 	}
 
 	/// <summary>IDSBase.Reconcile_MD: the changes the error packet does not report become final, unless it reports an
-	/// abort (response 2: the provider rolled the whole batch back); for each reported one the callback decides (TReconcileAction ordinals: skip, abort, merge, correct, cancel, refresh).</summary>
+	/// abort (ERROR_RESPONSE 2, rrAbort: the provider rolled the whole batch back); for each reported one the callback
+	/// decides (TReconcileAction ordinals: skip, abort, merge, correct, cancel, refresh).</summary>
 	static class Reconciler
 	{
 		public static ushort Run(DSBase b, DSBase rec, DSBase delta, DSBase err, uint clientData, pfDSReconcile_MD callback)
