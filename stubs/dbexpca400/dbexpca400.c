@@ -431,12 +431,19 @@ int ConGetMetadata(int h, int *met) {
 /* ---- commands ---- */
 int CmdSetOption(int h, int option, int value) { return h_get(h, K_CMD) ? DBX_OK : DBX_INVALIDHNDL; }
 
+/* A filter value or a name without surrounding blanks and double quotes; empty means all. */
+static void unq(char *dst, const char *s, size_t n) {
+	size_t l;
+	put(dst, s ? skipws(s) : "", n);
+	for (l = strlen(dst); l && isspace((unsigned char)dst[l - 1]); ) dst[--l] = 0;
+	if (l >= 2 && dst[0] == '"' && dst[l - 1] == '"') { memmove(dst, dst + 1, l - 2); dst[l - 2] = 0; }
+}
+
 /* Text from b to e as a name or a type: without surrounding blanks and double quotes. */
 static void ident(char *dst, size_t n, const char *b, const char *e) {
-	b = skipws(b);
-	while (e > b && isspace((unsigned char)e[-1])) e--;
-	if (e - b >= 2 && *b == '"' && e[-1] == '"') { b++; e--; }
-	snprintf(dst, n, "%.*s", (int)(e - b), b);
+	char t[256];
+	snprintf(t, sizeof t, "%.*s", (int)(e - b), b);
+	unq(dst, t, n);
 }
 
 /* Where the declared type of column col starts (just after its name) in a CREATE TABLE text; NULL if not there. */
@@ -764,13 +771,6 @@ static MRow *met_add(Met *t, const char *lib, const char *tbl) {
 static char *num(int v) { char b[16]; snprintf(b, sizeof b, "%d", v); return strdup(b); }
 static char *dup(const char *s) { return s ? strdup(s) : NULL; }
 
-/* A filter value without surrounding blanks and double quotes; empty means all. */
-static void unq(char *dst, const char *s, size_t n) {
-	size_t l;
-	put(dst, s ? skipws(s) : "", n);
-	for (l = strlen(dst); l && isspace((unsigned char)dst[l - 1]); ) dst[--l] = 0;
-	if (l >= 2 && dst[0] == '"' && dst[l - 1] == '"') { memmove(dst, dst + 1, l - 2); dst[l - 2] = 0; }
-}
 static int match(const char *filter, const char *name) { return !*filter || (name && !strcasecmp(filter, name)); }
 
 /* Rows of one table for the column, primary-key and index kinds. */
