@@ -58,6 +58,9 @@ namespace Elrevia.Vcl.Windows
         static readonly Dictionary<uint, Wnd> Wnds = new Dictionary<uint, Wnd>();
         static readonly Dictionary<string, tagWNDCLASS> Classes = new Dictionary<string, tagWNDCLASS>(StringComparer.OrdinalIgnoreCase);
         static readonly List<tagMSG> Queue = new List<tagMSG>();
+        // Keys typed while posted messages wait: Windows hands out a thread's posted messages before its later input.
+        static readonly List<KeyValuePair<Wnd, Message>> Typed = new List<KeyValuePair<Wnd, Message>>();
+        static bool Replaying;
         static readonly List<TimerRec> Timers = new List<TimerRec>();
         static uint NextHandle = 0x100;
         static uint FocusWnd, CaptureWnd;
@@ -445,7 +448,7 @@ namespace Elrevia.Vcl.Windows
         /// </summary>
         public static LongBool PeekMessage(out tagMSG lpMsg, [HWND] uint hWnd, uint wMsgFilterMin, uint wMsgFilterMax, uint wRemoveMsg)
         {
-            if (AnyWindow()) Application.DoEvents();
+            Pump();
             lock (Queue)
             {
                 for (int I = 0; I < Queue.Count; I++)
@@ -487,7 +490,7 @@ namespace Elrevia.Vcl.Windows
         {
             for (;;)
             {
-                if (AnyWindow()) Application.DoEvents();
+                Pump();
                 lock (Queue)
                 {
                     if (Queue.Count > 0) return true;
@@ -496,6 +499,30 @@ namespace Elrevia.Vcl.Windows
                 }
                 System.Threading.Thread.Sleep(5);
             }
+        }
+
+        /// <summary>
+        /// Hands the keys held back to their windows while no posted message waits, then lets Windows
+        /// Forms handle what is waiting (input, painting).
+        /// </summary>
+        static void Pump()
+        {
+            if (!AnyWindow()) return;
+            for (;;)
+            {
+                KeyValuePair<Wnd, Message> K;
+                lock (Queue)
+                {
+                    if (Queue.Count > 0 || Typed.Count == 0) break;
+                    K = Typed[0];
+                    Typed.RemoveAt(0);
+                }
+                Message M = K.Value;
+                Replaying = true;
+                try { if (Find(K.Key.Handle) == K.Key && !Route(K.Key, ref M)) ((IWnd)K.Key.Ctl).Base(ref M); }
+                finally { Replaying = false; }
+            }
+            Application.DoEvents();
         }
 
         // Windows Forms makes WM_CHAR from key input itself.
@@ -581,7 +608,7 @@ namespace Elrevia.Vcl.Windows
 
         /// <summary>
         /// Hands a message that Windows Forms delivers to the window procedure (input, focus, cursor,
-        /// close); true when it went there.
+        /// close); true when it went there. Keys typed while posted messages wait are held back for Pump.
         /// </summary>
         internal static bool Route(Wnd W, ref Message M)
         {
@@ -589,6 +616,9 @@ namespace Elrevia.Vcl.Windows
             if (W == null || W.Proc == null || Find(W.Handle) != W) return false;
             bool Input = Msg >= 0x100 && Msg <= 0x109 || Msg >= 0x200 && Msg <= 0x20E || Msg == WM_MOUSELEAVE;
             if (!Input && Msg != WM_SETFOCUS && Msg != WM_KILLFOCUS && Msg != WM_SETCURSOR && Msg != WM_CONTEXTMENU && Msg != WM_CLOSE) return false;
+            if (Msg <= 0x109 && Input && !Replaying)
+                lock (Queue)
+                    if (Queue.Count > 0 || Typed.Count > 0) { Typed.Add(new KeyValuePair<Wnd, Message>(W, M)); return true; }
             IntPtr WParam = M.WParam;
             if (!Input) WParam = (IntPtr)HandleOf(M.WParam);
             if (Msg == WM_SETFOCUS) FocusWnd = W.Handle;

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using Elrevia.Vcl.Db;
 using Elrevia.Vcl.DBClient;
 using Elrevia.Vcl.DBCtrls;
@@ -142,6 +143,46 @@ namespace Tests.Vcl
 			}
 			form.Free();
 		}
+
+		/// <summary>
+		/// Keys typed quickly into a cell (X input, as xdotool types): the first opens the editor and is posted to it, and
+		/// comes before the keys typed after it.
+		/// </summary>
+		[Fact]
+		public void KeysTypedQuicklyIntoACellKeepTheirOrder()
+		{
+			TApplication app = Elrevia.Vcl.Forms.Unit.Application;
+			app.Initialize();
+			TGridForm form = (TGridForm)TGridForm.FormClassFactory.Instance.CreateInstance(app);
+			TClientDataSet c = Customers();
+			TDataSource ds = new TDataSource(form);
+			ds.DataSet = c;
+			form.DBGrid1.DataSource = ds;
+			form.DBNavigator1.DataSource = ds;
+			form.Show();
+			app.ProcessMessages();
+			form.DBGrid1.SetFocus();
+			WU.SendMessage(form.DBGrid1.Handle, (uint)MU.WM_KEYDOWN, WU.VK_RIGHT, 0);
+			Elrevia.Vcl.Types.TPoint origin = new Elrevia.Vcl.Types.TPoint();
+			WU.ClientToScreen(form.DBGrid1.Handle, ref origin);
+			IntPtr x = XOpenDisplay(IntPtr.Zero);
+			XTestFakeMotionEvent(x, -1, origin.X + 20, origin.Y + 20, UIntPtr.Zero);
+			foreach (char k in "kanga")
+				foreach (bool press in new[] { true, false }) XTestFakeKeyEvent(x, XKeysymToKeycode(x, (IntPtr)k), press, UIntPtr.Zero);
+			XCloseDisplay(x);
+			System.Threading.Thread.Sleep(200);
+			app.ProcessMessages();
+			app.ProcessMessages();
+			form.DBNavigator1.BtnClick(NavBtn("nbPost"));
+			Assert.Equal("kanga", c.FieldByName("LSTNAM").AsString);
+			form.Free();
+		}
+
+		[DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
+		[DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr display);
+		[DllImport("libX11.so.6")] static extern byte XKeysymToKeycode(IntPtr display, IntPtr keysym);
+		[DllImport("libXtst.so.6")] static extern int XTestFakeKeyEvent(IntPtr display, uint keycode, bool press, UIntPtr delay);
+		[DllImport("libXtst.so.6")] static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, UIntPtr delay);
 
 		/// <summary>A lookup field's column drops down the rows of its lookup dataset (TPopupDataList) on Alt+Down.</summary>
 		[Fact]
