@@ -52,19 +52,26 @@ namespace Tests.Vcl
 			return c;
 		}
 
-		[Fact]
-		public void GridShowsTheRowsAndTheNavigatorMovesTheRecord()
+		/// <summary>The grid form on the given dataset, shown.</summary>
+		static TGridForm Show(TApplication app, TClientDataSet c)
 		{
-			TApplication app = Elrevia.Vcl.Forms.Unit.Application;
 			app.Initialize();
 			TGridForm form = (TGridForm)TGridForm.FormClassFactory.Instance.CreateInstance(app);
-			TClientDataSet c = Customers();
 			TDataSource ds = new TDataSource(form);
 			ds.DataSet = c;
 			form.DBGrid1.DataSource = ds;
 			form.DBNavigator1.DataSource = ds;
 			form.Show();
 			app.ProcessMessages();
+			return form;
+		}
+
+		[Fact]
+		public void GridShowsTheRowsAndTheNavigatorMovesTheRecord()
+		{
+			TApplication app = Elrevia.Vcl.Forms.Unit.Application;
+			TClientDataSet c = Customers();
+			TGridForm form = Show(app, c);
 
 			// One column per field, titled by the field.
 			Assert.Equal(3, form.DBGrid1.Columns.Count);
@@ -152,15 +159,8 @@ namespace Tests.Vcl
 		public void KeysTypedQuicklyIntoACellKeepTheirOrder()
 		{
 			TApplication app = Elrevia.Vcl.Forms.Unit.Application;
-			app.Initialize();
-			TGridForm form = (TGridForm)TGridForm.FormClassFactory.Instance.CreateInstance(app);
 			TClientDataSet c = Customers();
-			TDataSource ds = new TDataSource(form);
-			ds.DataSet = c;
-			form.DBGrid1.DataSource = ds;
-			form.DBNavigator1.DataSource = ds;
-			form.Show();
-			app.ProcessMessages();
+			TGridForm form = Show(app, c);
 			form.DBGrid1.SetFocus();
 			WU.SendMessage(form.DBGrid1.Handle, (uint)MU.WM_KEYDOWN, WU.VK_RIGHT, 0);
 			Elrevia.Vcl.Types.TPoint origin = new Elrevia.Vcl.Types.TPoint();
