@@ -47,6 +47,8 @@ namespace Tests.Vcl
 			Assert.Equal("2024-02-29 10:00:00", dayBefore.ToString("yyyy-mm-dd hh:nn:ss"));
 			TSQLTimeStamp thirty = new TSQLTimeStamp(); thirty.Second = 30;
 			Assert.Equal("09:59:45", ((TSQLTimeStamp)new TDateTime(2024, 3, 1, 10, 0, 15, 0) - thirty).ToString("hh:nn:ss"));
+			TSQLTimeStamp month = new TSQLTimeStamp(); month.Month = 1;
+			Assert.Equal("2024-03-02", ((TSQLTimeStamp)new TDateTime(2024, 3, 31, 0, 0, 0, 0) - month).ToString("yyyy-mm-dd"));
 			TDateTime back = t;
 			Assert.Equal(new TDateTime(2023, 12, 31, 23, 59, 30, 0).Value, back.Value);
 			Assert.Equal("2024-02-29 10:20:30", TSQLTimeStamp.Parse("2/29/2024 10:20:30").ToString("yyyy-mm-dd hh:nn:ss"));

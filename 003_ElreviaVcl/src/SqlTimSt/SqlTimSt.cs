@@ -45,14 +45,16 @@ namespace Elrevia.Vcl.SqlTimSt
     {
       // DaysInMonth is read again after each pass because the month, and possibly the year, has
       // changed. Surplus days are carried across one month at a time: forward the old month's
-      // length is taken off, backward the length of the month stepped back to is added.
+      // length is taken off, backward (a day that went below 1) the length of the month stepped
+      // back to is added.
       for(int DaysInMonth = NDaysInMonth(AValue); ((AValue.Day < 1) || (AValue.Day > DaysInMonth)); DaysInMonth = NDaysInMonth(AValue))
       {
-        AValue.Month = (ushort)(AValue.Month + Unit.IncrementAmount[Reverse ? 1 : 0]);
+        bool Back = Reverse && (short)AValue.Day < 1;
+        AValue.Month = (ushort)(AValue.Month + Unit.IncrementAmount[Back ? 1 : 0]);
         // The month step can push Month outside 1..12, so it is normalized before the next day
         // count is read.
-        AdjustMonths(ref AValue, Reverse);
-        if (Reverse) AValue.Day = (ushort)(AValue.Day + (ushort)NDaysInMonth(AValue));
+        AdjustMonths(ref AValue, Back);
+        if (Back) AValue.Day = (ushort)(AValue.Day + (ushort)NDaysInMonth(AValue));
         else AValue.Day = (ushort)(AValue.Day - (ushort)DaysInMonth);
       }
     }
