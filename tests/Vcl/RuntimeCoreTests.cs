@@ -26,6 +26,7 @@ namespace Tests.Vcl
 			// Decimal text past the Int32 range is an error, not a wrap.
 			Assert.StartsWith("Elrevia.Vcl.SysConst:SInvalidInteger", Assert.Throws<EConvertError>(() => SU.StrToInt("3000000000")).Message);
 			Assert.Throws<EConvertError>(() => SU.StrToInt("2147483648"));
+			Assert.Throws<EConvertError>(() => SU.StrToInt64("9223372036854775808"));
 			Assert.Equal("(2.3)", SU.FormatFloat("0.0;(0.0);'zero'", -2.25));
 		}
 

@@ -372,7 +372,8 @@ namespace Elrevia.Delphi.System
         public static long bfy(string S, ref int Code)
         {
             if (!ValCore(S, ref Code, out decimal V, true)) return 0;
-            if (V < long.MinValue || V > ulong.MaxValue) { Code = (S ?? "").Length; return 0; }
+            bool Hex = (S ?? "").IndexOfAny(new[] { '$', 'x', 'X' }) >= 0;
+            if (V < long.MinValue || V > (Hex ? ulong.MaxValue : long.MaxValue)) { Code = (S ?? "").Length; return 0; }
             return V > long.MaxValue ? unchecked((long)(ulong)V) : (long)V;
         }
 
