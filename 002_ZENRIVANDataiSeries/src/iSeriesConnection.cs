@@ -252,9 +252,10 @@ namespace ZENRIVAN.Data.iSeries
 		public int ConnHandle;
 		/// <summary>
 		/// Counts live instances so ConInit runs only for the first and ConExit only after the
-		/// last; the counter is not synchronized.
+		/// last; the counter is read and changed only under iDriverLock.
 		/// </summary>
 		private static short iDriverInit=0;
+		private static readonly object iDriverLock = new object();
 		private string FSchemaName = "";
 		private bool FQuoteObjects = false;
 		private StringBuilder FErrorText=null;
@@ -264,10 +265,13 @@ namespace ZENRIVAN.Data.iSeries
 			FErrorText = new StringBuilder(4096);
 			// ConInit runs only when no instance is live; the counter is bumped even if ConAlloc
 			// then throws.
-			if (iDriverInit==0)
-				if (BdpiSeries.ConInit("cwbdb.dll","")!=0)
-					throw new BdpException("BdpiSeries.ConInit failed");
-			++iDriverInit;
+			lock (iDriverLock)
+			{
+				if (iDriverInit==0)
+					if (BdpiSeries.ConInit("cwbdb.dll","")!=0)
+						throw new BdpException("BdpiSeries.ConInit failed");
+				++iDriverInit;
+			}
 			if (BdpiSeries.ConAlloc(out ConnHandle)!=0)
 				throw new BdpException("BdpiSeries.ConAlloc failed");
 		}
@@ -278,10 +282,13 @@ namespace ZENRIVAN.Data.iSeries
 		/// </summary>
 		~iSeriesConnection()
 		{
-			if (iDriverInit>0)
-				iDriverInit--;
-			if (iDriverInit==0)
-				BdpiSeries.ConExit();
+			lock (iDriverLock)
+			{
+				if (iDriverInit>0)
+					iDriverInit--;
+				if (iDriverInit==0)
+					BdpiSeries.ConExit();
+			}
 			
 		}
 
