@@ -35,23 +35,23 @@ namespace ZENRIVAN.Data.iSeries
             // follows UpdateMode.
             string strSQL = "UPDATE " + TableName + " SET " + BdpResolverHelper.GenerateColList(this,
                 columns, Command, ColumnListType.Assignment, false, BdpUpdateMode.bupKeyAndModReadWriteFields);
-            // Without a searchable WHERE list the UPDATE is returned with no condition and touches
-            // every row.
+            // Without a searchable WHERE list no UPDATE is built, since it would have no condition
+            // and touch every row.
             if (BdpResolverHelper.IsSearchable(this, columns, UpdateMode))
                 return strSQL + " WHERE " + BdpResolverHelper.GenerateColList(this, columns, Command,
                     ColumnListType.Assignment, true, UpdateMode);
-            return strSQL;
+            throw new DataException("No searchable columns to build an UPDATE condition for " + TableName);
         }
 
         public override string GetDeleteSQL(IDbConnection Conn, IDbCommand Command, DataRowCollection columns, string TableName, BdpUpdateMode UpdateMode)
         {
             string strSQL = "DELETE FROM " + TableName;
-            // Without a searchable WHERE list the DELETE has no condition, so it removes every row
-            // in the table.
+            // Without a searchable WHERE list no DELETE is built, since it would have no condition
+            // and remove every row in the table.
             if (BdpResolverHelper.IsSearchable(this, columns, UpdateMode))
                 return strSQL + " WHERE " + BdpResolverHelper.GenerateColList(this, columns, Command,
                     ColumnListType.Assignment, true, UpdateMode);
-            return strSQL;
+            throw new DataException("No searchable columns to build a DELETE condition for " + TableName);
         }
 
         public override string GetSelectSQL(IDbConnection Conn, DataRowCollection columns, string TableName)

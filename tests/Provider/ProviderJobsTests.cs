@@ -281,8 +281,8 @@ namespace Tests.Provider
 			ISQLResolver quoted = conn.GetResolver();
 			Assert.Equal("SELECT \"ID\", \"NOTE\" FROM \"QIWS\".\"T\" WHERE \"ID\" = ?", quoted.GetRefreshSQL(null, null, st.Rows, "QIWS.T"));
 			st.Rows[0]["IsLong"] = true;
-			// Nothing to search on: the statement has no WHERE.
-			Assert.Equal("DELETE FROM QIWS.T", quoted.GetDeleteSQL(null, null, st.Rows, "QIWS.T", BdpUpdateMode.bupWhereAll));
+			// Nothing to search on: no statement is built, as it would touch every row.
+			Assert.Throws<DataException>(() => quoted.GetDeleteSQL(null, null, st.Rows, "QIWS.T", BdpUpdateMode.bupWhereAll));
 		}
 	}
 }
