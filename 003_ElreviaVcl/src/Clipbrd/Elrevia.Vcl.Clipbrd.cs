@@ -403,6 +403,7 @@ public class TClipboard : System.MarshalByRefObject, System.IDisposable, Elrevia
     {
         if (FOpenRefCount == 0)
         {
+            FAllocated = false;
             FClipboardWindow = Elrevia.Vcl.Forms.Unit.Application.Handle;
             if (FClipboardWindow == 0)
             {
