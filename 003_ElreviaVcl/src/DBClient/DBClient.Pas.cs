@@ -74,9 +74,8 @@ public class TCustomRemoteServer : TCustomConnection
 
 	protected internal virtual void SetAppServer(IAppServer Value)
 	{
-		// The COM wrapper of the previous server is released before the field is overwritten, so
-		// other holders of that reference cannot keep using it.
-		if (FAppServer != null) System.Runtime.InteropServices.Marshal.ReleaseComObject((object)FAppServer as Object);
+		// The previous server reference is only replaced. Its COM wrapper is left alive, since
+		// other holders of that reference may still use it.
 		FAppServer = Value;
 	}
 
@@ -327,6 +326,7 @@ public class TConnectionBroker : TCustomRemoteServer
 			if (System.Object.Equals(Value, this)) throw new Exception(Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.MidConst.Unit), "Elrevia.Vcl.MidConst:SNoCircularConnection"));
 			if ((Value != null) && (Value is TConnectionBroker)) throw new Exception(Elrevia.Delphi.System.Unit.bft(typeof(Elrevia.Vcl.MidConst.Unit), "Elrevia.Vcl.MidConst:SNoConnectToBroker"));
 			FConnection = Value;
+			if (Value != null) TComponentHelper.FreeNotification(Value, this);
 		}
 	}
 
