@@ -332,6 +332,11 @@
                 {
                     if (FDataSet != null)
                     {
+                        if (AggHandle != 0)
+                        {
+                            FDataSet.DSCursor.DropAggregate(AggHandle);
+                            AggHandle = 0;
+                        }
                         if (FDataSet.AggFields != null)
                         {
                             for (int I = 0; I <= (FDataSet.AggFields.Count - 1); I++)
