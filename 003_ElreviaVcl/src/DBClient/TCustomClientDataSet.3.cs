@@ -341,9 +341,9 @@ namespace Elrevia.Vcl.DBClient
 		  case TFieldType.ftGuid:
 		    // Only the last string-type key field gets the trailing wildcard for a partial match.
 		    if ((I == (FieldList.Count - 1)) && ((Options & TLocateOptions.loPartialKey) != 0))
-		      ss = SysUtils.Unit.Format("'%s*'", new object[]{Variants.Unit.VarToStr(Value)});
+		      ss = SysUtils.Unit.Format("'%s*'", new object[]{Variants.Unit.VarToStr(Value).Replace("'", "''")});
 		    else
-		      ss = SysUtils.Unit.Format("'%s'", new object[]{Variants.Unit.VarToStr(Value)});
+		      ss = SysUtils.Unit.Format("'%s'", new object[]{Variants.Unit.VarToStr(Value).Replace("'", "''")});
 		    break;
 		  case TFieldType.ftDate:
 		  case TFieldType.ftTime:
@@ -730,7 +730,7 @@ namespace Elrevia.Vcl.DBClient
 		// Calculated values sit after the record data: one flag byte, then Field.DataSize bytes.
 		// For example DataSize 4 writes the flag at +0 and the data at +1..+4.
 		TempBuf = IntPtr.Add(TempBuf, FRecordSize + Field.Offset);
-		if (Buffer != IntPtr.Zero) Data = Marshal.ReadInt32(Buffer) != 0;
+		Data = Buffer != IntPtr.Zero;
 		Marshal.WriteByte(TempBuf, (byte)(Data ? 1 : 0));
 		if (Data)
 		{
