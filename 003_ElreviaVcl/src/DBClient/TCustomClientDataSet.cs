@@ -165,7 +165,10 @@ public partial class TCustomClientDataSet : TDataSet
         // Only one expression filter is kept on the cursor, and the old one is dropped before a
         // new one replaces it. An empty expression just removes the filter.
         if (ExprFilter != IntPtr.Zero)
+        {
             DSCursor.DropFilter(ExprFilter);
+            FDSCursor.FExprFilter = IntPtr.Zero;
+        }
         if (FDSCursor == null)
             FDSCursor = new TCursorWrapper();
         if (SysUtils.Unit.CompareStr(Expr, "") != 0)
