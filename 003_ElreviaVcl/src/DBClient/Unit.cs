@@ -145,7 +145,7 @@ namespace Elrevia.Vcl.DBClient {
         case 20: {
           Marshal.WriteInt64(P, (long)Value);
         } break;
-        case 23: {
+        case 7: {
           // Date-times are written as the millisecond count of their time stamp, stored as a
           // double; a NaN or infinite count raises OverflowException before anything reaches P.
           d = (double)SysUtils.Unit.TimeStampToMSecs(SysUtils.Unit.DateTimeToTimeStamp(VariantHelper.op_Implicit(Value)));
