@@ -139,7 +139,7 @@ namespace Elrevia.Vcl.DBCommon
 
 		internal int PutConstBool(object Value)
 		{
-			return this.PutConstNode(Elrevia.Vcl.Db.TFieldType.ftBoolean, BitConverter.GetBytes((ushort)Value), 2);
+			return this.PutConstNode(Elrevia.Vcl.Db.TFieldType.ftBoolean, BitConverter.GetBytes(Convert.ToUInt16(Value)), 2);
 		}
 
 		internal int PutConstDate(object Value)
