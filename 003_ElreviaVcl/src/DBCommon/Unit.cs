@@ -367,8 +367,8 @@ public class Unit
     }
 
     /// <summary>
-    /// Inserts the clause right after the first token that follows FROM, i.e. after the first table
-    /// name, or appends it when the query ends there.
+    /// Inserts the clause right after the first table name that follows FROM, or appends it when
+    /// the query ends there.
     /// </summary>
     internal static string InsertParamWhereClause([System.Runtime.InteropServices.In] ref SqlQueryParams query)
     {
@@ -380,8 +380,23 @@ public class Unit
         {
             token = NextSQLToken(query.SQL, ref position, out tokenText, section);
         } while (token != TSQLToken.stFrom && token != TSQLToken.stEnd);
-        if (token == TSQLToken.stFrom) NextSQLToken(query.SQL, ref position, out tokenText, section);
+        if (token == TSQLToken.stFrom)
+        {
+            token = NextSQLToken(query.SQL, ref position, out tokenText, section);
+            // Joins dotted parts, so the clause follows "schema.t" and not "schema".
+            while (position <= (query.SQL?.Length ?? 0) && query.SQL[position - 1] == '.' && token != TSQLToken.stEnd)
+                token = NextSQLToken(query.SQL, ref position, out tokenText, section);
+        }
         int sqlLength = query.SQL?.Length ?? 0;
+        // A WHERE already following the table is replaced by the new clause, joined with " and "
+        // to the existing condition, which is bracketed up to the next section or the end.
+        int afterWhere = position;
+        if (NextSQLToken(query.SQL, ref afterWhere, out tokenText, section) == TSQLToken.stWhere)
+        {
+            int conditionEnd = afterWhere;
+            for (int next = afterWhere; (token = NextSQLToken(query.SQL, ref next, out tokenText, section)) != TSQLToken.stEnd && (token < TSQLToken.stGroupBy || token > TSQLToken.stForUpdate); conditionEnd = next) ;
+            return Elrevia.Delphi.System.Unit.bha(query.SQL, 1, position - 1) + " " + BuildParamWhereClause(ref query) + " and (" + Elrevia.Delphi.System.Unit.bha(query.SQL, afterWhere, conditionEnd - afterWhere) + ")" + Elrevia.Delphi.System.Unit.bha(query.SQL, conditionEnd, sqlLength - conditionEnd + 1);
+        }
         if (position > sqlLength)
         {
             return query.SQL + " " + BuildParamWhereClause(ref query);
@@ -497,9 +512,8 @@ public class Unit
                             break;
                         }
                         token = NextSQLToken(SQL, ref position, out tokenText, section);
-                        // A second table-like token after the first table, or a first table read
-                        // as a qualifier, is treated as a join.
-                        if (token == TSQLToken.stTableName || previous == TSQLToken.stTableName)
+                        // A second table-like token after the first table is treated as a join.
+                        if (token == TSQLToken.stTableName)
                         {
                             break;
                         }
@@ -585,6 +599,7 @@ public class Unit
                             fieldName = DataSet.FieldDefs[fieldNumber - 1].Name;
                         }
                         indexDef.Fields = AppendFieldName(indexDef.Fields, fieldName);
+                        lastField = fieldName;
                     }
                 } while (section == TSQLToken.stOrderBy && token != TSQLToken.stEnd);
             }
