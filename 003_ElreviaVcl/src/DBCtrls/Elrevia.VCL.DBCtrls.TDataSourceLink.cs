@@ -23,7 +23,7 @@ namespace Elrevia.Vcl.DBCtrls
 		{
 			if ((Field != null))
 			{
-				if ((object.Equals(Field, FDBLookupControl.Field) && (FDBLookupControl != null) && FDBLookupControl.CanFocus()))
+				if (((FDBLookupControl != null) && object.Equals(Field, FDBLookupControl.Field) && FDBLookupControl.CanFocus()))
 				{
 					FDBLookupControl.SetFocus();
 				};
