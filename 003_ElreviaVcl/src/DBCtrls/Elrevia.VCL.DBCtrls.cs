@@ -47,7 +47,7 @@ namespace Elrevia.Vcl.DBCtrls
 				FDataLink.FDBLookupControl = this;
 				FListLink = new Elrevia.Vcl.DBCtrls.TListSourceLink();
 				FListLink.FDBLookupControl = this;
-				FListFields = new Elrevia.Vcl.Contnrs.TObjectList();
+				FListFields = new Elrevia.Vcl.Contnrs.TObjectList(false);
 				// The key starts as Null, so LocateKey does nothing until a key is set.
 				FKeyValue = Elrevia.Vcl.Variants.Unit.Null();
 			}
