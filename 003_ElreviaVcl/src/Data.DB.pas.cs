@@ -118,9 +118,9 @@ namespace Elrevia.Vcl
               }
             }
           }
-          // Temp is at least one byte here, but the read asks for four, so this relies on the
-          // earlier reads having left Temp at least four bytes long. Only the first byte of the
+          // Temp is given four bytes here to hold the null flag. Only the first byte of the
           // flag is tested; any nonzero value makes the param Null.
+          Temp = new System.Byte[4];
           Stream.@ReadBuffer(Temp, 4);
           if (Temp[0] != 0)
           Param.@FData = Elrevia.Vcl.Variants.Unit.@Null();
