@@ -763,7 +763,8 @@ namespace Elrevia.Vcl.Db
 			Temp = System.Runtime.InteropServices.Marshal.AllocHGlobal(DataSize);
 			try
 			{
-				System.Runtime.InteropServices.Marshal.Copy(Value, 0, Temp, (Value != null ? Value.Length : 0));
+				if (Value != null)
+					System.Runtime.InteropServices.Marshal.Copy(Value, 0, Temp, Value.Length);
 				SetData(Temp, false);
 			}
 			finally
