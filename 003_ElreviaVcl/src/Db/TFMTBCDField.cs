@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using Elrevia.Delphi;
 using Elrevia.Delphi.System;
@@ -276,9 +277,11 @@ namespace Elrevia.Vcl.Db
 		
 		protected internal override void SetAsFloat(double Value)
 		{
-			// Doubles pass through Currency, so they are rounded to four decimals and limited to
-			// Currency's range before storing.
-			SetAsCurrency((Currency)Value);
+			// Doubles are written as plain decimal text using the current decimal separator and
+			// parsed into a BCD, so they are not limited to Currency's scale or range.
+			NumberFormatInfo numberFormat = (NumberFormatInfo)NumberFormatInfo.InvariantInfo.Clone();
+			numberFormat.NumberDecimalSeparator = Convert.ToString(Elrevia.Vcl.SysUtils.Unit.DecimalSeparator);
+			SetAsBCD(TBcd.Parse(Value.ToString("0." + new string('#', 64), numberFormat)));
 		}
 		
 		protected internal override void SetAsInteger(int Value)
