@@ -136,7 +136,7 @@ namespace Elrevia.Vcl.Db
 		{
 			// Doubles round to the nearest integer; values beyond int throw an overflow exception
 			// in the checked cast rather than wrap.
-			SetAsInteger((int)checked((long)System.Math.Round(Value)));
+			SetAsInteger(checked((int)(long)System.Math.Round(Value)));
 		}
 		
 		protected internal override void SetAsInteger(int Value)
