@@ -392,6 +392,7 @@ namespace Elrevia.Vcl.Db {
               FDataType = Elrevia.Vcl.Db.TFieldType.ftFloat;
               break;
             };
+            case 7:
             case 23:
             {
               FDataType = Elrevia.Vcl.Db.TFieldType.ftDateTime;
