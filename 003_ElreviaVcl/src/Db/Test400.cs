@@ -122,13 +122,16 @@ namespace Elrevia.Vcl.Db
 			if ((Value ?? "").Length > Size)
 			{
 				s = Value.Substring(0, Size);
-				bytes = Elrevia.Delphi.System.Unit.BytesOf(s);
+				bytes = new byte[(Size + 1) * 2];
+				System.Text.Encoding.Unicode.GetBytes(s, 0, s.Length, bytes, 0);
 				wordPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(bytes != null ? bytes.Length : 0);
 				System.Runtime.InteropServices.Marshal.Copy(bytes, 0, wordPtr, bytes != null ? bytes.Length : 0);
 			}
 			else
 			{
-				bytes = Elrevia.Delphi.System.Unit.BytesOf(Value);
+				s = Value ?? "";
+				bytes = new byte[(Size + 1) * 2];
+				System.Text.Encoding.Unicode.GetBytes(s, 0, s.Length, bytes, 0);
 				wordPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(bytes != null ? bytes.Length : 0);
 				System.Runtime.InteropServices.Marshal.Copy(bytes, 0, wordPtr, bytes != null ? bytes.Length : 0);
 			}
