@@ -28,7 +28,7 @@ public bool Eoln()
 {bool Result;
  if (Reader != null) 
   {{
-  char C = (char)Reader.Peek();
+  int P = Reader.Peek(); char C = (P == -1) ? '\x1A' : (char)P;
   switch (C){  case '\n':  case '\r':  case '\x1A': { Result = true;  break;}
   default: Result = false; break;}
   }}else Result = false;
@@ -222,8 +222,8 @@ public Text WriteAnsiChar(AnsiChar Ch, int Width)
 /// </summary>
 public Text WriteWideChar(char Ch, int Width)
 {
- // Writing needs Mode to share a bit with 55218. Otherwise the I/O result is set to 105.
- if ( ( ( Mode  &  55218 ) != 0) ) 
+ // Writing needs Mode to contain every bit of 55218. Otherwise the I/O result is set to 105.
+ if ( ( ( Mode  &  55218 ) == 55218) ) 
   { if (Width > 1) WriteSpaces(Width - 1);
 	Writer.Write(Ch);
   }
@@ -244,7 +244,7 @@ public Text WriteInteger(int Val, int Width)
  
 public Text WriteWideString([In] string S, int Width)
 {
- if ( ( ( Mode  &  55218 ) != 0) ) 
+ if ( ( ( Mode  &  55218 ) == 55218) ) 
   { if (Width > 0) WriteSpaces(Width - (S?.Length ?? 0));
 	Writer.Write(S);
   }
@@ -265,9 +265,9 @@ return WriteWideString(Unit.bhg(s.Data),Width);
 public Text WriteFloat(double Val, int Width, int Prec)
 {
   if (Prec>0) 
-	 return WriteWideString(string.Format(("{0,"+Width.ToString()+":F"+Prec.ToString()+"}"), Val), Width);
+	 return WriteWideString(string.Format(CultureInfo.InvariantCulture, ("{0,"+Width.ToString()+":F"+Prec.ToString()+"}"), Val), Width);
 	else 
-     return WriteWideString(Val.ToString("0."+Unit.StringOfChar('0',14)+"E+"+Unit.StringOfChar('0',4)), Width); 
+     return WriteWideString(Val.ToString("0."+Unit.StringOfChar('0',14)+"E+"+Unit.StringOfChar('0',4), CultureInfo.InvariantCulture), Width); 
 }
  
 public Text WriteInt64(long Val, int Width)
@@ -282,7 +282,7 @@ public Text WriteUInt64(ulong Val, int Width)
       
 public void WriteLn()
 {
- if ( ( ( Mode  &  55218 ) != 0) ) 
+ if ( ( ( Mode  &  55218 ) == 55218) ) 
   { Writer.WriteLine(); Writer.Flush(); }
    else  Unit.SetInOutRes( 105 ) ;
 
