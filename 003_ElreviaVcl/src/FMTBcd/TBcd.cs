@@ -858,7 +858,7 @@ namespace Elrevia.Vcl.FMTBcd {
 		/// </summary>
 		static string InternalDivide([In] string A, [In] string B) {
 			string result = default;
-			if (BlankArgument(A) && BlankArgument(B)) {
+			if (BlankArgument(B)) {
 				if (string.IsNullOrEmpty(A) || (A == "0")) {
 					result = "0";
 				} else {
@@ -1171,7 +1171,7 @@ namespace Elrevia.Vcl.FMTBcd {
 			}
 			MaxSignifSize = (ushort)global::System.Math.Max(Norm1.FPrecision, Norm2.FPrecision);
 			MaxIndex = (ushort)global::System.Math.Max(Norm1.Scale(), Norm2.Scale());
-			while ((MaxSignifSize < 64) && (MaxSignifSize - MaxIndex < Norm1.FPrecision - Norm1.Scale() || (MaxSignifSize - MaxIndex < Norm2.FPrecision - Norm2.Scale()))) {
+			while ((MaxSignifSize < 64) && (MaxSignifSize - MaxIndex < Norm1.FPrecision - Norm1.Scale() + ExtraDigits || (MaxSignifSize - MaxIndex < Norm2.FPrecision - Norm2.Scale() + ExtraDigits))) {
 				MaxSignifSize = (ushort)(MaxSignifSize + 2);
 			}
 			bcdOut1 = Norm1.Normalize(MaxSignifSize, MaxIndex);
