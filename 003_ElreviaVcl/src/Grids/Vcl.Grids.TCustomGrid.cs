@@ -613,6 +613,7 @@ namespace Elrevia.Vcl.Grids
 				if(UpdateDrag)
 					DrawMove();
 				SystemUnit.ExceptObject = null;
+				throw;
 			}
 		}
 		protected internal override void MouseMove(TShiftState Shift, int X, int Y)
@@ -939,7 +940,7 @@ namespace Elrevia.Vcl.Grids
 			{
 				Result = 0;
 				for (int I = State.Index; I <= State.Index - State.Amount - 1; I++)
-					Result += Extents[I];
+					Result += Extents[I + 1];
 			}
 			else
 				Result = State.Amount * DefaultExtent;
