@@ -108,7 +108,7 @@ namespace Elrevia.Vcl.Messages {
             finally {
                 // This runs on the replaced LParam, which has the same type, so the structure
                 // layout used here is unchanged.
-                Marshal.DestroyStructure(DataStoragePtr, LParam.GetType()); //avoid memleak
+                if (InitFromLParam) Marshal.DestroyStructure(DataStoragePtr, LParam.GetType()); //avoid memleak
                 Marshal.FreeHGlobal(DataStoragePtr);
             }
         }
