@@ -54,7 +54,8 @@ namespace Elrevia.Vcl.Provider
 			{
 				GenInsert((TSQLResolver)(this), Tree, SQL, Params, Tree.Delta.Fields[i], ref FieldLine, ref ParamLine);
 				Db.TFieldType FType = Tree.Delta.Fields[i].DataType;
-				if (FType >= TFieldType.ftOraBlob && FType < TFieldType.ftVariant && !Unit.InformixLob)
+				if (FType >= TFieldType.ftOraBlob && FType < TFieldType.ftVariant &&
+					UseFieldInUpdate(Tree.Delta.Fields[i]) && !Unit.InformixLob)
 					k++;
 			}
 			if (!Tree.IsNested)
