@@ -1467,14 +1467,14 @@ public class TDataPacketWriter : TCustomPacketWriter
 
     /// <summary>
     /// Closes a detail and then its own details. The nested details are visited only when their
-    /// parent was open.
+    /// parent was opened by the writer.
     /// </summary>
     internal static void CloseDetails(TPutFieldInfo[] Info) {
     	for (int I = 0; I <= (Info != null ? Info.Length : 0) - 1; I++)
     	{
     		if (Info[I].IsDetail)
     		{
-    			if (Info[I].Opened || Info[I].DataSet.Active)
+    			if (Info[I].Opened)
     			{
     				Info[I].DataSet.Close();
     				Info[I].Opened = false;
