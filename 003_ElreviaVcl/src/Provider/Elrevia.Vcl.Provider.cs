@@ -411,7 +411,9 @@ namespace Elrevia.Vcl.Provider
 					if ((Variants.Unit.VarIsNull(Params1) == false) && (Variants.Unit.VarIsClear(Params1) == false) && (Variants.Unit.VarIsArray(Params1)))
 					{
 						LStm.Size = Variants.Unit.VarArrayHighBound(Params1, 1);
+						LStm.Position = 0;
 						LStm.Write(Params1 as byte [], (int) LStm.Size);
+						LStm.Position = 0;
 						Params1 = Variants.Unit.Null();
 						LReader = new TPropReader(LStm, 1024);
 						try
