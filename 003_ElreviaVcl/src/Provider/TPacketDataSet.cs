@@ -33,7 +33,7 @@ namespace Elrevia.Vcl.Provider
 			try
 			{
 				DSBase.GetProp(Elrevia.Vcl.DSIntf.DSProp.dspropDONTINCLMETADATA, buffer);
-				return Marshal.ReadInt32(buffer) != 0;
+				return Marshal.ReadInt32(buffer) == 0;
 			}
 			finally
 			{
@@ -275,9 +275,9 @@ namespace Elrevia.Vcl.Provider
 			// An inserted record has no prior version, so the active buffer serves as both old and
 			// new values.
 			if (UpdateStatus() == TUpdateStatus.usInserted)
-				SetAltRecBuffers(ActiveBuffer(), ActiveBuffer(), FCurRecBuf);
+				SetAltRecBuffers(ActiveBuffer(), ActiveBuffer(), FCurValues);
 			else
-				SetAltRecBuffers(FOldRecBuf, ActiveBuffer(), FCurRecBuf);
+				SetAltRecBuffers(FOldRecBuf, ActiveBuffer(), FCurValues);
 		}
 		/// <summary>
 		/// Inserted and deleted records map to their own kinds. Every other status counts as a
