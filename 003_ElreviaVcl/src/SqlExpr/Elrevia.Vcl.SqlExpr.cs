@@ -155,7 +155,7 @@ namespace Elrevia.Vcl.SqlExpr
             IntPtr TempBuff = this.FCalcFieldsBuffer;
             if (Field.FieldNo < 1)
             {
-                TempBuff = (IntPtr)((int)(IntPtr)TempBuff + Field.Offset);
+                TempBuff = IntPtr.Add(TempBuff, Field.Offset);
                 if (Marshal.ReadByte(TempBuff) != 0)
                 {
                     I = 1;
@@ -2050,7 +2050,7 @@ namespace Elrevia.Vcl.SqlExpr
             IntPtr tLocal1 = this.FCalcFieldsBuffer;
             if (Field.FieldNo < 1)
             {
-                tLocal1 = (IntPtr)((int)(IntPtr)tLocal1 + Field.Offset);
+                tLocal1 = IntPtr.Add(tLocal1, Field.Offset);
                 if (Buffer != IntPtr.Zero)
                 {
                     Marshal.WriteByte(tLocal1, (byte)1);
