@@ -378,7 +378,7 @@ namespace Elrevia.Vcl.SqlExpr {
                     // parent.
                     CalcUnits(Params, ProcParams, I, ref ArgDesc, ref ChildPos);
                     pArgDesc.iUnits2 += ArgDesc.iUnits2;
-                    I += ArgDesc.iUnits2;
+                    I += ArgDesc.iUnits2 + 1;
                 }
                 else {
                     I++;
