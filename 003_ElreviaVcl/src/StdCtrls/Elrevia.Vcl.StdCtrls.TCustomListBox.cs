@@ -1493,6 +1493,7 @@ namespace Elrevia.Vcl.StdCtrls
 						Obj = MeasureItem;
 						Self.Dispatch(ref Obj);
 						MeasureItem = Obj as TWMMeasureItem;
+						MeasureItemStruct = (tagMEASUREITEMSTRUCT) Marshal.PtrToStructure(MIS_ptr, typeof(tagMEASUREITEMSTRUCT));
 						
 						// Rows are stacked downward from y=0: with item height 16, row 0 covers
 						// 0..16, row 1 covers 16..32, and so on.
