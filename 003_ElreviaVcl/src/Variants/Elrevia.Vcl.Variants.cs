@@ -202,7 +202,7 @@ namespace Elrevia.Vcl.Variants
 							// that passes the check supplies the code.
 							for (int index = 0; index <= LastCustomVarType; index++)
 							{
-								if (CustomVarTypes[index].IsInstanceOfType((object)ASystemType))
+								if (CustomVarTypes[index].IsAssignableFrom(ASystemType))
 								{
 									Elrevia.Delphi.System.Unit.bfr = null;
 									return checked(index + 256);
