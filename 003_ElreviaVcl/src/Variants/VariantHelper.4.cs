@@ -1147,10 +1147,10 @@ namespace Elrevia.Vcl.Variants
         public static byte[] ToBytes([In, Variant] object AValue)
         {
             byte[] Result = default;
-            // Only VarType 0x2021 is accepted, and the as cast yields null if the value is not
+            // Only VarType 0x2011 is accepted, and the as cast yields null if the value is not
             // actually a byte array. Any other type is reported as a cast from its own code to
-            // 0x2021, and null is returned if VarTypeCastError returns.
-            if (VarType(AValue) == 0x2021) Result = AValue as System.Byte[]; else VarTypeCastError(VarType(AValue), 0x2021);
+            // 0x2011, and null is returned if VarTypeCastError returns.
+            if (VarType(AValue) == 0x2011) Result = AValue as System.Byte[]; else VarTypeCastError(VarType(AValue), 0x2011);
             return Result;
         }
 
