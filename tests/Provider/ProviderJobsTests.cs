@@ -283,6 +283,7 @@ namespace Tests.Provider
 			st.Rows[0]["IsLong"] = true;
 			// Nothing to search on: no statement is built, as it would touch every row.
 			Assert.Throws<DataException>(() => quoted.GetDeleteSQL(null, null, st.Rows, "QIWS.T", BdpUpdateMode.bupWhereAll));
+			Assert.Throws<DataException>(() => quoted.GetUpdateSQL(null, new SqlCommand(), st.Rows, "QIWS.T", BdpUpdateMode.bupWhereAll));
 		}
 	}
 }

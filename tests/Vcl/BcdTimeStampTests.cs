@@ -25,6 +25,9 @@ namespace Tests.Vcl
 			Assert.Equal("12345.678", TBcd.FromBytes(TBcd.ToBytes(a)).ToString());
 			Assert.Equal("12,345.68", a.Format("#,##0.00"));
 			Assert.Throws<EBcdDivByZero>(() => TBcd.Parse("1") / TBcd.Parse("0"));
+			Assert.Throws<EBcdDivByZero>(() => TBcd.Parse("5") / "0.00");
+			// A carry out of the top digit widens the sum.
+			Assert.Equal("100", (TBcd.Parse("99") + TBcd.Parse("1")).ToString());
 			// Values of different scales compare by value; text below 1 keeps its leading zero.
 			Assert.True(TBcd.Parse("1.5") > TBcd.Parse("1.25"));
 			Assert.True(TBcd.Parse("2.50") == TBcd.Parse("2.5"));

@@ -92,6 +92,10 @@ namespace Tests.Vcl
 			Assert.True(c.Locate("LSTNAM", "vine", TLocateOptions.loCaseInsensitive));
 			Assert.Equal(392859, c.FieldByName("CUSNUM").AsInteger);
 			Assert.Equal("Johnson", (string)c.Lookup("CUSNUM", 938485, "LSTNAM"));
+			c.Edit(); c.FieldByName("LSTNAM").AsString = "O'Vine"; c.Post();
+			c.First();
+			Assert.True(c.Locate("LSTNAM", "O'Vine", 0));
+			Assert.Equal(392859, c.FieldByName("CUSNUM").AsInteger);
 
 			c.Filter = "STATE = 'TX'";
 			c.Filtered = true;
@@ -101,6 +105,16 @@ namespace Tests.Vcl
 			Assert.Equal("392859 839283 938485", Rows(c));
 			// A wrong field name raises the dataset's error, not a crash.
 			Assert.Throws<EDatabaseError>(() => c.Filter = "NOSUCH = 'TX'");
+		}
+
+		[Fact]
+		public void WideTextIsStoredAsItsCharacters()
+		{
+			TClientDataSet c = new TClientDataSet(null);
+			c.FieldDefs.Add("CITY", TFieldType.ftWideString, 8, false);
+			c.CreateDataSet();
+			c.Append(); c.FieldByName("CITY").AsString = "Zürich"; c.Post();
+			Assert.Equal("Zürich", c.FieldByName("CITY").AsString);
 		}
 
 		[Fact]

@@ -65,6 +65,9 @@ namespace Tests.Vcl
 			Assert.Equal("12345.678", p.AsBCD.ToString());
 			p.Clear();
 			Assert.True(p.IsNull);
+			// A parameter of no type takes its type from the value.
+			ps[0].Value = new TDateTime(2020, 5, 17, 0, 0, 0, 0);
+			Assert.Equal(TFieldType.ftDateTime, ps[0].DataType);
 			Assert.Throws<EDatabaseError>(() => ps.ParamByName("NOPE"));
 		}
 
@@ -79,6 +82,7 @@ namespace Tests.Vcl
 			num.AsString = "938472";
 			Assert.Equal(938472, num.AsInteger);
 			Assert.Throws<EDatabaseError>(() => num.AsString = "abc");
+			Assert.Throws<OverflowException>(() => num.AsFloat = 3e9);
 			num.MaxValue = 1000;
 			Assert.Throws<EDatabaseError>(() => num.AsInteger = 5000);
 			TFloatField limit = ds.Add(new TFloatField(null), "CDTLMT");
@@ -90,6 +94,26 @@ namespace Tests.Vcl
 			due.DisplayFormat = "0.00";
 			Assert.Equal("37.13", due.DisplayText);
 			Assert.Same(limit, ds.FieldByName("cdtlmt"));
+			TFMTBCDField amount = ds.Add(new TFMTBCDField(null), "AMOUNT", 8);
+			amount.AsFloat = 1234.123456;
+			Assert.Equal("1234.123456", amount.AsString);
+		}
+
+		[Fact]
+		public void DetailClauseIndexAndTableCountComeFromTheQueryText()
+		{
+			TParams ps = new TParams();
+			ps.CreateParam(TFieldType.ftString, "STATE", TParamType.ptInput);
+			Assert.Equal("select * from QIWS.QCUSTCDT  where \"STATE\" = ? and ( CDTLMT > 5 or CDTDUE > 0) order by LSTNAM",
+				Elrevia.Vcl.DBCommon.Unit.AddParamSQLForDetail(ps, "select * from QIWS.QCUSTCDT where CDTLMT > 5 or CDTDUE > 0 order by LSTNAM", true, "\""));
+			Assert.False(Elrevia.Vcl.DBCommon.Unit.IsMultiTableQuery("select * from QCUSTCDT where STATE = :STATE"));
+			Assert.True(Elrevia.Vcl.DBCommon.Unit.IsMultiTableQuery("select * from A, B where A.X = B.X"));
+			OneRecordDataSet ds = new OneRecordDataSet();
+			ds.Add(new TStringField(null), "STATE", 2);
+			ds.Add(new TIntegerField(null), "CDTLMT");
+			TIndexDef index = Elrevia.Vcl.DBCommon.Unit.GetIndexForOrderBy("select * from T order by STATE, 2 desc", ds);
+			Assert.Equal("STATE;CDTLMT", index.Fields);
+			Assert.Equal("CDTLMT", index.DescFields);
 		}
 
 		// Field type to engine type, as DBClient passes it (38 entries in TFieldType order).

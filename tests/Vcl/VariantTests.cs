@@ -84,6 +84,7 @@ namespace Tests.Vcl
 			object of = VU.VarArrayOf(1, "two", 3.0);
 			Assert.Equal("two", VH.get_Items(of, 1));
 			Assert.Throws<EVariantNotAnArrayError>(() => VU.VarArrayHighBound(5, 1));
+			Assert.Equal(new byte[] { 1, 2 }, VH.ToBytes(new byte[] { 1, 2 }));
 		}
 	}
 }
