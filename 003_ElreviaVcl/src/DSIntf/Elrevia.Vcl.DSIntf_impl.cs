@@ -150,7 +150,7 @@ Elrevia.Delphi.System.Unit.ExceptObject = null;
 						try
 						{
 hLib = Elrevia.Vcl.Windows.Unit.LoadLibrary(ModuleName);
-if (hLib == (int) 0) {throw new System.Exception(Elrevia.Delphi.System.Unit.LoadResString(typeof(Elrevia.Vcl.MidConst.Unit), "Elrevia.Vcl.MidConst:SErrorLoadingMidas"));}
+if (hLib == 0) {throw new System.Exception(Elrevia.Delphi.System.Unit.LoadResString(typeof(Elrevia.Vcl.MidConst.Unit), "Elrevia.Vcl.MidConst:SErrorLoadingMidas"));}
 						}
 						finally
 						{

@@ -101,7 +101,7 @@ namespace Elrevia.Vcl.Db {
                             Precision_ = Elrevia.Vcl.SysUtils.Unit.CurrencyDecimals;
                         } else {
                             Format = Elrevia.Vcl.SysUtils.TFloatFormat.ffGeneral;
-                            Precision_ = (int)0;
+                            Precision_ = 0;
                         }
                         Text = Elrevia.Vcl.SysUtils.Unit.FloatToStrF(Value, Format, FPrecision, Precision_);
                     } else Text = Elrevia.Vcl.SysUtils.Unit.FormatFloat(EditFormatStr, Value);

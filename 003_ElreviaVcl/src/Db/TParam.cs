@@ -865,33 +865,33 @@ namespace Elrevia.Vcl.Db {
         };
         case Elrevia.Vcl.Db.TFieldType.ftSmallint:
         {
-          AsSmallInt = System.BitConverter.ToInt16(value: Buffer,startIndex: (int)0);
+          AsSmallInt = System.BitConverter.ToInt16(value: Buffer,startIndex: 0);
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftInteger:
         case Elrevia.Vcl.Db.TFieldType.ftAutoInc:
         {
-          AsInteger = System.BitConverter.ToInt32(value: Buffer,startIndex: (int)0);
+          AsInteger = System.BitConverter.ToInt32(value: Buffer,startIndex: 0);
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftWord:
         {
-          AsWord = System.BitConverter.ToUInt16(value: Buffer,startIndex: (int)0);
+          AsWord = System.BitConverter.ToUInt16(value: Buffer,startIndex: 0);
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftBoolean:
         {
-          AsBoolean = System.BitConverter.ToUInt16(value: Buffer,startIndex: (int)0)!=0;
+          AsBoolean = System.BitConverter.ToUInt16(value: Buffer,startIndex: 0)!=0;
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftFloat:
         {
-          AsFloat = System.BitConverter.ToDouble(value: Buffer,startIndex: (int)0);
+          AsFloat = System.BitConverter.ToDouble(value: Buffer,startIndex: 0);
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftCurrency:
         {
-          AsCurrency = (Elrevia.Delphi.System.Currency)(System.BitConverter.ToDouble(value: Buffer,startIndex: (int)0));
+          AsCurrency = (Elrevia.Delphi.System.Currency)(System.BitConverter.ToDouble(value: Buffer,startIndex: 0));
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftBCD:
@@ -903,7 +903,7 @@ namespace Elrevia.Vcl.Db {
         {
           {
             TimeStamp.Time = 0;
-            TimeStamp.Date = System.BitConverter.ToInt32(value: Buffer,startIndex: (int)0);
+            TimeStamp.Date = System.BitConverter.ToInt32(value: Buffer,startIndex: 0);
           };
           AsDate = Elrevia.Vcl.SysUtils.Unit.TimeStampToDateTime(TimeStamp: TimeStamp);
           break;
@@ -911,7 +911,7 @@ namespace Elrevia.Vcl.Db {
         case Elrevia.Vcl.Db.TFieldType.ftTime:
         {
           {
-            TimeStamp.Time = System.BitConverter.ToInt32(value: Buffer,startIndex: (int)0);
+            TimeStamp.Time = System.BitConverter.ToInt32(value: Buffer,startIndex: 0);
             // A time-only value is anchored to day 693594 so that the converted date-time carries
             // no date part.
             TimeStamp.Date = 693594;
@@ -921,7 +921,7 @@ namespace Elrevia.Vcl.Db {
         };
         case Elrevia.Vcl.Db.TFieldType.ftDateTime:
         {
-          AsDateTime = Elrevia.Vcl.SysUtils.Unit.TimeStampToDateTime(TimeStamp: Elrevia.Vcl.SysUtils.Unit.MSecsToTimeStamp(MSecs: Elrevia.Delphi.System.Unit.bfv(System.BitConverter.ToDouble(value: Buffer,startIndex: (int)0))));
+          AsDateTime = Elrevia.Vcl.SysUtils.Unit.TimeStampToDateTime(TimeStamp: Elrevia.Vcl.SysUtils.Unit.MSecsToTimeStamp(MSecs: Elrevia.Delphi.System.Unit.bfv(System.BitConverter.ToDouble(value: Buffer,startIndex: 0))));
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftBlob:
@@ -1010,7 +1010,7 @@ namespace Elrevia.Vcl.Db {
         };
         case Elrevia.Vcl.Db.TFieldType.ftFloat:
         {
-          AsFloat = (double)(System.BitConverter.Int64BitsToDouble(value: System.Runtime.InteropServices.Marshal.ReadInt64(ptr: Buffer)));
+          AsFloat = System.BitConverter.Int64BitsToDouble(value: System.Runtime.InteropServices.Marshal.ReadInt64(ptr: Buffer));
           break;
         };
         case Elrevia.Vcl.Db.TFieldType.ftCurrency:

@@ -34,8 +34,8 @@ namespace Elrevia.Vcl.Db {
         public TWordField(System.ComponentModel.Component AOwner) : base(AOwner) {
             SetDataType(TFieldType.ftWord);
             // These type limits back SetAsInteger whenever no explicit MinValue/MaxValue is set.
-            FMinRange = (int)0;
-            FMaxRange = (int)65535;
+            FMinRange = 0;
+            FMaxRange = 65535;
         }
         [System.Runtime.InteropServices.ComVisible(false)]
         [System.CLSCompliant(false)]
