@@ -1145,7 +1145,8 @@ namespace Elrevia.Vcl.FMTBcd {
 		/// <summary>
 		/// Brings both values to the same even precision and the same scale so their fractions can
 		/// be compared or added byte by byte. Values over 32 digits are compacted first. The
-		/// precision then grows two digits at a time, up to 64, until both integer parts fit.
+		/// precision then grows two digits at a time, up to 64, until both integer parts fit with
+		/// ExtraDigits to spare (the sum's carry).
 		/// </summary>
 		static void NormalizeBcdPair([In] TBcd BcdIn1, [In] TBcd BcdIn2, ref TBcd bcdOut1, ref TBcd bcdOut2, ushort ExtraDigits = 0) {
 			ushort MaxIndex = default, MaxSignifSize = default, SignifIndex = default;
