@@ -7,7 +7,7 @@
 #include "dbexpca400.c"
 #include <stdint.h>
 
-/* Option numbers: the same as the enums of Elrevia.Vcl.DBXpress (1.cs). */
+/* Option numbers: the same as the enums of Elrevia.Vcl.DBXpress (DBXpress.Types.cs). */
 enum { eConnCallBack = 7, eConnCallBackInfo = 9, eConnMaxActiveComm = 10, eConnQualifiedName = 17, eConnCatalogName = 18,
        eConnSchemaName = 19, eConnObjectName = 20, eConnQuotedObjectName = 21 };
 enum { eMetaSchemaName = 1, eMetaObjectQuoteChar = 3, eMetaSupportsTransaction = 4, eMetaSupportsTransactions = 5 };
