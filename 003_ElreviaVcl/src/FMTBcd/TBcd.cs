@@ -2231,12 +2231,10 @@ namespace Elrevia.Vcl.FMTBcd {
 		
 		[System.Runtime.CompilerServices.SpecialName]
 		public static TBcd op_Implicit([In] [global::Elrevia.Vcl.Variants.Variant] object AValue) {
-			object OXX = default;
 			TBcd result = default;
 			result.__Initialize__();
-			OXX = AValue;
-			if (OXX is TBcd) {
-				result = (TBcd) OXX;
+			if (AValue is TBcd) {
+				result = (TBcd) AValue;
 				result.CloneFraction();
 			} else if (!TryParse(Convert.ToString(AValue), ref result)) {
 				throw new InvalidCastException();
