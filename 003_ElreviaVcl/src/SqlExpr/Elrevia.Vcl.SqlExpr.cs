@@ -272,9 +272,8 @@ namespace Elrevia.Vcl.SqlExpr
                 {
                     if (this.FCommandType == TSQLCommandType.ctStoredProc)
                     {
-                        int temp2 = 0;
                         int Idx = this.Params.Count - 1;
-                        int I = temp2;
+                        int I = 0;
                         if (Idx >= I) do
                             {
                                 Elrevia.Vcl.Db.TFieldType temp3 = Params[I].DataType;
@@ -631,9 +630,8 @@ namespace Elrevia.Vcl.SqlExpr
                             if (!DataSet.Active)
                                 DataSet.Active = true;
                         };
-                        int temp6 = 0;
                         Idx = Parser.Count - 1;
-                        n = temp6;
+                        n = 0;
                         if (Idx >= n) do
                         {
                             Parser[n].ParamType = Elrevia.Vcl.Db.TParamType.ptInput;
@@ -647,10 +645,9 @@ namespace Elrevia.Vcl.SqlExpr
                             {
                                 try
                                 {
-                                    int temp7 = 0;
-                                    int temp8 = Parser.Count - 1;
-                                    n = temp7;
-                                    if (temp8 >= n) do
+                                    int LastIdx = Parser.Count - 1;
+                                    n = 0;
+                                    if (LastIdx >= n) do
                                         {
                                             if (Parser.BindAllFields)
                                                 Field = DataSet.Fields[n];
@@ -669,7 +666,7 @@ namespace Elrevia.Vcl.SqlExpr
                                                 else
                                                     Parser[n].DataType = Elrevia.Vcl.Db.TFieldType.ftString;
                                         }
-                                        while (n++ != temp8);
+                                        while (n++ != LastIdx);
                                 }
                                 catch (System.Exception ex)
                                 {
@@ -891,9 +888,8 @@ namespace Elrevia.Vcl.SqlExpr
                 {
                     if (!FIndexDefsLoaded)
                         this.AddIndexDefs(this, "");
-                    int temp2 = 0;
                     Idx = this.IndexDefs.Count - 1;
-                    n = temp2;
+                    n = 0;
                     if (Idx >= n) do
                         {
                             if (((this.IndexDefs[n].Options & Elrevia.Vcl.Db.TIndexOptions.ixPrimary) != 0) && FieldsInDataSet(this, this.IndexDefs[n].Fields))
@@ -931,9 +927,8 @@ namespace Elrevia.Vcl.SqlExpr
                         {
                             if (!FIndexDefsLoaded)
                                 this.AddIndexDefs(this, "");
-                            int temp2 = 0;
                             Idx = this.IndexDefs.Count - 1;
-                            n = temp2;
+                            n = 0;
                             if (Idx >= n) do
                                 {
                                     if ((this.IndexDefs[n].Options & Elrevia.Vcl.Db.TIndexOptions.ixUnique) != 0)
@@ -1093,10 +1088,9 @@ namespace Elrevia.Vcl.SqlExpr
             {
                 this.GetDetailDataSets(lst);
                 int n;
-                int temp1 = 0;
-                int temp2 = lst.Count - 1;
-                n = temp1;
-                if (temp2 >= n) do
+                int Idx = lst.Count - 1;
+                n = 0;
+                if (Idx >= n) do
                     {
                         if (lst[n] is TCustomSQLDataSet)
                         {
@@ -1104,7 +1098,7 @@ namespace Elrevia.Vcl.SqlExpr
                             (lst[n] as TCustomSQLDataSet).SetPrepared(false);
                         }
                     }
-                    while (n++ != temp2);
+                    while (n++ != Idx);
             }
             finally
             {
@@ -1360,9 +1354,8 @@ namespace Elrevia.Vcl.SqlExpr
                     // An ADT column is followed by iUnits1 child columns, numbered
                     // FieldNo+1..FieldNo+iUnits1. Slot 1 of FieldDescs is reused as scratch for
                     // each child, and slot 0 keeps the parent.
-                    int temp1 = 1;
                     int Idx = FieldDesc.iUnits1;
-                    ChildPos = temp1;
+                    ChildPos = 1;
                     if (Idx >= ChildPos) do
                         {
                             LoadFieldDef((ushort)(FieldDef.FieldNo + ChildPos), ref FieldDescs[1]);
@@ -1372,9 +1365,8 @@ namespace Elrevia.Vcl.SqlExpr
                     break;
                 case Elrevia.Vcl.Db.TFieldType.ftArray:
                     // Arrays
-                    int temp2 = 1;
                     Idx = FieldDesc.iUnits1;
-                    ChildPos = temp2;
+                    ChildPos = 1;
                     if (Idx >= ChildPos) do
                         {
                             LoadFieldDef((ushort)(FieldDef.FieldNo + ChildPos), ref FieldDescs[1]);
@@ -1717,13 +1709,12 @@ namespace Elrevia.Vcl.SqlExpr
         {
             Elrevia.Vcl.Db.TObjectField o;
             int n;
-            int temp1 = 0;
-            int temp2 = Fields.Count - 1;
-            n = temp1;
+            int Idx = Fields.Count - 1;
+            n = 0;
             int iLen;
             short iSize;
             Elrevia.Vcl.DBXpress.ObjTypeDesc Desc = default;
-            if (temp2 >= n) do
+            if (Idx >= n) do
                 {
                     if (Fields[n] is Elrevia.Vcl.Db.TObjectField)
                     {
@@ -1752,7 +1743,7 @@ namespace Elrevia.Vcl.SqlExpr
                                 this.GetObjectTypeNames(o.Fields);
                     }
                 }
-                while (n++ != temp2);
+                while (n++ != Idx);
         } // TCustomSQLDataSet.GetObjectTypeNames
 
         /// <summary>
@@ -1764,10 +1755,9 @@ namespace Elrevia.Vcl.SqlExpr
             SPParamDesc PP;
             IntPtr Buffer;
             int n;
-            int temp1 = 0;
-            int temp2 = this.Params.Count - 1;
-            n = temp1;
-            if (temp2 >= n) do
+            int Idx = this.Params.Count - 1;
+            n = 0;
+            if (Idx >= n) do
                 {
                     int IsNull = 0;
                     PP = AProcParams[n] as SPParamDesc;
@@ -1790,7 +1780,7 @@ namespace Elrevia.Vcl.SqlExpr
                         }
                     }
                 }
-                while (n++ != temp2);
+                while (n++ != Idx);
         }
 
         /// <summary>
@@ -1868,9 +1858,8 @@ namespace Elrevia.Vcl.SqlExpr
                 // to it when no row matches. The array is created with bounds 0..FieldCount, one
                 // slot more than the loop fills.
                 tLocals = Elrevia.Vcl.Variants.Unit.VarArrayCreate(new int[] {0, this.FieldCount}, 12);
-                int temp1 = 0;
                 Idx = this.FieldCount - 1;
-                n = temp1;
+                n = 0;
                 if (Idx >= n) do
                 {
                     Elrevia.Vcl.Variants.VariantHelper.set_Items(tLocals, new int[]{n}, this.Fields[n].Value);
@@ -2084,10 +2073,9 @@ namespace Elrevia.Vcl.SqlExpr
                 Elrevia.Vcl.Db.TDataSet DataSet = this.FDataLink.DataSource.DataSet;
                 if (DataSet?.Eof == false)
                 {
-                    int temp1 = 0;
-                    int temp2 = FParams.Count - 1;
-                    n = temp1;
-                    if (temp2 >= n) do
+                    int Idx = FParams.Count - 1;
+                    n = 0;
+                    if (Idx >= n) do
                         {
                             Param = FParams[n];
                             if (!Param.Bound)
@@ -2096,7 +2084,7 @@ namespace Elrevia.Vcl.SqlExpr
                                 Param.Bound = false;
                             }
                         }
-                        while (n++ != temp2);
+                        while (n++ != Idx);
                 }
             }
         } // TCustomSQLDataSet.SetParamsFromCursor
@@ -2591,15 +2579,14 @@ namespace Elrevia.Vcl.SqlExpr
             if ((this.DataSource != null) && (this.DataSource.DataSet != null))
             {
                 int n;
-                int temp1 = 0;
-                int temp2 = Params.Count - 1;
-                n = temp1;
-                if (temp2 >= n) do
+                int Idx = Params.Count - 1;
+                n = 0;
+                if (Idx >= n) do
                     {
                         if (AddFieldToList(Params[n].Name, DataSource.DataSet, MasterFields))
                             AddFieldToList(Params[n].Name, this, DetailFields);
                     }
-                    while (n++ != temp2);
+                    while (n++ != Idx);
             }
         }
 
@@ -2760,9 +2747,8 @@ namespace Elrevia.Vcl.SqlExpr
             try
             {
                 List.Clear();
-                int temp1 = 0;
                 Idx = Result - 1;
-                n = temp1;
+                n = 0;
                 if (Idx >= n) do
                     {
                         List.Add(IndexDefs[n].Fields);
@@ -3249,9 +3235,8 @@ namespace Elrevia.Vcl.SqlExpr
                 {
                     Self.Fields.GetFieldNames(Names);
                     string FieldNames = Names.CommaText;
-                    int temp1 = 0;
                     Idx = Fields.Count - 1;
-                    n = temp1;
+                    n = 0;
                     if (Idx >= n) do
                         {
                             if (Elrevia.Delphi.System.Unit.Pos(Fields.get_Strings(n), FieldNames) == 0)
@@ -3327,9 +3312,8 @@ namespace Elrevia.Vcl.SqlExpr
             Elrevia.Vcl.Db.TField Field;
             int Idx;
             bool Result = true;
-            int temp1 = 0;
             Idx = AFields.Count - 1;
-            n = temp1;
+            n = 0;
             if (Idx >= n) do
                 {
                     Field = Self.FieldByName(AFields.get_Strings(n));
