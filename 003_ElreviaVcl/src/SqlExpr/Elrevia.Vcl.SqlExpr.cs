@@ -385,29 +385,29 @@ namespace Elrevia.Vcl.SqlExpr
         {
             if (this.MaxBlobSize > 0)
             {
-                TCustomSQLDataSet temp1 = this;
-                ref byte[] temp3 = ref temp1.FBlobBuffer;
-                byte[] temp4 = temp1.FBlobBuffer;
-                int temp5 = MaxBlobSize << 10;
-                if (temp5 < 0)
+                TCustomSQLDataSet self = this;
+                ref byte[] blobBufferRef = ref self.FBlobBuffer;
+                byte[] oldBuffer = self.FBlobBuffer;
+                int newSize = MaxBlobSize << 10;
+                if (newSize < 0)
                 {
-                    temp5 = 0;
+                    newSize = 0;
                 }
-                byte[] temp6 = new byte[temp5];
-                byte[] temp7 = temp6;
-                if (temp5 > 0 && temp4 != null)
+                byte[] newBuffer = new byte[newSize];
+                byte[] copyTarget = newBuffer;
+                if (newSize > 0 && oldBuffer != null)
                 {
-                    int temp8;
-                    if ((temp8 = temp4.Length) > temp5)
+                    int copyLength;
+                    if ((copyLength = oldBuffer.Length) > newSize)
                     {
-                        temp8 = temp5;
+                        copyLength = newSize;
                     }
-                    if (temp8 > 0)
+                    if (copyLength > 0)
                     {
-                        Array.Copy(temp4, temp7, temp8);
+                        Array.Copy(oldBuffer, copyTarget, copyLength);
                     }
                 }
-                temp3 = temp6;
+                blobBufferRef = newBuffer;
             }
             // One unmanaged block for all calc fields, released in FreeBuffers through the same
             // FBufferList.
@@ -502,29 +502,29 @@ namespace Elrevia.Vcl.SqlExpr
         internal void SetCurrentBlobSize(uint Value)
         {
             this.FCurrentBlobSize = Value;
-            TCustomSQLDataSet temp1 = this;
-            ref byte[] temp3 = ref temp1.FBlobBuffer;
-            byte[] temp4 = temp1.FBlobBuffer;
-            uint temp5 = (uint)FCurrentBlobSize;
+            TCustomSQLDataSet self = this;
+            ref byte[] blobBufferRef = ref self.FBlobBuffer;
+            byte[] oldBuffer = self.FBlobBuffer;
+            uint newSize = (uint)FCurrentBlobSize;
             if ((int)FCurrentBlobSize < 0)
             {
-                temp5 = (uint)0;
+                newSize = (uint)0;
             }
-            byte[] temp6 = new byte[(int)temp5];
-            byte[] temp7 = temp6;
-            if ((int)FCurrentBlobSize > 0 && temp4 != null)
+            byte[] newBuffer = new byte[(int)newSize];
+            byte[] copyTarget = newBuffer;
+            if ((int)FCurrentBlobSize > 0 && oldBuffer != null)
             {
-                int temp8;
-                if ((temp8 = temp4.Length) > (int)FCurrentBlobSize)
+                int copyLength;
+                if ((copyLength = oldBuffer.Length) > (int)FCurrentBlobSize)
                 {
-                    temp8 = (int)FCurrentBlobSize;
+                    copyLength = (int)FCurrentBlobSize;
                 }
-                if (temp8 > 0)
+                if (copyLength > 0)
                 {
-                    Array.Copy(temp4, temp7, temp8);
+                    Array.Copy(oldBuffer, copyTarget, copyLength);
                 }
             }
-            temp3 = temp6;
+            blobBufferRef = newBuffer;
         } // TCustomSQLDataSet.SetCurrentBlobSize
 
         /// <summary>
@@ -1632,24 +1632,24 @@ namespace Elrevia.Vcl.SqlExpr
         {
             if (this.FBlobBuffer != null)
             {
-                TCustomSQLDataSet temp1 = this;
-                ref byte[] temp3 = ref temp1.FBlobBuffer;
-                byte[] temp4 = temp1.FBlobBuffer;
-                byte[] temp5 = new byte[0];
-                byte[] temp6 = temp5;
-                if (temp4 != null)
+                TCustomSQLDataSet self = this;
+                ref byte[] blobBufferRef = ref self.FBlobBuffer;
+                byte[] oldBuffer = self.FBlobBuffer;
+                byte[] newBuffer = new byte[0];
+                byte[] copyTarget = newBuffer;
+                if (oldBuffer != null)
                 {
-                    int temp7;
-                    if ((temp7 = temp4.Length) > 0)
+                    int copyLength;
+                    if ((copyLength = oldBuffer.Length) > 0)
                     {
-                        temp7 = 0;
+                        copyLength = 0;
                     }
-                    if (temp7 > 0)
+                    if (copyLength > 0)
                     {
-                        Array.Copy(temp4, temp6, temp7);
+                        Array.Copy(oldBuffer, copyTarget, copyLength);
                     }
                 }
-                temp3 = temp5;
+                blobBufferRef = newBuffer;
             };
             if (this.FCalcFieldsBuffer != IntPtr.Zero)
             {
@@ -2529,28 +2529,28 @@ namespace Elrevia.Vcl.SqlExpr
                             // CurrentBlobSize bytes are overwritten.
                             if ((Buffer?.Length ?? 0) < CurrentBlobSize)
                             {
-                                ref byte[] temp4 = ref Buffer;
-                                byte[] temp5 = Buffer;
-                                uint temp6 = (uint)this.FCurrentBlobSize;
+                                ref byte[] bufferRef = ref Buffer;
+                                byte[] oldBuffer = Buffer;
+                                uint newSize = (uint)this.FCurrentBlobSize;
                                 if ((int)FCurrentBlobSize < 0)
                                 {
-                                    temp6 = (uint)0;
+                                    newSize = (uint)0;
                                 }
-                                byte[] temp7 = new byte[(int)temp6];
-                                byte[] temp8 = temp7;
-                                if ((int)FCurrentBlobSize > 0 && temp5 != null)
+                                byte[] newBuffer = new byte[(int)newSize];
+                                byte[] copyTarget = newBuffer;
+                                if ((int)FCurrentBlobSize > 0 && oldBuffer != null)
                                 {
-                                    int temp9;
-                                    if ((temp9 = temp5.Length) > (int)FCurrentBlobSize)
+                                    int copyLength;
+                                    if ((copyLength = oldBuffer.Length) > (int)FCurrentBlobSize)
                                     {
-                                        temp9 = (int)FCurrentBlobSize;
+                                        copyLength = (int)FCurrentBlobSize;
                                     }
-                                    if (temp9 > 0)
+                                    if (copyLength > 0)
                                     {
-                                        Array.Copy(temp5, temp8, temp9);
+                                        Array.Copy(oldBuffer, copyTarget, copyLength);
                                     }
                                 }
-                                temp4 = temp7;
+                                bufferRef = newBuffer;
                             }
                             Marshal.Copy(inBuff, Buffer, 0, (int)CurrentBlobSize);
                         }
