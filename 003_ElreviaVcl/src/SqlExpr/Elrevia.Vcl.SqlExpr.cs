@@ -187,8 +187,8 @@ namespace Elrevia.Vcl.SqlExpr
             object Temp;
             if (Elrevia.Delphi.System.Unit.bgv(TableName, "") == 0)
             {
-                string temp2 = Elrevia.Delphi.System.Unit.bha(this.CommandText, 8, (this.CommandText?.Length ?? 0) - 7);
-                TableName = Elrevia.Vcl.DBCommon.Unit.GetTableNameFromSQL(" select * from " + temp2);
+                string CommandTail = Elrevia.Delphi.System.Unit.bha(this.CommandText, 8, (this.CommandText?.Length ?? 0) - 7);
+                TableName = Elrevia.Vcl.DBCommon.Unit.GetTableNameFromSQL(" select * from " + CommandTail);
             };
             if (Elrevia.Delphi.System.Unit.bgv(TableName, "") == 0)
                 Result = null;
@@ -303,17 +303,15 @@ namespace Elrevia.Vcl.SqlExpr
 
             System.Text.StringBuilder bldr;
             string s;
-            string temp2 = ".";
-            int temp3 = 2;
-            string temp1 = this.FCommandText;
-            bldr = new System.Text.StringBuilder((temp3) * (temp1?.Length ?? 0));
+            string separator = ".";
+            bldr = new System.Text.StringBuilder(2 * (this.FCommandText?.Length ?? 0));
             switch (this.CommandType)
             {
                 case TSQLCommandType.ctTable:
                     if (Elrevia.Delphi.System.Unit.bgv(this.FSchemaName, "") != 0)
                     {
                         bldr.Append(this.FSchemaName);
-                        bldr.Append(temp2);
+                        bldr.Append(separator);
                         // With a schema, the table name comes from FCommandText when sorting is
                         // requested or no native command exists yet. Otherwise it comes from
                         // FNativeCommand.
@@ -341,7 +339,7 @@ namespace Elrevia.Vcl.SqlExpr
                     if (Elrevia.Delphi.System.Unit.bgv(this.FSchemaName, "") != 0)
                     {
                         bldr.Append(this.FSchemaName);
-                        bldr.Append(temp2);
+                        bldr.Append(separator);
                     };
                     bldr.Append(this.FCommandText);
                     return bldr.ToString();
@@ -593,13 +591,11 @@ namespace Elrevia.Vcl.SqlExpr
             bool bOpened;
             string tname;
             bool createdDataSet = false;
-            TCustomSQLDataSet temp1 = this;
-            string temp2 = temp1.CommandText;
-            int temp3 = 1;
-            string temp4 = temp1.CommandText;
+            TCustomSQLDataSet self = this;
+            string sqlText = self.CommandText;
             // FNativeCommand starts as a full copy of the text. The parser rewrites it in place
             // into the native parameter form.
-            this.FNativeCommand = Elrevia.Delphi.System.Unit.bha(temp2, temp3, temp4?.Length ?? 0);
+            this.FNativeCommand = Elrevia.Delphi.System.Unit.bha(sqlText, 1, self.CommandText?.Length ?? 0);
             if (this.CommandType == TSQLCommandType.ctStoredProc)
                 this.SetParamsFromProcedure();
             else
@@ -2342,8 +2338,7 @@ namespace Elrevia.Vcl.SqlExpr
                 int QuotePos;
                 IntPtr Buffer;
                 short BufferLen;
-                TSQLCommandType temp1 = CommandType;
-                switch (temp1)
+                switch (CommandType)
                 {
                     case TSQLCommandType.ctTable:
                         SQL = "select count(*) from " + this.GetQuoteChar() + FCommandText + this.GetQuoteChar();
@@ -2780,7 +2775,7 @@ namespace Elrevia.Vcl.SqlExpr
         public virtual void PrepareStatement()
         {
             Elrevia.Vcl.DBCommon.TSQLToken Token = default;
-            string temp1, tname = "";
+            string sQuery, tname = "";
             int pos;
             string sCommand = CommandText;
             if ((sCommand?.Length ?? 0) == 0)
@@ -2792,22 +2787,22 @@ namespace Elrevia.Vcl.SqlExpr
             // CheckStatement must run before GetQueryFromType, because FixParams there fills
             // FNativeCommand, which the table and query branches read.
             this.CheckStatement(false);
-            temp1 = this.GetQueryFromType();
+            sQuery = this.GetQueryFromType();
             pos = 1;
-            Token = Elrevia.Vcl.DBCommon.Unit.NextSQLToken(temp1, ref pos, out tname, Token);
+            Token = Elrevia.Vcl.DBCommon.Unit.NextSQLToken(sQuery, ref pos, out tname, Token);
             if (Token == Elrevia.Vcl.DBCommon.TSQLToken.stSelect)
                 this.FSQLConnection.FActiveStatements += 1;
             // With params present, a select without '?' markers gets detail param SQL added by
             // CheckDetail.
             if (FParams.Count > 0)
-                temp1 = this.CheckDetail(temp1);
+                sQuery = this.CheckDetail(sQuery);
             if (this.CommandType == TSQLCommandType.ctStoredProc)
                 this.Check(Elrevia.Vcl.DBXpress.Unit.ISQLCommand_SetOption(this.FSQLCommand, Elrevia.Vcl.DBXpress.TSQLCommandOption.eCommStoredProc, 1), TSQLExceptionType.exceptCommand);
             else
                 this.Check(Elrevia.Vcl.DBXpress.Unit.ISQLCommand_SetOption(this.FSQLCommand, Elrevia.Vcl.DBXpress.TSQLCommandOption.eCommStoredProc, 0), TSQLExceptionType.exceptCommand);
             // The command is only registered with SQLResources after a successful prepare. A
             // failed prepare raises first, so nothing is registered.
-            this.Check(Elrevia.Vcl.DBXpress.Unit.ISQLCommand_prepare(this.FSQLCommand, temp1, (ushort)this.ParamCount), TSQLExceptionType.exceptCommand);
+            this.Check(Elrevia.Vcl.DBXpress.Unit.ISQLCommand_prepare(this.FSQLCommand, sQuery, (ushort)this.ParamCount), TSQLExceptionType.exceptCommand);
             SqlExpr.Unit.SQLResources.AddCommand(this.FSQLCommand);
         } // TCustomSQLDataSet.PrepareStatement
 
