@@ -276,8 +276,8 @@ namespace Elrevia.Vcl.SqlExpr
                         int I = 0;
                         if (Idx >= I) do
                             {
-                                Elrevia.Vcl.Db.TFieldType temp3 = Params[I].DataType;
-                                if ((temp3 == Elrevia.Vcl.Db.TFieldType.ftADT) || (temp3 == Elrevia.Vcl.Db.TFieldType.ftArray))
+                                Elrevia.Vcl.Db.TFieldType ParamDataType = Params[I].DataType;
+                                if ((ParamDataType == Elrevia.Vcl.Db.TFieldType.ftADT) || (ParamDataType == Elrevia.Vcl.Db.TFieldType.ftArray))
                                 {
                                     Result = this.GetObjectProcParamCount();
                                     break;
@@ -1005,12 +1005,12 @@ namespace Elrevia.Vcl.SqlExpr
         /// </summary>
         protected internal override bool PSInTransaction()
         {
-            int temp1;
+            int inTransaction;
             if ((FSQLConnection == null) || !this.FSQLConnection.InTransaction)
-                temp1 = 0;
+                inTransaction = 0;
             else
-                temp1 = 1;
-            return temp1 != 0;
+                inTransaction = 1;
+            return inTransaction != 0;
         }
 
         protected internal override bool PSIsSQLBased()
@@ -1671,9 +1671,9 @@ namespace Elrevia.Vcl.SqlExpr
                 if (this.FSQLConnection != null)
                     if (this.FClonedConnection != null)
                     {
-                        object temp1 = this.FClonedConnection as object;
-                        Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref temp1);
-                        this.FClonedConnection = temp1 as TSQLConnection;
+                        object clonedConnectionObj = this.FClonedConnection as object;
+                        Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref clonedConnectionObj);
+                        this.FClonedConnection = clonedConnectionObj as TSQLConnection;
                     }
                 this.FPrepared = false;
                 this.FParamCount = -1;
@@ -1681,9 +1681,9 @@ namespace Elrevia.Vcl.SqlExpr
             else if (this.FSchemaInfo.FType != TSchemaType.stNoSchema)
                 if (this.FClonedConnection != null)
                 {
-                    object temp2 = this.FClonedConnection as object;
-                    Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref temp2);
-                    this.FClonedConnection = temp2 as TSQLConnection;
+                    object clonedConnectionObj = this.FClonedConnection as object;
+                    Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref clonedConnectionObj);
+                    this.FClonedConnection = clonedConnectionObj as TSQLConnection;
                 }
             if (this.FieldDefs != null)
                 this.FieldDefs.Updated = false;
@@ -1757,8 +1757,8 @@ namespace Elrevia.Vcl.SqlExpr
                 {
                     int IsNull = 0;
                     PP = AProcParams[n] as SPParamDesc;
-                    Elrevia.Vcl.Db.TParamType temp3 = Params[n].ParamType;
-                    if ((temp3 == Elrevia.Vcl.Db.TParamType.ptOutput || temp3 == Elrevia.Vcl.Db.TParamType.ptInputOutput || temp3 == Elrevia.Vcl.Db.TParamType.ptResult) && PP.iDataType != Elrevia.Vcl.Db.TFieldType.ftCursor)
+                    Elrevia.Vcl.Db.TParamType ParamType = Params[n].ParamType;
+                    if ((ParamType == Elrevia.Vcl.Db.TParamType.ptOutput || ParamType == Elrevia.Vcl.Db.TParamType.ptInputOutput || ParamType == Elrevia.Vcl.Db.TParamType.ptResult) && PP.iDataType != Elrevia.Vcl.Db.TFieldType.ftCursor)
                     {
                         // One extra byte over the param size, as room for a terminator.
                         Buffer = Marshal.AllocHGlobal(Params[n].Size + 1);
@@ -2032,26 +2032,26 @@ namespace Elrevia.Vcl.SqlExpr
         protected internal override void SetFieldData(Elrevia.Vcl.Db.TField Field, IntPtr Buffer)
         {
             int I, Idx;
-            IntPtr tLocal1 = this.FCalcFieldsBuffer;
+            IntPtr CalcFieldPtr = this.FCalcFieldsBuffer;
             if (Field.FieldNo < 1)
             {
-                tLocal1 = IntPtr.Add(tLocal1, Field.Offset);
+                CalcFieldPtr = IntPtr.Add(CalcFieldPtr, Field.Offset);
                 if (Buffer != IntPtr.Zero)
                 {
-                    Marshal.WriteByte(tLocal1, (byte)1);
+                    Marshal.WriteByte(CalcFieldPtr, (byte)1);
                     I = 1;
                     Idx = Field.DataSize;
                     if (Idx >= I)
                     {
                         do
                         {
-                            Marshal.WriteByte(tLocal1, I, Marshal.ReadByte(Buffer, I - 1));
+                            Marshal.WriteByte(CalcFieldPtr, I, Marshal.ReadByte(Buffer, I - 1));
                         }
                         while (I++ != Idx);
                     }
                 }
                 else
-                    Marshal.WriteByte(tLocal1, (byte)0);
+                    Marshal.WriteByte(CalcFieldPtr, (byte)0);
             }
         }
 
@@ -2457,15 +2457,15 @@ namespace Elrevia.Vcl.SqlExpr
                     FreeCursor();
                 if (this.FSQLCommand != IntPtr.Zero)
                     FreeStatement();
-                object temp1 = this.FParams as object;
-                Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref temp1);
-                this.FParams = temp1 as Elrevia.Vcl.Db.TParams;
-                object temp2 = this.FIndexDefs as object;
-                Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref temp2);
-                this.FIndexDefs = temp2 as Elrevia.Vcl.Db.TIndexDefs;
-                object temp3 = this.FBufferList as object;
-                Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref temp3);
-                this.FBufferList = temp3 as Elrevia.Vcl.Db.TDBBufferList;
+                object paramsObj = this.FParams as object;
+                Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref paramsObj);
+                this.FParams = paramsObj as Elrevia.Vcl.Db.TParams;
+                object indexDefsObj = this.FIndexDefs as object;
+                Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref indexDefsObj);
+                this.FIndexDefs = indexDefsObj as Elrevia.Vcl.Db.TIndexDefs;
+                object bufferListObj = this.FBufferList as object;
+                Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref bufferListObj);
+                this.FBufferList = bufferListObj as Elrevia.Vcl.Db.TDBBufferList;
                 this.SetConnection(null);
                 SqlExpr.Unit.FreeProcParams(ref FProcParams);
                 base.Dispose();
@@ -3312,13 +3312,12 @@ namespace Elrevia.Vcl.SqlExpr
             if (Idx >= n) do
                 {
                     Field = Self.FieldByName(AFields.get_Strings(n));
-                    object temp2 = Field.Value;
-                    object temp3 = Values;
-                    object tLocal4 = Elrevia.Vcl.Variants.VariantHelper.get_Items(temp3, new int[]{n});
+                    object FieldValue = Field.Value;
+                    object KeyValue = Elrevia.Vcl.Variants.VariantHelper.get_Items(Values, new int[]{n});
                     // Only string and fixed-char fields honour the partial-key and
                     // case-insensitive options. Every other type is compared with VarCompareValue.
                     bool IsString = (Field.DataType == Elrevia.Vcl.Db.TFieldType.ftString) || (Field.DataType == Elrevia.Vcl.Db.TFieldType.ftFixedChar);
-                    if (!TCustomSQLDataSet.CompareValues(temp2, tLocal4, IsString, CaseInsensitive, PartialLength))
+                    if (!TCustomSQLDataSet.CompareValues(FieldValue, KeyValue, IsString, CaseInsensitive, PartialLength))
                     {
                         Result = false;
                         break;
