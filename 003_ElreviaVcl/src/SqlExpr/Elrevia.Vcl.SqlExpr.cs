@@ -187,8 +187,8 @@ namespace Elrevia.Vcl.SqlExpr
             object Temp;
             if (Elrevia.Delphi.System.Unit.bgv(TableName, "") == 0)
             {
-                string temp2 = Elrevia.Delphi.System.Unit.bha(this.CommandText, 8, (this.CommandText?.Length ?? 0) - 7);
-                TableName = Elrevia.Vcl.DBCommon.Unit.GetTableNameFromSQL(" select * from " + temp2);
+                string CommandTail = Elrevia.Delphi.System.Unit.bha(this.CommandText, 8, (this.CommandText?.Length ?? 0) - 7);
+                TableName = Elrevia.Vcl.DBCommon.Unit.GetTableNameFromSQL(" select * from " + CommandTail);
             };
             if (Elrevia.Delphi.System.Unit.bgv(TableName, "") == 0)
                 Result = null;
@@ -272,13 +272,12 @@ namespace Elrevia.Vcl.SqlExpr
                 {
                     if (this.FCommandType == TSQLCommandType.ctStoredProc)
                     {
-                        int temp2 = 0;
                         int Idx = this.Params.Count - 1;
-                        int I = temp2;
+                        int I = 0;
                         if (Idx >= I) do
                             {
-                                Elrevia.Vcl.Db.TFieldType temp3 = Params[I].DataType;
-                                if ((temp3 == Elrevia.Vcl.Db.TFieldType.ftADT) || (temp3 == Elrevia.Vcl.Db.TFieldType.ftArray))
+                                Elrevia.Vcl.Db.TFieldType ParamDataType = Params[I].DataType;
+                                if ((ParamDataType == Elrevia.Vcl.Db.TFieldType.ftADT) || (ParamDataType == Elrevia.Vcl.Db.TFieldType.ftArray))
                                 {
                                     Result = this.GetObjectProcParamCount();
                                     break;
@@ -304,17 +303,15 @@ namespace Elrevia.Vcl.SqlExpr
 
             System.Text.StringBuilder bldr;
             string s;
-            string temp2 = ".";
-            int temp3 = 2;
-            string temp1 = this.FCommandText;
-            bldr = new System.Text.StringBuilder((temp3) * (temp1?.Length ?? 0));
+            string separator = ".";
+            bldr = new System.Text.StringBuilder(2 * (this.FCommandText?.Length ?? 0));
             switch (this.CommandType)
             {
                 case TSQLCommandType.ctTable:
                     if (Elrevia.Delphi.System.Unit.bgv(this.FSchemaName, "") != 0)
                     {
                         bldr.Append(this.FSchemaName);
-                        bldr.Append(temp2);
+                        bldr.Append(separator);
                         // With a schema, the table name comes from FCommandText when sorting is
                         // requested or no native command exists yet. Otherwise it comes from
                         // FNativeCommand.
@@ -342,7 +339,7 @@ namespace Elrevia.Vcl.SqlExpr
                     if (Elrevia.Delphi.System.Unit.bgv(this.FSchemaName, "") != 0)
                     {
                         bldr.Append(this.FSchemaName);
-                        bldr.Append(temp2);
+                        bldr.Append(separator);
                     };
                     bldr.Append(this.FCommandText);
                     return bldr.ToString();
@@ -386,29 +383,29 @@ namespace Elrevia.Vcl.SqlExpr
         {
             if (this.MaxBlobSize > 0)
             {
-                TCustomSQLDataSet temp1 = this;
-                ref byte[] temp3 = ref temp1.FBlobBuffer;
-                byte[] temp4 = temp1.FBlobBuffer;
-                int temp5 = MaxBlobSize << 10;
-                if (temp5 < 0)
+                TCustomSQLDataSet self = this;
+                ref byte[] blobBufferRef = ref self.FBlobBuffer;
+                byte[] oldBuffer = self.FBlobBuffer;
+                int newSize = MaxBlobSize << 10;
+                if (newSize < 0)
                 {
-                    temp5 = 0;
+                    newSize = 0;
                 }
-                byte[] temp6 = new byte[temp5];
-                byte[] temp7 = temp6;
-                if (temp5 > 0 && temp4 != null)
+                byte[] newBuffer = new byte[newSize];
+                byte[] copyTarget = newBuffer;
+                if (newSize > 0 && oldBuffer != null)
                 {
-                    int temp8;
-                    if ((temp8 = temp4.Length) > temp5)
+                    int copyLength;
+                    if ((copyLength = oldBuffer.Length) > newSize)
                     {
-                        temp8 = temp5;
+                        copyLength = newSize;
                     }
-                    if (temp8 > 0)
+                    if (copyLength > 0)
                     {
-                        Array.Copy(temp4, temp7, temp8);
+                        Array.Copy(oldBuffer, copyTarget, copyLength);
                     }
                 }
-                temp3 = temp6;
+                blobBufferRef = newBuffer;
             }
             // One unmanaged block for all calc fields, released in FreeBuffers through the same
             // FBufferList.
@@ -503,29 +500,29 @@ namespace Elrevia.Vcl.SqlExpr
         internal void SetCurrentBlobSize(uint Value)
         {
             this.FCurrentBlobSize = Value;
-            TCustomSQLDataSet temp1 = this;
-            ref byte[] temp3 = ref temp1.FBlobBuffer;
-            byte[] temp4 = temp1.FBlobBuffer;
-            uint temp5 = (uint)FCurrentBlobSize;
+            TCustomSQLDataSet self = this;
+            ref byte[] blobBufferRef = ref self.FBlobBuffer;
+            byte[] oldBuffer = self.FBlobBuffer;
+            uint newSize = (uint)FCurrentBlobSize;
             if ((int)FCurrentBlobSize < 0)
             {
-                temp5 = (uint)0;
+                newSize = (uint)0;
             }
-            byte[] temp6 = new byte[(int)temp5];
-            byte[] temp7 = temp6;
-            if ((int)FCurrentBlobSize > 0 && temp4 != null)
+            byte[] newBuffer = new byte[(int)newSize];
+            byte[] copyTarget = newBuffer;
+            if ((int)FCurrentBlobSize > 0 && oldBuffer != null)
             {
-                int temp8;
-                if ((temp8 = temp4.Length) > (int)FCurrentBlobSize)
+                int copyLength;
+                if ((copyLength = oldBuffer.Length) > (int)FCurrentBlobSize)
                 {
-                    temp8 = (int)FCurrentBlobSize;
+                    copyLength = (int)FCurrentBlobSize;
                 }
-                if (temp8 > 0)
+                if (copyLength > 0)
                 {
-                    Array.Copy(temp4, temp7, temp8);
+                    Array.Copy(oldBuffer, copyTarget, copyLength);
                 }
             }
-            temp3 = temp6;
+            blobBufferRef = newBuffer;
         } // TCustomSQLDataSet.SetCurrentBlobSize
 
         /// <summary>
@@ -594,13 +591,11 @@ namespace Elrevia.Vcl.SqlExpr
             bool bOpened;
             string tname;
             bool createdDataSet = false;
-            TCustomSQLDataSet temp1 = this;
-            string temp2 = temp1.CommandText;
-            int temp3 = 1;
-            string temp4 = temp1.CommandText;
+            TCustomSQLDataSet self = this;
+            string sqlText = self.CommandText;
             // FNativeCommand starts as a full copy of the text. The parser rewrites it in place
             // into the native parameter form.
-            this.FNativeCommand = Elrevia.Delphi.System.Unit.bha(temp2, temp3, temp4?.Length ?? 0);
+            this.FNativeCommand = Elrevia.Delphi.System.Unit.bha(sqlText, 1, self.CommandText?.Length ?? 0);
             if (this.CommandType == TSQLCommandType.ctStoredProc)
                 this.SetParamsFromProcedure();
             else
@@ -631,9 +626,8 @@ namespace Elrevia.Vcl.SqlExpr
                             if (!DataSet.Active)
                                 DataSet.Active = true;
                         };
-                        int temp6 = 0;
                         Idx = Parser.Count - 1;
-                        n = temp6;
+                        n = 0;
                         if (Idx >= n) do
                         {
                             Parser[n].ParamType = Elrevia.Vcl.Db.TParamType.ptInput;
@@ -647,10 +641,9 @@ namespace Elrevia.Vcl.SqlExpr
                             {
                                 try
                                 {
-                                    int temp7 = 0;
-                                    int temp8 = Parser.Count - 1;
-                                    n = temp7;
-                                    if (temp8 >= n) do
+                                    int LastIdx = Parser.Count - 1;
+                                    n = 0;
+                                    if (LastIdx >= n) do
                                         {
                                             if (Parser.BindAllFields)
                                                 Field = DataSet.Fields[n];
@@ -669,7 +662,7 @@ namespace Elrevia.Vcl.SqlExpr
                                                 else
                                                     Parser[n].DataType = Elrevia.Vcl.Db.TFieldType.ftString;
                                         }
-                                        while (n++ != temp8);
+                                        while (n++ != LastIdx);
                                 }
                                 catch (System.Exception ex)
                                 {
@@ -891,9 +884,8 @@ namespace Elrevia.Vcl.SqlExpr
                 {
                     if (!FIndexDefsLoaded)
                         this.AddIndexDefs(this, "");
-                    int temp2 = 0;
                     Idx = this.IndexDefs.Count - 1;
-                    n = temp2;
+                    n = 0;
                     if (Idx >= n) do
                         {
                             if (((this.IndexDefs[n].Options & Elrevia.Vcl.Db.TIndexOptions.ixPrimary) != 0) && FieldsInDataSet(this, this.IndexDefs[n].Fields))
@@ -931,9 +923,8 @@ namespace Elrevia.Vcl.SqlExpr
                         {
                             if (!FIndexDefsLoaded)
                                 this.AddIndexDefs(this, "");
-                            int temp2 = 0;
                             Idx = this.IndexDefs.Count - 1;
-                            n = temp2;
+                            n = 0;
                             if (Idx >= n) do
                                 {
                                     if ((this.IndexDefs[n].Options & Elrevia.Vcl.Db.TIndexOptions.ixUnique) != 0)
@@ -1014,12 +1005,12 @@ namespace Elrevia.Vcl.SqlExpr
         /// </summary>
         protected internal override bool PSInTransaction()
         {
-            int temp1;
+            int inTransaction;
             if ((FSQLConnection == null) || !this.FSQLConnection.InTransaction)
-                temp1 = 0;
+                inTransaction = 0;
             else
-                temp1 = 1;
-            return temp1 != 0;
+                inTransaction = 1;
+            return inTransaction != 0;
         }
 
         protected internal override bool PSIsSQLBased()
@@ -1093,10 +1084,9 @@ namespace Elrevia.Vcl.SqlExpr
             {
                 this.GetDetailDataSets(lst);
                 int n;
-                int temp1 = 0;
-                int temp2 = lst.Count - 1;
-                n = temp1;
-                if (temp2 >= n) do
+                int Idx = lst.Count - 1;
+                n = 0;
+                if (Idx >= n) do
                     {
                         if (lst[n] is TCustomSQLDataSet)
                         {
@@ -1104,7 +1094,7 @@ namespace Elrevia.Vcl.SqlExpr
                             (lst[n] as TCustomSQLDataSet).SetPrepared(false);
                         }
                     }
-                    while (n++ != temp2);
+                    while (n++ != Idx);
             }
             finally
             {
@@ -1360,9 +1350,8 @@ namespace Elrevia.Vcl.SqlExpr
                     // An ADT column is followed by iUnits1 child columns, numbered
                     // FieldNo+1..FieldNo+iUnits1. Slot 1 of FieldDescs is reused as scratch for
                     // each child, and slot 0 keeps the parent.
-                    int temp1 = 1;
                     int Idx = FieldDesc.iUnits1;
-                    ChildPos = temp1;
+                    ChildPos = 1;
                     if (Idx >= ChildPos) do
                         {
                             LoadFieldDef((ushort)(FieldDef.FieldNo + ChildPos), ref FieldDescs[1]);
@@ -1372,9 +1361,8 @@ namespace Elrevia.Vcl.SqlExpr
                     break;
                 case Elrevia.Vcl.Db.TFieldType.ftArray:
                     // Arrays
-                    int temp2 = 1;
                     Idx = FieldDesc.iUnits1;
-                    ChildPos = temp2;
+                    ChildPos = 1;
                     if (Idx >= ChildPos) do
                         {
                             LoadFieldDef((ushort)(FieldDef.FieldNo + ChildPos), ref FieldDescs[1]);
@@ -1640,24 +1628,24 @@ namespace Elrevia.Vcl.SqlExpr
         {
             if (this.FBlobBuffer != null)
             {
-                TCustomSQLDataSet temp1 = this;
-                ref byte[] temp3 = ref temp1.FBlobBuffer;
-                byte[] temp4 = temp1.FBlobBuffer;
-                byte[] temp5 = new byte[0];
-                byte[] temp6 = temp5;
-                if (temp4 != null)
+                TCustomSQLDataSet self = this;
+                ref byte[] blobBufferRef = ref self.FBlobBuffer;
+                byte[] oldBuffer = self.FBlobBuffer;
+                byte[] newBuffer = new byte[0];
+                byte[] copyTarget = newBuffer;
+                if (oldBuffer != null)
                 {
-                    int temp7;
-                    if ((temp7 = temp4.Length) > 0)
+                    int copyLength;
+                    if ((copyLength = oldBuffer.Length) > 0)
                     {
-                        temp7 = 0;
+                        copyLength = 0;
                     }
-                    if (temp7 > 0)
+                    if (copyLength > 0)
                     {
-                        Array.Copy(temp4, temp6, temp7);
+                        Array.Copy(oldBuffer, copyTarget, copyLength);
                     }
                 }
-                temp3 = temp5;
+                blobBufferRef = newBuffer;
             };
             if (this.FCalcFieldsBuffer != IntPtr.Zero)
             {
@@ -1683,9 +1671,9 @@ namespace Elrevia.Vcl.SqlExpr
                 if (this.FSQLConnection != null)
                     if (this.FClonedConnection != null)
                     {
-                        object temp1 = this.FClonedConnection as object;
-                        Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref temp1);
-                        this.FClonedConnection = temp1 as TSQLConnection;
+                        object clonedConnectionObj = this.FClonedConnection as object;
+                        Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref clonedConnectionObj);
+                        this.FClonedConnection = clonedConnectionObj as TSQLConnection;
                     }
                 this.FPrepared = false;
                 this.FParamCount = -1;
@@ -1693,9 +1681,9 @@ namespace Elrevia.Vcl.SqlExpr
             else if (this.FSchemaInfo.FType != TSchemaType.stNoSchema)
                 if (this.FClonedConnection != null)
                 {
-                    object temp2 = this.FClonedConnection as object;
-                    Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref temp2);
-                    this.FClonedConnection = temp2 as TSQLConnection;
+                    object clonedConnectionObj = this.FClonedConnection as object;
+                    Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref clonedConnectionObj);
+                    this.FClonedConnection = clonedConnectionObj as TSQLConnection;
                 }
             if (this.FieldDefs != null)
                 this.FieldDefs.Updated = false;
@@ -1717,13 +1705,12 @@ namespace Elrevia.Vcl.SqlExpr
         {
             Elrevia.Vcl.Db.TObjectField o;
             int n;
-            int temp1 = 0;
-            int temp2 = Fields.Count - 1;
-            n = temp1;
+            int Idx = Fields.Count - 1;
+            n = 0;
             int iLen;
             short iSize;
             Elrevia.Vcl.DBXpress.ObjTypeDesc Desc = default;
-            if (temp2 >= n) do
+            if (Idx >= n) do
                 {
                     if (Fields[n] is Elrevia.Vcl.Db.TObjectField)
                     {
@@ -1752,7 +1739,7 @@ namespace Elrevia.Vcl.SqlExpr
                                 this.GetObjectTypeNames(o.Fields);
                     }
                 }
-                while (n++ != temp2);
+                while (n++ != Idx);
         } // TCustomSQLDataSet.GetObjectTypeNames
 
         /// <summary>
@@ -1764,15 +1751,14 @@ namespace Elrevia.Vcl.SqlExpr
             SPParamDesc PP;
             IntPtr Buffer;
             int n;
-            int temp1 = 0;
-            int temp2 = this.Params.Count - 1;
-            n = temp1;
-            if (temp2 >= n) do
+            int Idx = this.Params.Count - 1;
+            n = 0;
+            if (Idx >= n) do
                 {
                     int IsNull = 0;
                     PP = AProcParams[n] as SPParamDesc;
-                    Elrevia.Vcl.Db.TParamType temp3 = Params[n].ParamType;
-                    if ((temp3 == Elrevia.Vcl.Db.TParamType.ptOutput || temp3 == Elrevia.Vcl.Db.TParamType.ptInputOutput || temp3 == Elrevia.Vcl.Db.TParamType.ptResult) && PP.iDataType != Elrevia.Vcl.Db.TFieldType.ftCursor)
+                    Elrevia.Vcl.Db.TParamType ParamType = Params[n].ParamType;
+                    if ((ParamType == Elrevia.Vcl.Db.TParamType.ptOutput || ParamType == Elrevia.Vcl.Db.TParamType.ptInputOutput || ParamType == Elrevia.Vcl.Db.TParamType.ptResult) && PP.iDataType != Elrevia.Vcl.Db.TFieldType.ftCursor)
                     {
                         // One extra byte over the param size, as room for a terminator.
                         Buffer = Marshal.AllocHGlobal(Params[n].Size + 1);
@@ -1790,7 +1776,7 @@ namespace Elrevia.Vcl.SqlExpr
                         }
                     }
                 }
-                while (n++ != temp2);
+                while (n++ != Idx);
         }
 
         /// <summary>
@@ -1868,9 +1854,8 @@ namespace Elrevia.Vcl.SqlExpr
                 // to it when no row matches. The array is created with bounds 0..FieldCount, one
                 // slot more than the loop fills.
                 tLocals = Elrevia.Vcl.Variants.Unit.VarArrayCreate(new int[] {0, this.FieldCount}, 12);
-                int temp1 = 0;
                 Idx = this.FieldCount - 1;
-                n = temp1;
+                n = 0;
                 if (Idx >= n) do
                 {
                     Elrevia.Vcl.Variants.VariantHelper.set_Items(tLocals, new int[]{n}, this.Fields[n].Value);
@@ -2047,26 +2032,26 @@ namespace Elrevia.Vcl.SqlExpr
         protected internal override void SetFieldData(Elrevia.Vcl.Db.TField Field, IntPtr Buffer)
         {
             int I, Idx;
-            IntPtr tLocal1 = this.FCalcFieldsBuffer;
+            IntPtr CalcFieldPtr = this.FCalcFieldsBuffer;
             if (Field.FieldNo < 1)
             {
-                tLocal1 = IntPtr.Add(tLocal1, Field.Offset);
+                CalcFieldPtr = IntPtr.Add(CalcFieldPtr, Field.Offset);
                 if (Buffer != IntPtr.Zero)
                 {
-                    Marshal.WriteByte(tLocal1, (byte)1);
+                    Marshal.WriteByte(CalcFieldPtr, (byte)1);
                     I = 1;
                     Idx = Field.DataSize;
                     if (Idx >= I)
                     {
                         do
                         {
-                            Marshal.WriteByte(tLocal1, I, Marshal.ReadByte(Buffer, I - 1));
+                            Marshal.WriteByte(CalcFieldPtr, I, Marshal.ReadByte(Buffer, I - 1));
                         }
                         while (I++ != Idx);
                     }
                 }
                 else
-                    Marshal.WriteByte(tLocal1, (byte)0);
+                    Marshal.WriteByte(CalcFieldPtr, (byte)0);
             }
         }
 
@@ -2084,10 +2069,9 @@ namespace Elrevia.Vcl.SqlExpr
                 Elrevia.Vcl.Db.TDataSet DataSet = this.FDataLink.DataSource.DataSet;
                 if (DataSet?.Eof == false)
                 {
-                    int temp1 = 0;
-                    int temp2 = FParams.Count - 1;
-                    n = temp1;
-                    if (temp2 >= n) do
+                    int Idx = FParams.Count - 1;
+                    n = 0;
+                    if (Idx >= n) do
                         {
                             Param = FParams[n];
                             if (!Param.Bound)
@@ -2096,7 +2080,7 @@ namespace Elrevia.Vcl.SqlExpr
                                 Param.Bound = false;
                             }
                         }
-                        while (n++ != temp2);
+                        while (n++ != Idx);
                 }
             }
         } // TCustomSQLDataSet.SetParamsFromCursor
@@ -2354,8 +2338,7 @@ namespace Elrevia.Vcl.SqlExpr
                 int QuotePos;
                 IntPtr Buffer;
                 short BufferLen;
-                TSQLCommandType temp1 = CommandType;
-                switch (temp1)
+                switch (CommandType)
                 {
                     case TSQLCommandType.ctTable:
                         SQL = "select count(*) from " + this.GetQuoteChar() + FCommandText + this.GetQuoteChar();
@@ -2474,15 +2457,15 @@ namespace Elrevia.Vcl.SqlExpr
                     FreeCursor();
                 if (this.FSQLCommand != IntPtr.Zero)
                     FreeStatement();
-                object temp1 = this.FParams as object;
-                Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref temp1);
-                this.FParams = temp1 as Elrevia.Vcl.Db.TParams;
-                object temp2 = this.FIndexDefs as object;
-                Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref temp2);
-                this.FIndexDefs = temp2 as Elrevia.Vcl.Db.TIndexDefs;
-                object temp3 = this.FBufferList as object;
-                Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref temp3);
-                this.FBufferList = temp3 as Elrevia.Vcl.Db.TDBBufferList;
+                object paramsObj = this.FParams as object;
+                Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref paramsObj);
+                this.FParams = paramsObj as Elrevia.Vcl.Db.TParams;
+                object indexDefsObj = this.FIndexDefs as object;
+                Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref indexDefsObj);
+                this.FIndexDefs = indexDefsObj as Elrevia.Vcl.Db.TIndexDefs;
+                object bufferListObj = this.FBufferList as object;
+                Elrevia.Vcl.SysUtils.Unit.FreeAndNil(ref bufferListObj);
+                this.FBufferList = bufferListObj as Elrevia.Vcl.Db.TDBBufferList;
                 this.SetConnection(null);
                 SqlExpr.Unit.FreeProcParams(ref FProcParams);
                 base.Dispose();
@@ -2541,28 +2524,28 @@ namespace Elrevia.Vcl.SqlExpr
                             // CurrentBlobSize bytes are overwritten.
                             if ((Buffer?.Length ?? 0) < CurrentBlobSize)
                             {
-                                ref byte[] temp4 = ref Buffer;
-                                byte[] temp5 = Buffer;
-                                uint temp6 = (uint)this.FCurrentBlobSize;
+                                ref byte[] bufferRef = ref Buffer;
+                                byte[] oldBuffer = Buffer;
+                                uint newSize = (uint)this.FCurrentBlobSize;
                                 if ((int)FCurrentBlobSize < 0)
                                 {
-                                    temp6 = (uint)0;
+                                    newSize = (uint)0;
                                 }
-                                byte[] temp7 = new byte[(int)temp6];
-                                byte[] temp8 = temp7;
-                                if ((int)FCurrentBlobSize > 0 && temp5 != null)
+                                byte[] newBuffer = new byte[(int)newSize];
+                                byte[] copyTarget = newBuffer;
+                                if ((int)FCurrentBlobSize > 0 && oldBuffer != null)
                                 {
-                                    int temp9;
-                                    if ((temp9 = temp5.Length) > (int)FCurrentBlobSize)
+                                    int copyLength;
+                                    if ((copyLength = oldBuffer.Length) > (int)FCurrentBlobSize)
                                     {
-                                        temp9 = (int)FCurrentBlobSize;
+                                        copyLength = (int)FCurrentBlobSize;
                                     }
-                                    if (temp9 > 0)
+                                    if (copyLength > 0)
                                     {
-                                        Array.Copy(temp5, temp8, temp9);
+                                        Array.Copy(oldBuffer, copyTarget, copyLength);
                                     }
                                 }
-                                temp4 = temp7;
+                                bufferRef = newBuffer;
                             }
                             Marshal.Copy(inBuff, Buffer, 0, (int)CurrentBlobSize);
                         }
@@ -2591,15 +2574,14 @@ namespace Elrevia.Vcl.SqlExpr
             if ((this.DataSource != null) && (this.DataSource.DataSet != null))
             {
                 int n;
-                int temp1 = 0;
-                int temp2 = Params.Count - 1;
-                n = temp1;
-                if (temp2 >= n) do
+                int Idx = Params.Count - 1;
+                n = 0;
+                if (Idx >= n) do
                     {
                         if (AddFieldToList(Params[n].Name, DataSource.DataSet, MasterFields))
                             AddFieldToList(Params[n].Name, this, DetailFields);
                     }
-                    while (n++ != temp2);
+                    while (n++ != Idx);
             }
         }
 
@@ -2760,9 +2742,8 @@ namespace Elrevia.Vcl.SqlExpr
             try
             {
                 List.Clear();
-                int temp1 = 0;
                 Idx = Result - 1;
-                n = temp1;
+                n = 0;
                 if (Idx >= n) do
                     {
                         List.Add(IndexDefs[n].Fields);
@@ -2794,7 +2775,7 @@ namespace Elrevia.Vcl.SqlExpr
         public virtual void PrepareStatement()
         {
             Elrevia.Vcl.DBCommon.TSQLToken Token = default;
-            string temp1, tname = "";
+            string sQuery, tname = "";
             int pos;
             string sCommand = CommandText;
             if ((sCommand?.Length ?? 0) == 0)
@@ -2806,22 +2787,22 @@ namespace Elrevia.Vcl.SqlExpr
             // CheckStatement must run before GetQueryFromType, because FixParams there fills
             // FNativeCommand, which the table and query branches read.
             this.CheckStatement(false);
-            temp1 = this.GetQueryFromType();
+            sQuery = this.GetQueryFromType();
             pos = 1;
-            Token = Elrevia.Vcl.DBCommon.Unit.NextSQLToken(temp1, ref pos, out tname, Token);
+            Token = Elrevia.Vcl.DBCommon.Unit.NextSQLToken(sQuery, ref pos, out tname, Token);
             if (Token == Elrevia.Vcl.DBCommon.TSQLToken.stSelect)
                 this.FSQLConnection.FActiveStatements += 1;
             // With params present, a select without '?' markers gets detail param SQL added by
             // CheckDetail.
             if (FParams.Count > 0)
-                temp1 = this.CheckDetail(temp1);
+                sQuery = this.CheckDetail(sQuery);
             if (this.CommandType == TSQLCommandType.ctStoredProc)
                 this.Check(Elrevia.Vcl.DBXpress.Unit.ISQLCommand_SetOption(this.FSQLCommand, Elrevia.Vcl.DBXpress.TSQLCommandOption.eCommStoredProc, 1), TSQLExceptionType.exceptCommand);
             else
                 this.Check(Elrevia.Vcl.DBXpress.Unit.ISQLCommand_SetOption(this.FSQLCommand, Elrevia.Vcl.DBXpress.TSQLCommandOption.eCommStoredProc, 0), TSQLExceptionType.exceptCommand);
             // The command is only registered with SQLResources after a successful prepare. A
             // failed prepare raises first, so nothing is registered.
-            this.Check(Elrevia.Vcl.DBXpress.Unit.ISQLCommand_prepare(this.FSQLCommand, temp1, (ushort)this.ParamCount), TSQLExceptionType.exceptCommand);
+            this.Check(Elrevia.Vcl.DBXpress.Unit.ISQLCommand_prepare(this.FSQLCommand, sQuery, (ushort)this.ParamCount), TSQLExceptionType.exceptCommand);
             SqlExpr.Unit.SQLResources.AddCommand(this.FSQLCommand);
         } // TCustomSQLDataSet.PrepareStatement
 
@@ -3249,9 +3230,8 @@ namespace Elrevia.Vcl.SqlExpr
                 {
                     Self.Fields.GetFieldNames(Names);
                     string FieldNames = Names.CommaText;
-                    int temp1 = 0;
                     Idx = Fields.Count - 1;
-                    n = temp1;
+                    n = 0;
                     if (Idx >= n) do
                         {
                             if (Elrevia.Delphi.System.Unit.Pos(Fields.get_Strings(n), FieldNames) == 0)
@@ -3327,19 +3307,17 @@ namespace Elrevia.Vcl.SqlExpr
             Elrevia.Vcl.Db.TField Field;
             int Idx;
             bool Result = true;
-            int temp1 = 0;
             Idx = AFields.Count - 1;
-            n = temp1;
+            n = 0;
             if (Idx >= n) do
                 {
                     Field = Self.FieldByName(AFields.get_Strings(n));
-                    object temp2 = Field.Value;
-                    object temp3 = Values;
-                    object tLocal4 = Elrevia.Vcl.Variants.VariantHelper.get_Items(temp3, new int[]{n});
+                    object FieldValue = Field.Value;
+                    object KeyValue = Elrevia.Vcl.Variants.VariantHelper.get_Items(Values, new int[]{n});
                     // Only string and fixed-char fields honour the partial-key and
                     // case-insensitive options. Every other type is compared with VarCompareValue.
                     bool IsString = (Field.DataType == Elrevia.Vcl.Db.TFieldType.ftString) || (Field.DataType == Elrevia.Vcl.Db.TFieldType.ftFixedChar);
-                    if (!TCustomSQLDataSet.CompareValues(temp2, tLocal4, IsString, CaseInsensitive, PartialLength))
+                    if (!TCustomSQLDataSet.CompareValues(FieldValue, KeyValue, IsString, CaseInsensitive, PartialLength))
                     {
                         Result = false;
                         break;
