@@ -383,9 +383,8 @@ namespace Elrevia.Vcl.SqlExpr
         {
             if (this.MaxBlobSize > 0)
             {
-                TCustomSQLDataSet self = this;
-                ref byte[] blobBufferRef = ref self.FBlobBuffer;
-                byte[] oldBuffer = self.FBlobBuffer;
+                ref byte[] blobBufferRef = ref this.FBlobBuffer;
+                byte[] oldBuffer = this.FBlobBuffer;
                 int newSize = MaxBlobSize << 10;
                 if (newSize < 0)
                 {
@@ -500,9 +499,8 @@ namespace Elrevia.Vcl.SqlExpr
         internal void SetCurrentBlobSize(uint Value)
         {
             this.FCurrentBlobSize = Value;
-            TCustomSQLDataSet self = this;
-            ref byte[] blobBufferRef = ref self.FBlobBuffer;
-            byte[] oldBuffer = self.FBlobBuffer;
+            ref byte[] blobBufferRef = ref this.FBlobBuffer;
+            byte[] oldBuffer = this.FBlobBuffer;
             uint newSize = (uint)FCurrentBlobSize;
             if ((int)FCurrentBlobSize < 0)
             {
@@ -591,11 +589,10 @@ namespace Elrevia.Vcl.SqlExpr
             bool bOpened;
             string tname;
             bool createdDataSet = false;
-            TCustomSQLDataSet self = this;
-            string sqlText = self.CommandText;
+            string sqlText = this.CommandText;
             // FNativeCommand starts as a full copy of the text. The parser rewrites it in place
             // into the native parameter form.
-            this.FNativeCommand = Elrevia.Delphi.System.Unit.bha(sqlText, 1, self.CommandText?.Length ?? 0);
+            this.FNativeCommand = Elrevia.Delphi.System.Unit.bha(sqlText, 1, this.CommandText?.Length ?? 0);
             if (this.CommandType == TSQLCommandType.ctStoredProc)
                 this.SetParamsFromProcedure();
             else
@@ -1628,9 +1625,8 @@ namespace Elrevia.Vcl.SqlExpr
         {
             if (this.FBlobBuffer != null)
             {
-                TCustomSQLDataSet self = this;
-                ref byte[] blobBufferRef = ref self.FBlobBuffer;
-                byte[] oldBuffer = self.FBlobBuffer;
+                ref byte[] blobBufferRef = ref this.FBlobBuffer;
+                byte[] oldBuffer = this.FBlobBuffer;
                 byte[] newBuffer = new byte[0];
                 byte[] copyTarget = newBuffer;
                 if (oldBuffer != null)
