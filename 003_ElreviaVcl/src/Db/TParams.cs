@@ -106,11 +106,11 @@ namespace Elrevia.Vcl
             System.Array.Resize(ref Temp, System.Math.Max(I, 0));
             Stream.@ReadBuffer(Temp, I);
             {
-              Elrevia.Vcl.Db.TFieldType Switch_0 = Param.@DataType;
+              Elrevia.Vcl.Db.TFieldType ParamDataType = Param.@DataType;
               // Blob-like types (ftBlob, ftGraphic through ftTypedBinary, ftOraBlob through
               // ftOraClob) keep the raw bytes through SetBlobData; every other type decodes them
               // through SetData.
-              if (Switch_0 == Elrevia.Vcl.Db.TFieldType.ftBlob || Switch_0 >= Elrevia.Vcl.Db.TFieldType.ftGraphic && Switch_0 <= Elrevia.Vcl.Db.TFieldType.ftTypedBinary || Switch_0 >= Elrevia.Vcl.Db.TFieldType.ftOraBlob && Switch_0 <= Elrevia.Vcl.Db.TFieldType.ftOraClob) {
+              if (ParamDataType == Elrevia.Vcl.Db.TFieldType.ftBlob || ParamDataType >= Elrevia.Vcl.Db.TFieldType.ftGraphic && ParamDataType <= Elrevia.Vcl.Db.TFieldType.ftTypedBinary || ParamDataType >= Elrevia.Vcl.Db.TFieldType.ftOraBlob && ParamDataType <= Elrevia.Vcl.Db.TFieldType.ftOraClob) {
                 Param.@SetBlobData(Temp, I);
               }
               else {
