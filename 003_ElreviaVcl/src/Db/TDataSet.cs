@@ -153,9 +153,9 @@ namespace Elrevia.Vcl.Db
                         FModified = false;
                     }
                 }
-                catch (System.Exception _local1)
+                catch (System.Exception E)
                 {
-                    SystemUnit.bfr = _local1 is RuntimeWrappedException ? ((RuntimeWrappedException)_local1).WrappedException : _local1;
+                    SystemUnit.bfr = E is RuntimeWrappedException ? ((RuntimeWrappedException)E).WrappedException : E;
                     MoveBuffer(FActiveRecord, FRecordCount);
                     throw;
                 }
@@ -213,12 +213,12 @@ namespace Elrevia.Vcl.Db
                 catch (EDatabaseError E)
                 {
                     SystemUnit.bfr = E;
-                    TDataAction _local24 = TDataAction.daFail;
+                    TDataAction Action = TDataAction.daFail;
                     if (ErrorEvent != null)
-                        ErrorEvent(this, E, ref _local24);
-                    if (_local24 == TDataAction.daFail)
+                        ErrorEvent(this, E, ref Action);
+                    if (Action == TDataAction.daFail)
                         throw;
-                    if (_local24 == TDataAction.daAbort)
+                    if (Action == TDataAction.daAbort)
                         SysUtils.Unit.Abort();
                     SystemUnit.bfr = null;
                 }
@@ -238,24 +238,24 @@ namespace Elrevia.Vcl.Db
         {
             int I = 0;
             TField F;
-            int _local44 = (FFields.Count) - (1);
-            int _local45 = I;
-            if (_local44 >= _local45)
+            int UpperBound = (FFields.Count) - (1);
+            int FieldIndex = I;
+            if (UpperBound >= FieldIndex)
             {
-                int _local46 = (_local44) + (1);
+                int StopIndex = (UpperBound) + (1);
                 do
                 {
-                    F = FFields[_local45];
+                    F = FFields[FieldIndex];
                     if (((F.Required) && !(F.ReadOnly)) && (F.FieldKind == TFieldKind.fkData) && F.IsNull)
                     {
                         F.FocusControl();
-                        string _local47 = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldRequired");
-                        object[] _local48 = new object[1];
-                        _local48[0] = F.DisplayName;
-                        Unit.DatabaseErrorFmt(_local47, _local48, null);
+                        string ErrorFmt = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldRequired");
+                        object[] ErrorArgs = new object[1];
+                        ErrorArgs[0] = F.DisplayName;
+                        Unit.DatabaseErrorFmt(ErrorFmt, ErrorArgs, null);
                     };
-                    _local45++;
-                } while (!(_local45 == _local46));
+                    FieldIndex++;
+                } while (!(FieldIndex == StopIndex));
             }
         }
 
@@ -286,9 +286,9 @@ namespace Elrevia.Vcl.Db
             {
                 DoOnNewRecord();
             }
-            catch (System.Exception _local48)
+            catch (System.Exception E)
             {
-                SystemUnit.bfr = _local48 is RuntimeWrappedException ? ((RuntimeWrappedException)_local48).WrappedException : _local48;
+                SystemUnit.bfr = E is RuntimeWrappedException ? ((RuntimeWrappedException)E).WrappedException : E;
                 UpdateCursorPos();
                 FreeFieldBuffers();
                 SetState(TDataSetState.dsBrowse);
@@ -339,29 +339,28 @@ namespace Elrevia.Vcl.Db
         internal object GetFieldValue(string FieldName)
         {
             int I;
-            int _local50;
+            int UpperBound;
             TObjectList FieldList;
-            object _local51;
+            object result;
             if ((SystemUnit.Pos(";", FieldName) != 0))
             {
                 FieldList = new TObjectList(false);
                 try
                 {
                     GetFieldList(FieldList, FieldName);
-                    _local51 = ((object)(Array.CreateInstance(typeof(object), FieldList.Count) as object));
-                    int _local52 = 0;
-                    _local50 = (FieldList.Count) - (1);
-                    I = _local52;
-                    if (_local50 >= I)
+                    result = ((object)(Array.CreateInstance(typeof(object), FieldList.Count) as object));
+                    UpperBound = (FieldList.Count) - (1);
+                    I = 0;
+                    if (UpperBound >= I)
                     {
-                        _local50++;
+                        UpperBound++;
                         do
                         {
-                            VariantHelper.set_Items(_local51, new int[] {
+                            VariantHelper.set_Items(result, new int[] {
 												I
 										}, ((TField)(FieldList[I])).Value);
                             I++;
-                        } while (!(I == _local50));
+                        } while (!(I == UpperBound));
                     };
                 }
                 finally
@@ -370,8 +369,8 @@ namespace Elrevia.Vcl.Db
                 };
             }
             else
-                _local51 = FieldByName(FieldName).Value;
-            return _local51;
+                result = FieldByName(FieldName).Value;
+            return result;
         }
 
         internal bool GetFound()
@@ -395,39 +394,37 @@ namespace Elrevia.Vcl.Db
         internal void MoveBuffer(int CurIndex, int NewIndex)
         {
             int I;
-            int _local53;
+            int UpperBound;
             IntPtr TempBuf;
             if (((!IsUniDirectional) && ((CurIndex) != (NewIndex))))
             {
                 TempBuf = FBuffers[CurIndex];
                 if ((CurIndex < NewIndex))
                 {
-                    int _local54 = CurIndex;
-                    _local53 = (NewIndex) - (1);
-                    I = _local54;
-                    if (_local53 >= I)
+                    UpperBound = (NewIndex) - (1);
+                    I = CurIndex;
+                    if (UpperBound >= I)
                     {
-                        _local53++;
+                        UpperBound++;
                         do
                         {
                             FBuffers[I] = FBuffers[((I) + (1))];
                             I++;
-                        } while (!(I == _local53));
+                        } while (!(I == UpperBound));
                     };
                 }
                 else
                 {
-                    int _local55 = CurIndex;
-                    int _local56 = (NewIndex) + (1);
-                    I = _local55;
-                    if (_local56 <= I)
+                    int LowerBound = (NewIndex) + (1);
+                    I = CurIndex;
+                    if (LowerBound <= I)
                     {
-                        _local56--;
+                        LowerBound--;
                         do
                         {
                             FBuffers[I] = FBuffers[((I) - (1))];
                             I--;
-                        } while (!(I == _local56));
+                        } while (!(I == LowerBound));
                     };
                 }
                 FBuffers[NewIndex] = TempBuf;
@@ -477,19 +474,18 @@ namespace Elrevia.Vcl.Db
                     if ((((J) + (Value)) >= (((FBuffers != null) ? FBuffers.Length : 0))))
                         J = (((FBuffers != null) ? FBuffers.Length : 0)) - (Value) - (1);
                     {
-                        int _local57 = 0;
-                        int _local58 = (Value) - (1);
-                        I = _local57;
-                        if (_local58 >= I)
+                        int UpperBound = (Value) - (1);
+                        I = 0;
+                        if (UpperBound >= I)
                         {
-                            _local58++;
+                            UpperBound++;
                             do
                             {
                                 // Moves the kept records down to slots 0..Value-1, one at a time,
                                 // in order.
                                 MoveBuffer(((I) + (J)), I);
                                 I++;
-                            } while (!(I == _local58));
+                            } while (!(I == UpperBound));
                         }
                     };
 
@@ -536,7 +532,7 @@ namespace Elrevia.Vcl.Db
         internal void SetFieldValue(string FieldName, [Variants.Variant] object Value)
         {
             int I;
-            int _local59;
+            int UpperBound;
             TObjectList FieldList;
             if ((SystemUnit.Pos(";", FieldName) != 0))
             {
@@ -544,19 +540,18 @@ namespace Elrevia.Vcl.Db
                 try
                 {
                     GetFieldList(FieldList, FieldName);
-                    int _local60 = 0;
-                    _local59 = (FieldList.Count) - (1);
-                    I = _local60;
-                    if (_local59 >= I)
+                    UpperBound = (FieldList.Count) - (1);
+                    I = 0;
+                    if (UpperBound >= I)
                     {
-                        _local59++;
+                        UpperBound++;
                         do
                         {
                             (((FieldList[I]) as TField)).Value = VariantHelper.get_Items(Value, new int[] {
 												I
 										});
                             I++;
-                        } while (!(I == _local59));
+                        } while (!(I == UpperBound));
                     };
                 }
                 finally
@@ -631,13 +626,12 @@ namespace Elrevia.Vcl.Db
         protected internal virtual string PSGetKeyFields()
         {
             int I;
-            int _local61 = 0;
-            int _local62 = (Fields.Count) - (1);
-            I = _local61;
+            int UpperBound = (Fields.Count) - (1);
+            I = 0;
             string result = default(string);
-            if (_local62 >= I)
+            if (UpperBound >= I)
             {
-                _local62++;
+                UpperBound++;
                 do
                 {
                     if ((int)((Fields[I].ProviderFlags) & (TProviderFlags.pfInKey)) != 0)
@@ -647,7 +641,7 @@ namespace Elrevia.Vcl.Db
                         result += Fields[I].FieldName;
                     };
                     I++;
-                } while (!(I == _local62));
+                } while (!(I == UpperBound));
             }
             return result;
         }
@@ -702,12 +696,12 @@ namespace Elrevia.Vcl.Db
         /// </summary>
         protected internal virtual EUpdateError PSGetUpdateException(System.Exception E, EUpdateError Prev)
         {
-            int _local64;
+            int ErrorCode;
             if (Prev != null)
-                _local64 = Prev.ErrorCode;
+                ErrorCode = Prev.ErrorCode;
             else
-                _local64 = 0;
-            return new EUpdateError(E.Message, "", 1, _local64, E);
+                ErrorCode = 0;
+            return new EUpdateError(E.Message, "", 1, ErrorCode, E);
         }
 
         EUpdateError IProviderSupport.PSGetUpdateException(System.Exception E, EUpdateError Prev)
