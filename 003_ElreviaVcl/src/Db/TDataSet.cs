@@ -814,8 +814,8 @@ namespace Elrevia.Vcl.Db
                 result = false;
             else
             {
-                TDataSetState _local134 = this.State;
-                if ((_local134 == TDataSetState.dsBrowse || _local134 == TDataSetState.dsEdit || _local134 == TDataSetState.dsInsert) && !(this.IsEmpty()) && this.GetBookmarkFlag(this.ActiveBuffer()) == TBookmarkFlag.bfCurrent)
+                TDataSetState CurrentState = this.State;
+                if ((CurrentState == TDataSetState.dsBrowse || CurrentState == TDataSetState.dsEdit || CurrentState == TDataSetState.dsInsert) && !(this.IsEmpty()) && this.GetBookmarkFlag(this.ActiveBuffer()) == TBookmarkFlag.bfCurrent)
                     result = true;
                 else
                     result = false;
@@ -835,19 +835,18 @@ namespace Elrevia.Vcl.Db
             if ((State != TDataSetState.dsInternalCalc) && !(IsUniDirectional))
             {
                 ClearCalcFields(CalcBuffer);
-                int _local135 = 0;
-                int _local136 = (FFields.Count) - (1);
-                int _local137 = _local135;
-                if (_local136 >= _local137)
+                int UpperBound = (FFields.Count) - (1);
+                int FieldIndex = 0;
+                if (UpperBound >= FieldIndex)
                 {
-                    _local136++;
+                    UpperBound++;
                     do
                     {
-                        F = FFields[_local137];
+                        F = FFields[FieldIndex];
                         if (F.FieldKind == TFieldKind.fkLookup)
                             F.CalcLookupValue();
-                        _local137++;
-                    } while (!(_local137 == _local136));
+                        FieldIndex++;
+                    } while (!(FieldIndex == UpperBound));
                 };
             }
             DoOnCalcFields();
@@ -871,18 +870,17 @@ namespace Elrevia.Vcl.Db
         /// </summary>
         protected internal virtual void CheckFieldCompatibility(TField Field, TFieldDef FieldDef)
         {
-            object[] _local138;
+            object[] TypeMismatchArgs;
             if ((Unit.BaseFieldTypes[(int)(byte)Field.DataType] != Unit.BaseFieldTypes[(int)(byte)FieldDef.DataType]))
             {
-                string _local139 = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldTypeMismatch");
-                _local138 = new object[3];
-                _local138[0] = Field.DisplayName;
-                _local138[1] = Unit.FieldTypeNames[(int)(byte)Field.DataType];
-                _local138[2] = Unit.FieldTypeNames[(int)(byte)FieldDef.DataType];
-                Unit.DatabaseErrorFmt(_local139, _local138, this);
+                string TypeMismatchFmt = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldTypeMismatch");
+                TypeMismatchArgs = new object[3];
+                TypeMismatchArgs[0] = Field.DisplayName;
+                TypeMismatchArgs[1] = Unit.FieldTypeNames[(int)(byte)Field.DataType];
+                TypeMismatchArgs[2] = Unit.FieldTypeNames[(int)(byte)FieldDef.DataType];
+                Unit.DatabaseErrorFmt(TypeMismatchFmt, TypeMismatchArgs, this);
             };
-            TFieldType _local140 = Field.DataType;
-            switch (_local140)
+            switch (Field.DataType)
             {
                 case TFieldType.ftBCD:
                 case TFieldType.ftBytes:
@@ -890,12 +888,12 @@ namespace Elrevia.Vcl.Db
                 case TFieldType.ftReference:
                     if ((Field.Size != FieldDef.Size))
                     {
-                        string _local141 = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldSizeMismatch");
-                        object[] _local142 = new object[3];
-                        _local142[0] = Field.DisplayName;
-                        _local142[1] = Field.Size;
-                        _local142[2] = FieldDef.Size;
-                        Unit.DatabaseErrorFmt(_local141, _local142, this);
+                        string SizeMismatchFmt = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldSizeMismatch");
+                        object[] SizeMismatchArgs = new object[3];
+                        SizeMismatchArgs[0] = Field.DisplayName;
+                        SizeMismatchArgs[1] = Field.Size;
+                        SizeMismatchArgs[2] = FieldDef.Size;
+                        Unit.DatabaseErrorFmt(SizeMismatchFmt, SizeMismatchArgs, this);
                     }
                     break;
             };
@@ -995,9 +993,9 @@ namespace Elrevia.Vcl.Db
                 result.ObjectView = true;
                 result.DataSetField = DataSetField;
             }
-            catch (System.Exception _local177)
+            catch (System.Exception E)
             {
-                SystemUnit.bfr = _local177 is RuntimeWrappedException ? ((RuntimeWrappedException)_local177).WrappedException : _local177;
+                SystemUnit.bfr = E is RuntimeWrappedException ? ((RuntimeWrappedException)E).WrappedException : E;
                 result.Free();
                 throw;
             };
@@ -1012,13 +1010,13 @@ namespace Elrevia.Vcl.Db
         protected internal virtual void DataConvert(TField Field, IntPtr Source, IntPtr Dest, bool ToNative)
         {
             int I;
-            int _local182;
+            int UpperBound;
             ushort Length;
             TBcd TmpBcd;
             byte[] BcdBuffer;
             TTimeStamp TmpValue;
             double TmpDouble;
-            double _local179;
+            double MSecs;
             switch (Field.DataType)
             {
                 case TFieldType.ftBCD:
@@ -1073,10 +1071,10 @@ namespace Elrevia.Vcl.Db
                     {
                         // The date-time native form is milliseconds held in a double. A value that
                         // is not finite fails with OverflowException.
-                        _local179 = (double)SysUtils.Unit.TimeStampToMSecs(SysUtils.Unit.DateTimeToTimeStamp((TDateTime)BitConverter.Int64BitsToDouble(Marshal.ReadInt64(Source))));
-                        if (double.IsNaN(_local179) || double.IsInfinity(_local179))
+                        MSecs = (double)SysUtils.Unit.TimeStampToMSecs(SysUtils.Unit.DateTimeToTimeStamp((TDateTime)BitConverter.Int64BitsToDouble(Marshal.ReadInt64(Source))));
+                        if (double.IsNaN(MSecs) || double.IsInfinity(MSecs))
                             throw new OverflowException();
-                        TmpDouble = _local179;
+                        TmpDouble = MSecs;
                         Marshal.WriteInt64(Dest, BitConverter.DoubleToInt64Bits(TmpDouble));
                     }
                     else
@@ -1097,34 +1095,32 @@ namespace Elrevia.Vcl.Db
                         Length = (ushort)((Field as TVarBytesField).FActualSize);
                         BcdBuffer = BitConverter.GetBytes(Length);
                         Marshal.Copy(BcdBuffer, 0, Dest, 2);
-                        int _local184 = 0;
-                        _local182 = (Length) - (1);
-                        I = _local184;
-                        if (_local182 >= I)
+                        UpperBound = (Length) - (1);
+                        I = 0;
+                        if (UpperBound >= I)
                         {
-                            _local182++;
+                            UpperBound++;
                             do
                             {
                                 Marshal.WriteByte(Dest, ((I) + (2)), Marshal.ReadByte(Source, I));
                                 I++;
-                            } while (!(I == _local182));
+                            } while (!(I == UpperBound));
                         };
                     }
                     else
                     {
                         Length = (ushort)Marshal.ReadInt16(Source);
                         ((TVarBytesField)(Field)).FActualSize = Length;
-                        int _local185 = 0;
-                        _local182 = (Length) - (1);
-                        I = _local185;
-                        if (_local182 >= I)
+                        UpperBound = (Length) - (1);
+                        I = 0;
+                        if (UpperBound >= I)
                         {
-                            _local182++;
+                            UpperBound++;
                             do
                             {
                                 Marshal.WriteByte(Dest, I, Marshal.ReadByte(Source, ((I) + (2))));
                                 I++;
-                            } while (!(I == _local182));
+                            } while (!(I == UpperBound));
                         };
                     }
                     break;
@@ -1147,19 +1143,19 @@ namespace Elrevia.Vcl.Db
             DataEventArgs _EBuf = new DataEventArgs();
             _EBuf.Info = Info;
             _EBuf.Event = Event;
-            bool _local152;
+            bool InitialSendEvent;
             if (ControlsDisabled() || (State == TDataSetState.dsBlockRead))
-                _local152 = false;
+                InitialSendEvent = false;
             else
-                _local152 = true;
-            int _local153, _local154;
-            bool SendEvent = _local152;
+                InitialSendEvent = true;
+            int UpperBound, SourceIndex;
+            bool SendEvent = InitialSendEvent;
             switch (_EBuf.Event)
             {
                 case TDataEvent.deFieldChange:
                     {
-                        TFieldKind _local155 = ((TField)(_EBuf.Info)).FieldKind;
-                        if ((_local155 == TFieldKind.fkData || _local155 == TFieldKind.fkInternalCalc))
+                        TFieldKind FieldKind = ((TField)(_EBuf.Info)).FieldKind;
+                        if ((FieldKind == TFieldKind.fkData || FieldKind == TFieldKind.fkInternalCalc))
                         {
                             // Only changes to stored data and internal calculated fields mark the
                             // record as modified; calculated and lookup fields do not.
@@ -1214,17 +1210,16 @@ namespace Elrevia.Vcl.Db
             };
             if (SendEvent)
             {
-                int _local156 = 0;
-                _local153 = (FDataSources.Count) - (1);
-                _local154 = _local156;
-                if (_local153 >= _local154)
+                UpperBound = (FDataSources.Count) - (1);
+                SourceIndex = 0;
+                if (UpperBound >= SourceIndex)
                 {
-                    _local153++;
+                    UpperBound++;
                     do
                     {
-                        (FDataSources[_local154] as TDataSource).DataEvent(_EBuf.Event, _EBuf.Info);
-                        _local154++;
-                    } while (!(_local154 == _local153));
+                        (FDataSources[SourceIndex] as TDataSource).DataEvent(_EBuf.Event, _EBuf.Info);
+                        SourceIndex++;
+                    } while (!(SourceIndex == UpperBound));
                 };
                 if ((FDesigner != null))
                     FDesigner.DataEvent(_EBuf.Event, _EBuf.Info);
