@@ -1373,17 +1373,16 @@ namespace Elrevia.Vcl.Db
         protected internal virtual void FreeFieldBuffers()
         {
             int I;
-            int _local186 = 0;
-            int _local187 = (FFields.Count) - (1);
-            I = _local186;
-            if (_local187 >= I)
+            int UpperBound = (FFields.Count) - (1);
+            I = 0;
+            if (UpperBound >= I)
             {
-                _local187++;
+                UpperBound++;
                 do
                 {
                     FFields[I].FreeBuffers();
                     I++;
-                } while (!(I == _local187));
+                } while (!(I == UpperBound));
             };
         }
 
@@ -1416,16 +1415,16 @@ namespace Elrevia.Vcl.Db
             string result;
             if (BookmarkAvailable())
             {
-                IntPtr _local188 = Marshal.AllocHGlobal(BookmarkSize);
+                IntPtr BookmarkBuf = Marshal.AllocHGlobal(BookmarkSize);
                 try
                 {
-                    DBCommon.Unit.InitializeBuffer(_local188, BookmarkSize, 0);
-                    GetBookmarkData(ActiveBuffer(), ref _local188);
-                    result = Marshal.PtrToStringAnsi(_local188, BookmarkSize);
+                    DBCommon.Unit.InitializeBuffer(BookmarkBuf, BookmarkSize, 0);
+                    GetBookmarkData(ActiveBuffer(), ref BookmarkBuf);
+                    result = Marshal.PtrToStringAnsi(BookmarkBuf, BookmarkSize);
                 }
                 finally
                 {
-                    Marshal.FreeHGlobal(_local188);
+                    Marshal.FreeHGlobal(BookmarkBuf);
                 };
             }
             else
@@ -1442,7 +1441,7 @@ namespace Elrevia.Vcl.Db
         {
             if ((FCalcFieldsSize > 0) || FInternalCalcFields)
             {
-                TDataSetState _local189 = FState;
+                TDataSetState OldState = FState;
                 FState = TDataSetState.dsCalcFields;
                 try
                 {
@@ -1450,7 +1449,7 @@ namespace Elrevia.Vcl.Db
                 }
                 finally
                 {
-                    FState = _local189;
+                    FState = OldState;
                 };
             }
         }
@@ -1484,11 +1483,10 @@ namespace Elrevia.Vcl.Db
                 {
                     if ((ParentField.DataType != TFieldType.ftArray) && !(ParentField.UnNamed))
                     {
-                        string _local267 = "%s.%s";
-                        object[] _local268 = new object[2];
-                        _local268[0] = ParentField.FieldName;
-                        _local268[1] = result;
-                        result = SysUtils.Unit.Format(_local267, _local268);
+                        object[] FormatArgs = new object[2];
+                        FormatArgs[0] = ParentField.FieldName;
+                        FormatArgs[1] = result;
+                        result = SysUtils.Unit.Format("%s.%s", FormatArgs);
                     }
                     ParentField = ParentField.ParentField;
                 } while (!(ParentField == null));
@@ -1499,8 +1497,8 @@ namespace Elrevia.Vcl.Db
         protected internal virtual object GetStateFieldValue(TDataSetState State, TField Field)
         {
             TDataSetState OldState;
-            TFieldKind _local269 = Field.FieldKind;
-            if ((_local269 == TFieldKind.fkData || _local269 == TFieldKind.fkInternalCalc))
+            TFieldKind FieldKind = Field.FieldKind;
+            if ((FieldKind == TFieldKind.fkData || FieldKind == TFieldKind.fkInternalCalc))
             {
                 OldState = FState;
                 FState = State;
@@ -1556,9 +1554,9 @@ namespace Elrevia.Vcl.Db
                                 // exists; FieldByName throws otherwise.
                                 GetFieldList(null, TempDefs[I].Fields);
                             }
-                            catch (System.Exception _local270)
+                            catch (System.Exception E)
                             {
-                                SystemUnit.bfr = _local270 is RuntimeWrappedException ? ((RuntimeWrappedException)_local270).WrappedException : _local270;
+                                SystemUnit.bfr = E is RuntimeWrappedException ? ((RuntimeWrappedException)E).WrappedException : E;
                                 TempDefs[I].Free();
                                 SystemUnit.bfr = null;
                             }
@@ -1566,9 +1564,9 @@ namespace Elrevia.Vcl.Db
                         I--;
                     } while (!(I == -1));
             }
-            catch (System.Exception _local272)
+            catch (System.Exception E)
             {
-                SystemUnit.bfr = _local272 is RuntimeWrappedException ? ((RuntimeWrappedException)_local272).WrappedException : _local272;
+                SystemUnit.bfr = E is RuntimeWrappedException ? ((RuntimeWrappedException)E).WrappedException : E;
                 if (TempDefs != null)
                     TempDefs.Clear();
                 SystemUnit.bfr = null;
@@ -1766,9 +1764,9 @@ namespace Elrevia.Vcl.Db
                 if (FStreamedActive)
                     Active = true;
             }
-            catch (System.Exception _local273)
+            catch (System.Exception E)
             {
-                SystemUnit.bfr = _local273 is RuntimeWrappedException ? ((RuntimeWrappedException)_local273).WrappedException : _local273;
+                SystemUnit.bfr = E is RuntimeWrappedException ? ((RuntimeWrappedException)E).WrappedException : E;
                 if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) != 0)
                     InternalHandleException();
                 else
@@ -1846,19 +1844,18 @@ namespace Elrevia.Vcl.Db
         protected internal virtual void RefreshInternalCalcFields(IntPtr Buffer)
         {
             TField F;
-            int _local274 = 0;
-            int _local275 = (FieldCount) - (1);
-            int _local276 = _local274;
-            if (_local275 >= _local276)
+            int UpperBound = (FieldCount) - (1);
+            int FieldIndex = 0;
+            if (UpperBound >= FieldIndex)
             {
-                _local275++;
+                UpperBound++;
                 do
                 {
-                    F = Fields[_local276];
+                    F = Fields[FieldIndex];
                     if (F.FieldKind == TFieldKind.fkInternalCalc)
                         F.Value = F.Value;
-                    _local276++;
-                } while (!(_local276 == _local275));
+                    FieldIndex++;
+                } while (!(FieldIndex == UpperBound));
             };
         }
 
@@ -2003,9 +2000,9 @@ namespace Elrevia.Vcl.Db
                             I++;
                         }
                     }
-                    catch (System.Exception _local205)
+                    catch (System.Exception E)
                     {
-                        SystemUnit.bfr = _local205 is RuntimeWrappedException ? ((RuntimeWrappedException)_local205).WrappedException : _local205;
+                        SystemUnit.bfr = E is RuntimeWrappedException ? ((RuntimeWrappedException)E).WrappedException : E;
                         while (I > OldCount)
                         {
                             FreeRecordBuffer(ref NewBuffers[I]);
@@ -2079,10 +2076,10 @@ namespace Elrevia.Vcl.Db
                         Unit.DatabaseError(SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SCircularDataLink"), this);
                 if ((Value != null) && !(InheritsFrom(SystemUnit.bgf(this) as DataSetClass, Value.DataSet.FNestedDatasetClass)))
                 {
-                    string _local245 = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SNestedDataSetClass");
-                    object[] _local246 = new object[1];
-                    _local246[0] = ClassName(Value.DataSet.FNestedDatasetClass);
-                    Unit.DatabaseErrorFmt(_local245, _local246, this);
+                    string ErrorFmt = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SNestedDataSetClass");
+                    object[] ErrorArgs = new object[1];
+                    ErrorArgs[0] = ClassName(Value.DataSet.FNestedDatasetClass);
+                    Unit.DatabaseErrorFmt(ErrorFmt, ErrorArgs, this);
                 };
                 if ((Active))
                     Close();
@@ -2110,8 +2107,7 @@ namespace Elrevia.Vcl.Db
         /// </summary>
         protected internal virtual void SetFiltered(bool Value)
         {
-            bool _local247 = true;
-            if ((Value == _local247))
+            if ((Value == true))
                 CheckBiDirectional();
             FFiltered = Value;
         }
@@ -2250,26 +2246,26 @@ namespace Elrevia.Vcl.Db
                 // opens.
                 MaxBufferCount = 1;
                 FFirstDataLink = null;
-                int _local249 = (FDataSources.Count) - 1;
-                if (_local249 >= 0)
+                int SourceIndex = (FDataSources.Count) - 1;
+                if (SourceIndex >= 0)
                     do
                     {
-                        DataSource = (TDataSource)FDataSources[_local249];
-                        int _local250 = (DataSource.FDataLinks.Count) - 1;
-                        if (_local250 >= 0)
+                        DataSource = (TDataSource)FDataSources[SourceIndex];
+                        int LinkIndex = (DataSource.FDataLinks.Count) - 1;
+                        if (LinkIndex >= 0)
                             do
                             {
-                                DataLink = (TDataLink)(DataSource.FDataLinks[_local250]);
+                                DataLink = (TDataLink)(DataSource.FDataLinks[LinkIndex]);
                                 // Links are pushed on the front while iterating backwards, so the
                                 // final list runs in the order of sources and links.
                                 DataLink.FNext = FFirstDataLink;
                                 FFirstDataLink = DataLink;
                                 if ((DataLink.FBufferCount > MaxBufferCount))
                                     MaxBufferCount = DataLink.FBufferCount;
-                                _local250--;
-                            } while (!(_local250 == -1));
-                        _local249--;
-                    } while (!(_local249 == -1));
+                                LinkIndex--;
+                            } while (!(LinkIndex == -1));
+                        SourceIndex--;
+                    } while (!(SourceIndex == -1));
                 SetBufferCount(MaxBufferCount);
             }
         }
