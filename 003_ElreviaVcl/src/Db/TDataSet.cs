@@ -2542,60 +2542,60 @@ namespace Elrevia.Vcl.Db
                 SetDataSetField(null);
                 if ((FDesigner != null))
                 {
-                    object _local278 = ((object)(FDesigner as object));
-                    SysUtils.Unit.FreeAndNil(ref _local278);
-                    FDesigner = _local278 as TDataSetDesigner;
+                    object Obj = ((object)(FDesigner as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FDesigner = Obj as TDataSetDesigner;
                 };
                 if ((FDataSources != null))
                     while ((FDataSources.Count > 0))
                         RemoveDataSource(((TDataSource)FDataSources.Last()));
                 if ((FDataSources != null))
                 {
-                    object _local279 = ((object)(FDataSources as object));
-                    SysUtils.Unit.FreeAndNil(ref _local279);
-                    FDataSources = _local279 as TObjectList;
+                    object Obj = ((object)(FDataSources as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FDataSources = Obj as TObjectList;
                 };
                 if ((FFields != null))
                 {
-                    object _local280 = ((object)(FFields as object));
-                    SysUtils.Unit.FreeAndNil(ref _local280);
-                    FFields = _local280 as TFields;
+                    object Obj = ((object)(FFields as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FFields = Obj as TFields;
                 };
                 if ((FAggFields != null))
                 {
-                    object _local281 = ((object)(FAggFields as object));
-                    SysUtils.Unit.FreeAndNil(ref _local281);
-                    FAggFields = _local281 as TFields;
+                    object Obj = ((object)(FAggFields as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FAggFields = Obj as TFields;
                 };
                 if ((FFieldList != null))
                 {
-                    object _local282 = ((object)(FFieldList as object));
-                    SysUtils.Unit.FreeAndNil(ref _local282);
-                    FFieldList = _local282 as TFieldList;
+                    object Obj = ((object)(FFieldList as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FFieldList = Obj as TFieldList;
                 };
                 if ((FFieldDefList != null))
                 {
-                    object _local283 = ((object)(FFieldDefList as object));
-                    SysUtils.Unit.FreeAndNil(ref _local283);
-                    FFieldDefList = _local283 as TFieldDefList;
+                    object Obj = ((object)(FFieldDefList as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FFieldDefList = Obj as TFieldDefList;
                 };
                 if ((FFieldDefs != null))
                 {
-                    object _local284 = ((object)(FFieldDefs as object));
-                    SysUtils.Unit.FreeAndNil(ref _local284);
-                    FFieldDefs = _local284 as TFieldDefs;
+                    object Obj = ((object)(FFieldDefs as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FFieldDefs = Obj as TFieldDefs;
                 };
                 if ((FConstraints != null))
                 {
-                    object _local285 = ((object)(FConstraints as object));
-                    SysUtils.Unit.FreeAndNil(ref _local285);
-                    FConstraints = _local285 as TCheckConstraints;
+                    object Obj = ((object)(FConstraints as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FConstraints = Obj as TCheckConstraints;
                 };
                 if ((FNestedDataSets != null))
                 {
-                    object _local286 = ((object)(FNestedDataSets as object));
-                    SysUtils.Unit.FreeAndNil(ref _local286);
-                    FNestedDataSets = _local286 as TObjectList;
+                    object Obj = ((object)(FNestedDataSets as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FNestedDataSets = Obj as TObjectList;
                 };
                 base.Dispose();
                 Disposed_ = true;
@@ -2616,11 +2616,11 @@ namespace Elrevia.Vcl.Db
         {
             BeginInsertAppend();
             ClearBuffers();
-            IntPtr _local287 = FBuffers[0];
-            InitRecord(_local287);
+            IntPtr NewRecordBuffer = FBuffers[0];
+            InitRecord(NewRecordBuffer);
             // The EOF flag lets SetCurrentRecord position the cursor with InternalLast for this
             // row.
-            SetBookmarkFlag(_local287, TBookmarkFlag.bfEOF);
+            SetBookmarkFlag(NewRecordBuffer, TBookmarkFlag.bfEOF);
             FRecordCount = 1;
             FBOF = false;
             // Fills the window above the new row with the records before it, so the new row
@@ -2648,8 +2648,8 @@ namespace Elrevia.Vcl.Db
         public virtual void Cancel()
         {
             bool Scrolled;
-            TDataSetState _local288 = State;
-            if (_local288 == TDataSetState.dsEdit || _local288 == TDataSetState.dsInsert)
+            TDataSetState CurrentState = State;
+            if (CurrentState == TDataSetState.dsEdit || CurrentState == TDataSetState.dsInsert)
             {
                 CancelNested(this);
                 DataEvent(TDataEvent.deCheckBrowseMode, null);
@@ -2678,8 +2678,7 @@ namespace Elrevia.Vcl.Db
         {
             CheckActive();
             DataEvent(TDataEvent.deCheckBrowseMode, null);
-            TDataSetState _local289 = State;
-            switch (_local289)
+            switch (State)
             {
                 case TDataSetState.dsEdit:
                 case TDataSetState.dsInsert:
@@ -2707,8 +2706,8 @@ namespace Elrevia.Vcl.Db
         /// </summary>
         public void ClearFields()
         {
-            TDataSetState _local290 = State;
-            if (_local290 != TDataSetState.dsEdit && _local290 != TDataSetState.dsInsert && _local290 != TDataSetState.dsSetKey)
+            TDataSetState CurrentState = State;
+            if (CurrentState != TDataSetState.dsEdit && CurrentState != TDataSetState.dsInsert && CurrentState != TDataSetState.dsSetKey)
                 Unit.DatabaseError(SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SNotEditing"), this);
             DataEvent(TDataEvent.deCheckBrowseMode, null);
             FreeFieldBuffers();
@@ -2750,8 +2749,8 @@ namespace Elrevia.Vcl.Db
         public void Delete()
         {
             CheckActive();
-            TDataSetState _local291 = State;
-            if (_local291 == TDataSetState.dsInsert || _local291 == TDataSetState.dsSetKey)
+            TDataSetState CurrentState = State;
+            if (CurrentState == TDataSetState.dsInsert || CurrentState == TDataSetState.dsSetKey)
                 Cancel();
             else
             {
@@ -2791,8 +2790,8 @@ namespace Elrevia.Vcl.Db
         /// </summary>
         public void Edit()
         {
-            TDataSetState _local292 = State;
-            if (_local292 != TDataSetState.dsEdit && _local292 != TDataSetState.dsInsert)
+            TDataSetState CurrentState = State;
+            if (CurrentState != TDataSetState.dsEdit && CurrentState != TDataSetState.dsInsert)
                 if ((FRecordCount == 0))
                     Insert();
                 else
@@ -2836,10 +2835,10 @@ namespace Elrevia.Vcl.Db
             TField Result = FindField(FieldName);
             if ((Result == null))
             {
-                string _local293 = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldNotFound");
-                object[] _local294 = new object[1];
-                _local294[0] = FieldName;
-                Unit.DatabaseErrorFmt(_local293, _local294, this);
+                string ErrorFmt = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldNotFound");
+                object[] ErrorArgs = new object[1];
+                ErrorArgs[0] = FieldName;
+                Unit.DatabaseErrorFmt(ErrorFmt, ErrorArgs, this);
             }
             return Result;
         }
@@ -2927,33 +2926,31 @@ namespace Elrevia.Vcl.Db
         {
             TField F;
             int I;
-            int _local295 = 0;
-            int _local296 = (FFields.Count) - (1);
-            I = _local295;
-            if (_local296 >= I)
+            int FieldUpperBound = (FFields.Count) - (1);
+            I = 0;
+            if (FieldUpperBound >= I)
             {
-                _local296++;
+                FieldUpperBound++;
                 do
                 {
                     F = FFields[I];
                     if (object.Equals(TComponentHelper.get_Owner(F), Root))
                         Proc(F);
                     I++;
-                } while (!(I == _local296));
+                } while (!(I == FieldUpperBound));
             };
-            int _local297 = 0;
-            int _local298 = (FAggFields.Count) - (1);
-            I = _local297;
-            if (_local298 >= I)
+            int AggFieldUpperBound = (FAggFields.Count) - (1);
+            I = 0;
+            if (AggFieldUpperBound >= I)
             {
-                _local298++;
+                AggFieldUpperBound++;
                 do
                 {
                     F = FAggFields[I];
                     if (object.Equals(TComponentHelper.get_Owner(F), Root))
                         Proc(F);
                     I++;
-                } while (!(I == _local298));
+                } while (!(I == AggFieldUpperBound));
             };
         }
 
@@ -2986,23 +2983,23 @@ namespace Elrevia.Vcl.Db
         public virtual void GetDetailDataSets(TObjectList List)
         {
             List.Clear();
-            int _local303;
+            int LinkIndex;
             TDataSource DetailDataSource;
-            int _local299 = (FDataSources.Count) - 1;
-            if (_local299 >= 0)
+            int SourceIndex = (FDataSources.Count) - 1;
+            if (SourceIndex >= 0)
                 do
                 {
-                    DetailDataSource = (TDataSource)FDataSources[_local299];
-                    _local303 = (DetailDataSource.FDataLinks.Count) - 1;
-                    if (_local303 >= 0)
+                    DetailDataSource = (TDataSource)FDataSources[SourceIndex];
+                    LinkIndex = (DetailDataSource.FDataLinks.Count) - 1;
+                    if (LinkIndex >= 0)
                         do
                         {
-                            if (((DetailDataSource.FDataLinks[_local303]) as TDataLink) is TDetailDataLink && ((DetailDataSource.FDataLinks[_local303]) as TDetailDataLink).DetailDataSet != null && ((DetailDataSource.FDataLinks[_local303]) as TDetailDataLink).DetailDataSet.DataSetField == null)
-                                List.Add(((DetailDataSource.FDataLinks[_local303]) as TDetailDataLink).DetailDataSet);
-                            _local303--;
-                        } while (!(_local303 == -1));
-                    _local299--;
-                } while (!(_local299 == -1));
+                            if (((DetailDataSource.FDataLinks[LinkIndex]) as TDataLink) is TDetailDataLink && ((DetailDataSource.FDataLinks[LinkIndex]) as TDetailDataLink).DetailDataSet != null && ((DetailDataSource.FDataLinks[LinkIndex]) as TDetailDataLink).DetailDataSet.DataSetField == null)
+                                List.Add(((DetailDataSource.FDataLinks[LinkIndex]) as TDetailDataLink).DetailDataSet);
+                            LinkIndex--;
+                        } while (!(LinkIndex == -1));
+                    SourceIndex--;
+                } while (!(SourceIndex == -1));
         }
 
         public virtual void GetDetailLinkFields(TObjectList MasterFields, TObjectList DetailFields)
@@ -3024,8 +3021,8 @@ namespace Elrevia.Vcl.Db
                 if ((result > 0))
                 {
                     {
-                        byte[] _local300 = Buffer;
-                        if ((((_local300 != null) ? _local300.Length : 0) <= result))
+                        byte[] OldBuffer = Buffer;
+                        if ((((OldBuffer != null) ? OldBuffer.Length : 0) <= result))
                             Array.Resize(ref Buffer, result + result / 4);
                     };
                     Stream.Read(ref Buffer[0], result);
@@ -3130,7 +3127,7 @@ namespace Elrevia.Vcl.Db
             IntPtr Buffer;
             // The bookmark is read before the buffers are moved, because it comes from the record
             // that is about to be displaced.
-            string _local304 = Bookmark;
+            string SavedBookmark = Bookmark;
             // The spare buffer becomes the active slot and the existing records shift down by one.
             MoveBuffer(FRecordCount, FActiveRecord);
             Buffer = ActiveBuffer();
@@ -3142,7 +3139,7 @@ namespace Elrevia.Vcl.Db
             {
                 try
                 {
-                    TempPtr = Marshal.StringToHGlobalAnsi(_local304);
+                    TempPtr = Marshal.StringToHGlobalAnsi(SavedBookmark);
                     SetBookmarkData(Buffer, TempPtr);
                 }
                 finally
@@ -3250,8 +3247,8 @@ namespace Elrevia.Vcl.Db
                 int B;
                 // The record count before the move decides whether controls get a full
                 // deDataSetChange or a cheaper deDataSetScroll.
-                int _local305 = FRecordCount;
-                int _local306 = 0;
+                int OldRecordCount = FRecordCount;
+                int ScrollOffset = 0;
                 try
                 {
                     if ((Distance > 0))
@@ -3270,10 +3267,10 @@ namespace Elrevia.Vcl.Db
                                     B = 1;
                                 if ((GetNextRecord()))
                                 {
-                                    // _local306 collects the net buffer shift. For example, two
+                                    // ScrollOffset collects the net buffer shift. For example, two
                                     // forward fetches on a full window give -2, which is passed as
                                     // the Info of deDataSetScroll.
-                                    _local306 -= B;
+                                    ScrollOffset -= B;
                                     // While the window is still growing, the new record is
                                     // appended after the active one, so the index advances. On a
                                     // full window the roll already put the next record under
@@ -3303,7 +3300,7 @@ namespace Elrevia.Vcl.Db
                                     B = 1;
                                 if ((GetPriorRecord()))
                                 {
-                                    _local306 += B;
+                                    ScrollOffset += B;
                                     if ((FActiveRecord > 0))
                                         FActiveRecord--;
                                 }
@@ -3321,10 +3318,10 @@ namespace Elrevia.Vcl.Db
                 {
                     // If records were added to the window, a full refresh is needed; a pure roll
                     // can be handled as a scroll by the offset.
-                    if ((FRecordCount != _local305))
+                    if ((FRecordCount != OldRecordCount))
                         DataEvent(TDataEvent.deDataSetChange, 0);
                     else
-                        DataEvent(TDataEvent.deDataSetScroll, _local306);
+                        DataEvent(TDataEvent.deDataSetScroll, ScrollOffset);
                     DoAfterScroll();
                 };
             }
@@ -3355,8 +3352,8 @@ namespace Elrevia.Vcl.Db
         public virtual void Post()
         {
             UpdateRecord();
-            TDataSetState _local307 = State;
-            if (_local307 == TDataSetState.dsEdit || _local307 == TDataSetState.dsInsert)
+            TDataSetState CurrentState = State;
+            if (CurrentState == TDataSetState.dsEdit || CurrentState == TDataSetState.dsInsert)
             {
                 DataEvent(TDataEvent.deCheckBrowseMode, null);
                 DoBeforePost();
@@ -3453,17 +3450,16 @@ namespace Elrevia.Vcl.Db
         public void SetFields(params object[] Values)
         {
             int I;
-            int _local309 = 0;
-            int _local308 = (((Values != null) ? Values.Length : 0)) - (1);
-            I = _local309;
-            if (((_local308) >= (I)))
+            int UpperBound = (((Values != null) ? Values.Length : 0)) - (1);
+            I = 0;
+            if (((UpperBound) >= (I)))
             {
-                _local308++;
+                UpperBound++;
                 do
                 {
                     Fields[I].AssignValue(Values[I]);
                     I++;
-                } while (((I) != (_local308)));
+                } while (((I) != (UpperBound)));
             };
         }
 
@@ -3479,9 +3475,9 @@ namespace Elrevia.Vcl.Db
                     Dest = Src;
                 string localValue = Dest;
                 char[] chars = new char[] { '\0' };
-                byte[] _local316;
-                _local316 = SystemUnit.BytesOf(localValue.Split(chars)[0]);
-                return _local316 != null ? _local316.Length : 0;
+                byte[] bytes;
+                bytes = SystemUnit.BytesOf(localValue.Split(chars)[0]);
+                return bytes != null ? bytes.Length : 0;
             }
             else
                 return 0;
@@ -3498,8 +3494,8 @@ namespace Elrevia.Vcl.Db
 
         public void UpdateRecord()
         {
-            TDataSetState _local317 = State;
-            if (_local317 != TDataSetState.dsEdit && _local317 != TDataSetState.dsInsert && _local317 != TDataSetState.dsSetKey)
+            TDataSetState CurrentState = State;
+            if (CurrentState != TDataSetState.dsEdit && CurrentState != TDataSetState.dsInsert && CurrentState != TDataSetState.dsSetKey)
                 Unit.DatabaseError(SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SNotEditing"), this);
             DataEvent(TDataEvent.deUpdateRecord, null);
         }
