@@ -4891,11 +4891,11 @@ namespace Elrevia.Vcl.Db
         {
             TField Field;
             int I;
-            int _local335 = (Fields.Count) - (1);
+            int UpperBound = (Fields.Count) - (1);
             I = 0;
-            if (_local335 >= I)
+            if (UpperBound >= I)
             {
-                _local335++;
+                UpperBound++;
                 do
                 {
                     Field = Fields[I];
@@ -4904,23 +4904,22 @@ namespace Elrevia.Vcl.Db
                         string CurName = Field.Name;
                         string LabelName = CurName;
                         string localValue;
-                        int _local336;
+                        int OldNameLength;
                         string localValue3;
                         if (((LabelName != null ? LabelName.Length : 0)) > ((Self.OldName != null ? Self.OldName.Length : 0)))
                         {
                             localValue = Self.OldName;
-                            _local336 = localValue != null ? localValue.Length : 0;
+                            OldNameLength = localValue != null ? localValue.Length : 0;
                             if (object.ReferenceEquals(LabelName, null))
                                 LabelName = string.Empty;
-                            if (_local336 > LabelName.Length)
-                                LabelName = LabelName.PadRight(_local336);
+                            if (OldNameLength > LabelName.Length)
+                                LabelName = LabelName.PadRight(OldNameLength);
                             else
-                                LabelName = LabelName.Substring(0, _local336);
+                                LabelName = LabelName.Substring(0, OldNameLength);
                             if (SysUtils.Unit.CompareText(Self.OldName, LabelName) == 0)
                             {
-                                int _local338 = 1;
                                 localValue3 = Self.OldName;
-                                Unit.StrDelete(ref CurName, _local338, localValue3 != null ? localValue3.Length : 0);
+                                Unit.StrDelete(ref CurName, 1, localValue3 != null ? localValue3.Length : 0);
                                 Unit.StrInsert(Self.Value, ref CurName, 1);
                                 try
                                 {
@@ -4933,12 +4932,12 @@ namespace Elrevia.Vcl.Db
                                 };
                             }
                         }
-                        TFieldType _local337 = Field.DataType;
-                        if (_local337 == TFieldType.ftADT || _local337 == TFieldType.ftArray)
+                        TFieldType DataType = Field.DataType;
+                        if (DataType == TFieldType.ftADT || DataType == TFieldType.ftArray)
                             SetName(ref Self, Owner, ((TObjectField)(Field)).Fields);
                     };
                     I++;
-                } while (!(I == _local335));
+                } while (!(I == UpperBound));
             }
         }
 
@@ -4950,14 +4949,14 @@ namespace Elrevia.Vcl.Db
         {
             TField FieldDef;
             TFieldDef NewFieldDef;
-            int _local339 = 0;
-            int _local340 = (Fields.Count) - (1);
-            if (_local340 >= _local339)
+            int FieldIndex = 0;
+            int UpperBound = (Fields.Count) - (1);
+            if (UpperBound >= FieldIndex)
             {
-                _local340++;
+                UpperBound++;
                 do
                 {
-                    FieldDef = Fields[_local339];
+                    FieldDef = Fields[FieldIndex];
                     if (FieldDef.FieldKind == TFieldKind.fkData)
                     {
                         NewFieldDef = FieldDefs.AddFieldDef();
@@ -4976,8 +4975,8 @@ namespace Elrevia.Vcl.Db
                         if ((FieldDef is TObjectField))
                             InitFieldDefsFromFields(((FieldDef as TObjectField)).Fields, NewFieldDef.ChildDefs);
                     };
-                    _local339++;
-                } while (!(_local339 == _local340));
+                    FieldIndex++;
+                } while (!(FieldIndex == UpperBound));
             }
         }
 
@@ -5019,11 +5018,11 @@ namespace Elrevia.Vcl.Db
             TFieldDef FieldDef;
             int FieldIndex, I;
             TFieldType DataType;
-            int _local348 = (Fields.Count) - (1);
+            int UpperBound = (Fields.Count) - (1);
             I = 0;
-            if (_local348 >= I)
+            if (UpperBound >= I)
             {
-                _local348++;
+                UpperBound++;
                 do
                 {
                     Field = Fields[I];
@@ -5036,10 +5035,10 @@ namespace Elrevia.Vcl.Db
                             // ftBytes, plus the few listed later types.
                             if (DataType == TFieldType.ftUnknown || (DataType >= TFieldType.ftBytes && DataType != TFieldType.ftWideString && DataType != TFieldType.ftLargeint && DataType != TFieldType.ftVariant && DataType != TFieldType.ftTimeStamp && DataType != TFieldType.ftFMTBcd))
                             {
-                                string _local349 = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SInvalidCalcType");
-                                object[] _local350 = new object[1];
-                                _local350[0] = Field.DisplayName;
-                                Unit.DatabaseErrorFmt(_local349, _local350, Self);
+                                string ErrorFmt = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SInvalidCalcType");
+                                object[] ErrorArgs = new object[1];
+                                ErrorArgs[0] = Field.DisplayName;
+                                Unit.DatabaseErrorFmt(ErrorFmt, ErrorArgs, Self);
                             }
                             Field.FFieldNo = -1;
                             Field.FOffset = Self.FCalcFieldsSize;
@@ -5056,10 +5055,10 @@ namespace Elrevia.Vcl.Db
                                 FieldDef = Self.FieldDefList[FieldIndex];
                             else
                             {
-                                string _local351 = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldNotFound");
-                                object[] _local352 = new object[1];
-                                _local352[0] = Field.DisplayName;
-                                Unit.DatabaseErrorFmt(_local351, _local352, Self);
+                                string ErrorFmt = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldNotFound");
+                                object[] ErrorArgs = new object[1];
+                                ErrorArgs[0] = Field.DisplayName;
+                                Unit.DatabaseErrorFmt(ErrorFmt, ErrorArgs, Self);
                             }
                             // Internal calculated fields keep the number from their definition
                             // instead of the position-based one.
@@ -5090,7 +5089,7 @@ namespace Elrevia.Vcl.Db
                     if (DataType == TFieldType.ftADT || DataType == TFieldType.ftArray)
                         BindFields(Self, ref Binding, ((TObjectField)(Fields[I])).Fields);
                     I++;
-                } while (!(I == _local348));
+                } while (!(I == UpperBound));
             }
         }
 
@@ -5128,34 +5127,32 @@ namespace Elrevia.Vcl.Db
             {
                 if ((Self.State != TDataSetState.dsInsert))
                     Self.UpdateCursorPos();
-                int _local353 = 0;
-                int _local354 = (Self.FNestedDataSets.Count) - (1);
-                I = _local353;
-                if (_local354 >= I)
+                int UpperBound = (Self.FNestedDataSets.Count) - (1);
+                I = 0;
+                if (UpperBound >= I)
                 {
-                    _local354++;
+                    UpperBound++;
                     do
                     {
                         DataSet = ((Self.FNestedDataSets[I]) as TDataSet);
                         if ((DataSet.Active))
                             DataSet.DataEvent(TDataEvent.deParentScroll, null);
                         I++;
-                    } while (!(I == _local354));
+                    } while (!(I == UpperBound));
                 };
             }
             if (Self.State == TDataSetState.dsBlockRead)
             {
-                int _local355 = 0;
-                int _local356 = (Self.FDataSources.Count) - (1);
-                I = _local355;
-                if (_local356 >= I)
+                int UpperBound = (Self.FDataSources.Count) - (1);
+                I = 0;
+                if (UpperBound >= I)
                 {
-                    _local356++;
+                    UpperBound++;
                     do
                     {
                         (Self.FDataSources[I] as TDataSource).NotifyLinkTypes(_EventBuffer.Event, _EventBuffer.Info, false);
                         I++;
-                    } while (!(I == _local356));
+                    } while (!(I == UpperBound));
                 };
             };
         }
@@ -5166,36 +5163,35 @@ namespace Elrevia.Vcl.Db
             int I;
             if ((Self.FNestedDataSets != null))
             {
-                int _local357 = 0;
-                int _local358 = (Self.FNestedDataSets.Count) - (1);
-                I = _local357;
-                if (_local358 >= I)
+                int UpperBound = (Self.FNestedDataSets.Count) - (1);
+                I = 0;
+                if (UpperBound >= I)
                 {
-                    _local358++;
+                    UpperBound++;
                     do
                     {
                         DataSet = ((Self.FNestedDataSets[I]) as TDataSet);
                         if ((DataSet.Active))
                             DataSet.CheckBrowseMode();
                         I++;
-                    } while (!(I == _local358));
+                    } while (!(I == UpperBound));
                 };
             }
         }
 
         private static void UpdateDataLinkFirstRecordRange([In] TDataSet Self, int Delta)
         {
-            TDataLink _local364;
+            TDataLink DataLink;
             if (((Delta) != (0)))
             {
-                _local364 = Self.FFirstDataLink;
-                if (_local364 != null)
+                DataLink = Self.FFirstDataLink;
+                if (DataLink != null)
                     do
                     {
-                        if ((_local364.Active))
-                            _local364.FFirstRecord += Delta;
-                        _local364 = _local364.FNext;
-                    } while (!(_local364 == null));
+                        if ((DataLink.Active))
+                            DataLink.FFirstRecord += Delta;
+                        DataLink = DataLink.FNext;
+                    } while (!(DataLink == null));
             }
         }
 
@@ -5205,19 +5201,18 @@ namespace Elrevia.Vcl.Db
             int I;
             if ((Self.FNestedDataSets != null))
             {
-                int _local365 = 0;
-                int _local366 = (Self.FNestedDataSets.Count) - (1);
-                I = _local365;
-                if (_local366 >= I)
+                int UpperBound = (Self.FNestedDataSets.Count) - (1);
+                I = 0;
+                if (UpperBound >= I)
                 {
-                    _local366++;
+                    UpperBound++;
                     do
                     {
                         DataSet = ((Self.FNestedDataSets[I]) as TDataSet);
                         if ((DataSet.Active))
                             DataSet.Cancel();
                         I++;
-                    } while (!(I == _local366));
+                    } while (!(I == UpperBound));
                 };
             }
         }
