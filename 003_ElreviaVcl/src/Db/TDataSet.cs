@@ -153,9 +153,9 @@ namespace Elrevia.Vcl.Db
                         FModified = false;
                     }
                 }
-                catch (System.Exception _local1)
+                catch (System.Exception E)
                 {
-                    SystemUnit.bfr = _local1 is RuntimeWrappedException ? ((RuntimeWrappedException)_local1).WrappedException : _local1;
+                    SystemUnit.bfr = E is RuntimeWrappedException ? ((RuntimeWrappedException)E).WrappedException : E;
                     MoveBuffer(FActiveRecord, FRecordCount);
                     throw;
                 }
@@ -213,12 +213,12 @@ namespace Elrevia.Vcl.Db
                 catch (EDatabaseError E)
                 {
                     SystemUnit.bfr = E;
-                    TDataAction _local24 = TDataAction.daFail;
+                    TDataAction Action = TDataAction.daFail;
                     if (ErrorEvent != null)
-                        ErrorEvent(this, E, ref _local24);
-                    if (_local24 == TDataAction.daFail)
+                        ErrorEvent(this, E, ref Action);
+                    if (Action == TDataAction.daFail)
                         throw;
-                    if (_local24 == TDataAction.daAbort)
+                    if (Action == TDataAction.daAbort)
                         SysUtils.Unit.Abort();
                     SystemUnit.bfr = null;
                 }
@@ -238,24 +238,24 @@ namespace Elrevia.Vcl.Db
         {
             int I = 0;
             TField F;
-            int _local44 = (FFields.Count) - (1);
-            int _local45 = I;
-            if (_local44 >= _local45)
+            int UpperBound = (FFields.Count) - (1);
+            int FieldIndex = I;
+            if (UpperBound >= FieldIndex)
             {
-                int _local46 = (_local44) + (1);
+                int StopIndex = (UpperBound) + (1);
                 do
                 {
-                    F = FFields[_local45];
+                    F = FFields[FieldIndex];
                     if (((F.Required) && !(F.ReadOnly)) && (F.FieldKind == TFieldKind.fkData) && F.IsNull)
                     {
                         F.FocusControl();
-                        string _local47 = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldRequired");
-                        object[] _local48 = new object[1];
-                        _local48[0] = F.DisplayName;
-                        Unit.DatabaseErrorFmt(_local47, _local48, null);
+                        string ErrorFmt = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldRequired");
+                        object[] ErrorArgs = new object[1];
+                        ErrorArgs[0] = F.DisplayName;
+                        Unit.DatabaseErrorFmt(ErrorFmt, ErrorArgs, null);
                     };
-                    _local45++;
-                } while (!(_local45 == _local46));
+                    FieldIndex++;
+                } while (!(FieldIndex == StopIndex));
             }
         }
 
@@ -286,9 +286,9 @@ namespace Elrevia.Vcl.Db
             {
                 DoOnNewRecord();
             }
-            catch (System.Exception _local48)
+            catch (System.Exception E)
             {
-                SystemUnit.bfr = _local48 is RuntimeWrappedException ? ((RuntimeWrappedException)_local48).WrappedException : _local48;
+                SystemUnit.bfr = E is RuntimeWrappedException ? ((RuntimeWrappedException)E).WrappedException : E;
                 UpdateCursorPos();
                 FreeFieldBuffers();
                 SetState(TDataSetState.dsBrowse);
@@ -339,29 +339,28 @@ namespace Elrevia.Vcl.Db
         internal object GetFieldValue(string FieldName)
         {
             int I;
-            int _local50;
+            int UpperBound;
             TObjectList FieldList;
-            object _local51;
+            object result;
             if ((SystemUnit.Pos(";", FieldName) != 0))
             {
                 FieldList = new TObjectList(false);
                 try
                 {
                     GetFieldList(FieldList, FieldName);
-                    _local51 = ((object)(Array.CreateInstance(typeof(object), FieldList.Count) as object));
-                    int _local52 = 0;
-                    _local50 = (FieldList.Count) - (1);
-                    I = _local52;
-                    if (_local50 >= I)
+                    result = ((object)(Array.CreateInstance(typeof(object), FieldList.Count) as object));
+                    UpperBound = (FieldList.Count) - (1);
+                    I = 0;
+                    if (UpperBound >= I)
                     {
-                        _local50++;
+                        UpperBound++;
                         do
                         {
-                            VariantHelper.set_Items(_local51, new int[] {
+                            VariantHelper.set_Items(result, new int[] {
 												I
 										}, ((TField)(FieldList[I])).Value);
                             I++;
-                        } while (!(I == _local50));
+                        } while (!(I == UpperBound));
                     };
                 }
                 finally
@@ -370,8 +369,8 @@ namespace Elrevia.Vcl.Db
                 };
             }
             else
-                _local51 = FieldByName(FieldName).Value;
-            return _local51;
+                result = FieldByName(FieldName).Value;
+            return result;
         }
 
         internal bool GetFound()
@@ -395,39 +394,37 @@ namespace Elrevia.Vcl.Db
         internal void MoveBuffer(int CurIndex, int NewIndex)
         {
             int I;
-            int _local53;
+            int UpperBound;
             IntPtr TempBuf;
             if (((!IsUniDirectional) && ((CurIndex) != (NewIndex))))
             {
                 TempBuf = FBuffers[CurIndex];
                 if ((CurIndex < NewIndex))
                 {
-                    int _local54 = CurIndex;
-                    _local53 = (NewIndex) - (1);
-                    I = _local54;
-                    if (_local53 >= I)
+                    UpperBound = (NewIndex) - (1);
+                    I = CurIndex;
+                    if (UpperBound >= I)
                     {
-                        _local53++;
+                        UpperBound++;
                         do
                         {
                             FBuffers[I] = FBuffers[((I) + (1))];
                             I++;
-                        } while (!(I == _local53));
+                        } while (!(I == UpperBound));
                     };
                 }
                 else
                 {
-                    int _local55 = CurIndex;
-                    int _local56 = (NewIndex) + (1);
-                    I = _local55;
-                    if (_local56 <= I)
+                    int LowerBound = (NewIndex) + (1);
+                    I = CurIndex;
+                    if (LowerBound <= I)
                     {
-                        _local56--;
+                        LowerBound--;
                         do
                         {
                             FBuffers[I] = FBuffers[((I) - (1))];
                             I--;
-                        } while (!(I == _local56));
+                        } while (!(I == LowerBound));
                     };
                 }
                 FBuffers[NewIndex] = TempBuf;
@@ -477,19 +474,18 @@ namespace Elrevia.Vcl.Db
                     if ((((J) + (Value)) >= (((FBuffers != null) ? FBuffers.Length : 0))))
                         J = (((FBuffers != null) ? FBuffers.Length : 0)) - (Value) - (1);
                     {
-                        int _local57 = 0;
-                        int _local58 = (Value) - (1);
-                        I = _local57;
-                        if (_local58 >= I)
+                        int UpperBound = (Value) - (1);
+                        I = 0;
+                        if (UpperBound >= I)
                         {
-                            _local58++;
+                            UpperBound++;
                             do
                             {
                                 // Moves the kept records down to slots 0..Value-1, one at a time,
                                 // in order.
                                 MoveBuffer(((I) + (J)), I);
                                 I++;
-                            } while (!(I == _local58));
+                            } while (!(I == UpperBound));
                         }
                     };
 
@@ -536,7 +532,7 @@ namespace Elrevia.Vcl.Db
         internal void SetFieldValue(string FieldName, [Variants.Variant] object Value)
         {
             int I;
-            int _local59;
+            int UpperBound;
             TObjectList FieldList;
             if ((SystemUnit.Pos(";", FieldName) != 0))
             {
@@ -544,19 +540,18 @@ namespace Elrevia.Vcl.Db
                 try
                 {
                     GetFieldList(FieldList, FieldName);
-                    int _local60 = 0;
-                    _local59 = (FieldList.Count) - (1);
-                    I = _local60;
-                    if (_local59 >= I)
+                    UpperBound = (FieldList.Count) - (1);
+                    I = 0;
+                    if (UpperBound >= I)
                     {
-                        _local59++;
+                        UpperBound++;
                         do
                         {
                             (((FieldList[I]) as TField)).Value = VariantHelper.get_Items(Value, new int[] {
 												I
 										});
                             I++;
-                        } while (!(I == _local59));
+                        } while (!(I == UpperBound));
                     };
                 }
                 finally
@@ -631,13 +626,12 @@ namespace Elrevia.Vcl.Db
         protected internal virtual string PSGetKeyFields()
         {
             int I;
-            int _local61 = 0;
-            int _local62 = (Fields.Count) - (1);
-            I = _local61;
+            int UpperBound = (Fields.Count) - (1);
+            I = 0;
             string result = default(string);
-            if (_local62 >= I)
+            if (UpperBound >= I)
             {
-                _local62++;
+                UpperBound++;
                 do
                 {
                     if ((int)((Fields[I].ProviderFlags) & (TProviderFlags.pfInKey)) != 0)
@@ -647,7 +641,7 @@ namespace Elrevia.Vcl.Db
                         result += Fields[I].FieldName;
                     };
                     I++;
-                } while (!(I == _local62));
+                } while (!(I == UpperBound));
             }
             return result;
         }
@@ -702,12 +696,12 @@ namespace Elrevia.Vcl.Db
         /// </summary>
         protected internal virtual EUpdateError PSGetUpdateException(System.Exception E, EUpdateError Prev)
         {
-            int _local64;
+            int ErrorCode;
             if (Prev != null)
-                _local64 = Prev.ErrorCode;
+                ErrorCode = Prev.ErrorCode;
             else
-                _local64 = 0;
-            return new EUpdateError(E.Message, "", 1, _local64, E);
+                ErrorCode = 0;
+            return new EUpdateError(E.Message, "", 1, ErrorCode, E);
         }
 
         EUpdateError IProviderSupport.PSGetUpdateException(System.Exception E, EUpdateError Prev)
@@ -820,8 +814,8 @@ namespace Elrevia.Vcl.Db
                 result = false;
             else
             {
-                TDataSetState _local134 = this.State;
-                if ((_local134 == TDataSetState.dsBrowse || _local134 == TDataSetState.dsEdit || _local134 == TDataSetState.dsInsert) && !(this.IsEmpty()) && this.GetBookmarkFlag(this.ActiveBuffer()) == TBookmarkFlag.bfCurrent)
+                TDataSetState CurrentState = this.State;
+                if ((CurrentState == TDataSetState.dsBrowse || CurrentState == TDataSetState.dsEdit || CurrentState == TDataSetState.dsInsert) && !(this.IsEmpty()) && this.GetBookmarkFlag(this.ActiveBuffer()) == TBookmarkFlag.bfCurrent)
                     result = true;
                 else
                     result = false;
@@ -841,19 +835,18 @@ namespace Elrevia.Vcl.Db
             if ((State != TDataSetState.dsInternalCalc) && !(IsUniDirectional))
             {
                 ClearCalcFields(CalcBuffer);
-                int _local135 = 0;
-                int _local136 = (FFields.Count) - (1);
-                int _local137 = _local135;
-                if (_local136 >= _local137)
+                int UpperBound = (FFields.Count) - (1);
+                int FieldIndex = 0;
+                if (UpperBound >= FieldIndex)
                 {
-                    _local136++;
+                    UpperBound++;
                     do
                     {
-                        F = FFields[_local137];
+                        F = FFields[FieldIndex];
                         if (F.FieldKind == TFieldKind.fkLookup)
                             F.CalcLookupValue();
-                        _local137++;
-                    } while (!(_local137 == _local136));
+                        FieldIndex++;
+                    } while (!(FieldIndex == UpperBound));
                 };
             }
             DoOnCalcFields();
@@ -877,18 +870,17 @@ namespace Elrevia.Vcl.Db
         /// </summary>
         protected internal virtual void CheckFieldCompatibility(TField Field, TFieldDef FieldDef)
         {
-            object[] _local138;
+            object[] TypeMismatchArgs;
             if ((Unit.BaseFieldTypes[(int)(byte)Field.DataType] != Unit.BaseFieldTypes[(int)(byte)FieldDef.DataType]))
             {
-                string _local139 = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldTypeMismatch");
-                _local138 = new object[3];
-                _local138[0] = Field.DisplayName;
-                _local138[1] = Unit.FieldTypeNames[(int)(byte)Field.DataType];
-                _local138[2] = Unit.FieldTypeNames[(int)(byte)FieldDef.DataType];
-                Unit.DatabaseErrorFmt(_local139, _local138, this);
+                string TypeMismatchFmt = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldTypeMismatch");
+                TypeMismatchArgs = new object[3];
+                TypeMismatchArgs[0] = Field.DisplayName;
+                TypeMismatchArgs[1] = Unit.FieldTypeNames[(int)(byte)Field.DataType];
+                TypeMismatchArgs[2] = Unit.FieldTypeNames[(int)(byte)FieldDef.DataType];
+                Unit.DatabaseErrorFmt(TypeMismatchFmt, TypeMismatchArgs, this);
             };
-            TFieldType _local140 = Field.DataType;
-            switch (_local140)
+            switch (Field.DataType)
             {
                 case TFieldType.ftBCD:
                 case TFieldType.ftBytes:
@@ -896,12 +888,12 @@ namespace Elrevia.Vcl.Db
                 case TFieldType.ftReference:
                     if ((Field.Size != FieldDef.Size))
                     {
-                        string _local141 = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldSizeMismatch");
-                        object[] _local142 = new object[3];
-                        _local142[0] = Field.DisplayName;
-                        _local142[1] = Field.Size;
-                        _local142[2] = FieldDef.Size;
-                        Unit.DatabaseErrorFmt(_local141, _local142, this);
+                        string SizeMismatchFmt = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldSizeMismatch");
+                        object[] SizeMismatchArgs = new object[3];
+                        SizeMismatchArgs[0] = Field.DisplayName;
+                        SizeMismatchArgs[1] = Field.Size;
+                        SizeMismatchArgs[2] = FieldDef.Size;
+                        Unit.DatabaseErrorFmt(SizeMismatchFmt, SizeMismatchArgs, this);
                     }
                     break;
             };
@@ -1001,9 +993,9 @@ namespace Elrevia.Vcl.Db
                 result.ObjectView = true;
                 result.DataSetField = DataSetField;
             }
-            catch (System.Exception _local177)
+            catch (System.Exception E)
             {
-                SystemUnit.bfr = _local177 is RuntimeWrappedException ? ((RuntimeWrappedException)_local177).WrappedException : _local177;
+                SystemUnit.bfr = E is RuntimeWrappedException ? ((RuntimeWrappedException)E).WrappedException : E;
                 result.Free();
                 throw;
             };
@@ -1018,13 +1010,13 @@ namespace Elrevia.Vcl.Db
         protected internal virtual void DataConvert(TField Field, IntPtr Source, IntPtr Dest, bool ToNative)
         {
             int I;
-            int _local182;
+            int UpperBound;
             ushort Length;
             TBcd TmpBcd;
             byte[] BcdBuffer;
             TTimeStamp TmpValue;
             double TmpDouble;
-            double _local179;
+            double MSecs;
             switch (Field.DataType)
             {
                 case TFieldType.ftBCD:
@@ -1079,10 +1071,10 @@ namespace Elrevia.Vcl.Db
                     {
                         // The date-time native form is milliseconds held in a double. A value that
                         // is not finite fails with OverflowException.
-                        _local179 = (double)SysUtils.Unit.TimeStampToMSecs(SysUtils.Unit.DateTimeToTimeStamp((TDateTime)BitConverter.Int64BitsToDouble(Marshal.ReadInt64(Source))));
-                        if (double.IsNaN(_local179) || double.IsInfinity(_local179))
+                        MSecs = (double)SysUtils.Unit.TimeStampToMSecs(SysUtils.Unit.DateTimeToTimeStamp((TDateTime)BitConverter.Int64BitsToDouble(Marshal.ReadInt64(Source))));
+                        if (double.IsNaN(MSecs) || double.IsInfinity(MSecs))
                             throw new OverflowException();
-                        TmpDouble = _local179;
+                        TmpDouble = MSecs;
                         Marshal.WriteInt64(Dest, BitConverter.DoubleToInt64Bits(TmpDouble));
                     }
                     else
@@ -1103,34 +1095,32 @@ namespace Elrevia.Vcl.Db
                         Length = (ushort)((Field as TVarBytesField).FActualSize);
                         BcdBuffer = BitConverter.GetBytes(Length);
                         Marshal.Copy(BcdBuffer, 0, Dest, 2);
-                        int _local184 = 0;
-                        _local182 = (Length) - (1);
-                        I = _local184;
-                        if (_local182 >= I)
+                        UpperBound = (Length) - (1);
+                        I = 0;
+                        if (UpperBound >= I)
                         {
-                            _local182++;
+                            UpperBound++;
                             do
                             {
                                 Marshal.WriteByte(Dest, ((I) + (2)), Marshal.ReadByte(Source, I));
                                 I++;
-                            } while (!(I == _local182));
+                            } while (!(I == UpperBound));
                         };
                     }
                     else
                     {
                         Length = (ushort)Marshal.ReadInt16(Source);
                         ((TVarBytesField)(Field)).FActualSize = Length;
-                        int _local185 = 0;
-                        _local182 = (Length) - (1);
-                        I = _local185;
-                        if (_local182 >= I)
+                        UpperBound = (Length) - (1);
+                        I = 0;
+                        if (UpperBound >= I)
                         {
-                            _local182++;
+                            UpperBound++;
                             do
                             {
                                 Marshal.WriteByte(Dest, I, Marshal.ReadByte(Source, ((I) + (2))));
                                 I++;
-                            } while (!(I == _local182));
+                            } while (!(I == UpperBound));
                         };
                     }
                     break;
@@ -1153,19 +1143,19 @@ namespace Elrevia.Vcl.Db
             DataEventArgs _EBuf = new DataEventArgs();
             _EBuf.Info = Info;
             _EBuf.Event = Event;
-            bool _local152;
+            bool InitialSendEvent;
             if (ControlsDisabled() || (State == TDataSetState.dsBlockRead))
-                _local152 = false;
+                InitialSendEvent = false;
             else
-                _local152 = true;
-            int _local153, _local154;
-            bool SendEvent = _local152;
+                InitialSendEvent = true;
+            int UpperBound, SourceIndex;
+            bool SendEvent = InitialSendEvent;
             switch (_EBuf.Event)
             {
                 case TDataEvent.deFieldChange:
                     {
-                        TFieldKind _local155 = ((TField)(_EBuf.Info)).FieldKind;
-                        if ((_local155 == TFieldKind.fkData || _local155 == TFieldKind.fkInternalCalc))
+                        TFieldKind FieldKind = ((TField)(_EBuf.Info)).FieldKind;
+                        if ((FieldKind == TFieldKind.fkData || FieldKind == TFieldKind.fkInternalCalc))
                         {
                             // Only changes to stored data and internal calculated fields mark the
                             // record as modified; calculated and lookup fields do not.
@@ -1220,17 +1210,16 @@ namespace Elrevia.Vcl.Db
             };
             if (SendEvent)
             {
-                int _local156 = 0;
-                _local153 = (FDataSources.Count) - (1);
-                _local154 = _local156;
-                if (_local153 >= _local154)
+                UpperBound = (FDataSources.Count) - (1);
+                SourceIndex = 0;
+                if (UpperBound >= SourceIndex)
                 {
-                    _local153++;
+                    UpperBound++;
                     do
                     {
-                        (FDataSources[_local154] as TDataSource).DataEvent(_EBuf.Event, _EBuf.Info);
-                        _local154++;
-                    } while (!(_local154 == _local153));
+                        (FDataSources[SourceIndex] as TDataSource).DataEvent(_EBuf.Event, _EBuf.Info);
+                        SourceIndex++;
+                    } while (!(SourceIndex == UpperBound));
                 };
                 if ((FDesigner != null))
                     FDesigner.DataEvent(_EBuf.Event, _EBuf.Info);
@@ -1384,17 +1373,16 @@ namespace Elrevia.Vcl.Db
         protected internal virtual void FreeFieldBuffers()
         {
             int I;
-            int _local186 = 0;
-            int _local187 = (FFields.Count) - (1);
-            I = _local186;
-            if (_local187 >= I)
+            int UpperBound = (FFields.Count) - (1);
+            I = 0;
+            if (UpperBound >= I)
             {
-                _local187++;
+                UpperBound++;
                 do
                 {
                     FFields[I].FreeBuffers();
                     I++;
-                } while (!(I == _local187));
+                } while (!(I == UpperBound));
             };
         }
 
@@ -1427,16 +1415,16 @@ namespace Elrevia.Vcl.Db
             string result;
             if (BookmarkAvailable())
             {
-                IntPtr _local188 = Marshal.AllocHGlobal(BookmarkSize);
+                IntPtr BookmarkBuf = Marshal.AllocHGlobal(BookmarkSize);
                 try
                 {
-                    DBCommon.Unit.InitializeBuffer(_local188, BookmarkSize, 0);
-                    GetBookmarkData(ActiveBuffer(), ref _local188);
-                    result = Marshal.PtrToStringAnsi(_local188, BookmarkSize);
+                    DBCommon.Unit.InitializeBuffer(BookmarkBuf, BookmarkSize, 0);
+                    GetBookmarkData(ActiveBuffer(), ref BookmarkBuf);
+                    result = Marshal.PtrToStringAnsi(BookmarkBuf, BookmarkSize);
                 }
                 finally
                 {
-                    Marshal.FreeHGlobal(_local188);
+                    Marshal.FreeHGlobal(BookmarkBuf);
                 };
             }
             else
@@ -1453,7 +1441,7 @@ namespace Elrevia.Vcl.Db
         {
             if ((FCalcFieldsSize > 0) || FInternalCalcFields)
             {
-                TDataSetState _local189 = FState;
+                TDataSetState OldState = FState;
                 FState = TDataSetState.dsCalcFields;
                 try
                 {
@@ -1461,7 +1449,7 @@ namespace Elrevia.Vcl.Db
                 }
                 finally
                 {
-                    FState = _local189;
+                    FState = OldState;
                 };
             }
         }
@@ -1495,11 +1483,10 @@ namespace Elrevia.Vcl.Db
                 {
                     if ((ParentField.DataType != TFieldType.ftArray) && !(ParentField.UnNamed))
                     {
-                        string _local267 = "%s.%s";
-                        object[] _local268 = new object[2];
-                        _local268[0] = ParentField.FieldName;
-                        _local268[1] = result;
-                        result = SysUtils.Unit.Format(_local267, _local268);
+                        object[] FormatArgs = new object[2];
+                        FormatArgs[0] = ParentField.FieldName;
+                        FormatArgs[1] = result;
+                        result = SysUtils.Unit.Format("%s.%s", FormatArgs);
                     }
                     ParentField = ParentField.ParentField;
                 } while (!(ParentField == null));
@@ -1510,8 +1497,8 @@ namespace Elrevia.Vcl.Db
         protected internal virtual object GetStateFieldValue(TDataSetState State, TField Field)
         {
             TDataSetState OldState;
-            TFieldKind _local269 = Field.FieldKind;
-            if ((_local269 == TFieldKind.fkData || _local269 == TFieldKind.fkInternalCalc))
+            TFieldKind FieldKind = Field.FieldKind;
+            if ((FieldKind == TFieldKind.fkData || FieldKind == TFieldKind.fkInternalCalc))
             {
                 OldState = FState;
                 FState = State;
@@ -1567,9 +1554,9 @@ namespace Elrevia.Vcl.Db
                                 // exists; FieldByName throws otherwise.
                                 GetFieldList(null, TempDefs[I].Fields);
                             }
-                            catch (System.Exception _local270)
+                            catch (System.Exception E)
                             {
-                                SystemUnit.bfr = _local270 is RuntimeWrappedException ? ((RuntimeWrappedException)_local270).WrappedException : _local270;
+                                SystemUnit.bfr = E is RuntimeWrappedException ? ((RuntimeWrappedException)E).WrappedException : E;
                                 TempDefs[I].Free();
                                 SystemUnit.bfr = null;
                             }
@@ -1577,9 +1564,9 @@ namespace Elrevia.Vcl.Db
                         I--;
                     } while (!(I == -1));
             }
-            catch (System.Exception _local272)
+            catch (System.Exception E)
             {
-                SystemUnit.bfr = _local272 is RuntimeWrappedException ? ((RuntimeWrappedException)_local272).WrappedException : _local272;
+                SystemUnit.bfr = E is RuntimeWrappedException ? ((RuntimeWrappedException)E).WrappedException : E;
                 if (TempDefs != null)
                     TempDefs.Clear();
                 SystemUnit.bfr = null;
@@ -1777,9 +1764,9 @@ namespace Elrevia.Vcl.Db
                 if (FStreamedActive)
                     Active = true;
             }
-            catch (System.Exception _local273)
+            catch (System.Exception E)
             {
-                SystemUnit.bfr = _local273 is RuntimeWrappedException ? ((RuntimeWrappedException)_local273).WrappedException : _local273;
+                SystemUnit.bfr = E is RuntimeWrappedException ? ((RuntimeWrappedException)E).WrappedException : E;
                 if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) != 0)
                     InternalHandleException();
                 else
@@ -1857,19 +1844,18 @@ namespace Elrevia.Vcl.Db
         protected internal virtual void RefreshInternalCalcFields(IntPtr Buffer)
         {
             TField F;
-            int _local274 = 0;
-            int _local275 = (FieldCount) - (1);
-            int _local276 = _local274;
-            if (_local275 >= _local276)
+            int UpperBound = (FieldCount) - (1);
+            int FieldIndex = 0;
+            if (UpperBound >= FieldIndex)
             {
-                _local275++;
+                UpperBound++;
                 do
                 {
-                    F = Fields[_local276];
+                    F = Fields[FieldIndex];
                     if (F.FieldKind == TFieldKind.fkInternalCalc)
                         F.Value = F.Value;
-                    _local276++;
-                } while (!(_local276 == _local275));
+                    FieldIndex++;
+                } while (!(FieldIndex == UpperBound));
             };
         }
 
@@ -2014,9 +2000,9 @@ namespace Elrevia.Vcl.Db
                             I++;
                         }
                     }
-                    catch (System.Exception _local205)
+                    catch (System.Exception E)
                     {
-                        SystemUnit.bfr = _local205 is RuntimeWrappedException ? ((RuntimeWrappedException)_local205).WrappedException : _local205;
+                        SystemUnit.bfr = E is RuntimeWrappedException ? ((RuntimeWrappedException)E).WrappedException : E;
                         while (I > OldCount)
                         {
                             FreeRecordBuffer(ref NewBuffers[I]);
@@ -2090,10 +2076,10 @@ namespace Elrevia.Vcl.Db
                         Unit.DatabaseError(SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SCircularDataLink"), this);
                 if ((Value != null) && !(InheritsFrom(SystemUnit.bgf(this) as DataSetClass, Value.DataSet.FNestedDatasetClass)))
                 {
-                    string _local245 = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SNestedDataSetClass");
-                    object[] _local246 = new object[1];
-                    _local246[0] = ClassName(Value.DataSet.FNestedDatasetClass);
-                    Unit.DatabaseErrorFmt(_local245, _local246, this);
+                    string ErrorFmt = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SNestedDataSetClass");
+                    object[] ErrorArgs = new object[1];
+                    ErrorArgs[0] = ClassName(Value.DataSet.FNestedDatasetClass);
+                    Unit.DatabaseErrorFmt(ErrorFmt, ErrorArgs, this);
                 };
                 if ((Active))
                     Close();
@@ -2121,8 +2107,7 @@ namespace Elrevia.Vcl.Db
         /// </summary>
         protected internal virtual void SetFiltered(bool Value)
         {
-            bool _local247 = true;
-            if ((Value == _local247))
+            if ((Value == true))
                 CheckBiDirectional();
             FFiltered = Value;
         }
@@ -2261,26 +2246,26 @@ namespace Elrevia.Vcl.Db
                 // opens.
                 MaxBufferCount = 1;
                 FFirstDataLink = null;
-                int _local249 = (FDataSources.Count) - 1;
-                if (_local249 >= 0)
+                int SourceIndex = (FDataSources.Count) - 1;
+                if (SourceIndex >= 0)
                     do
                     {
-                        DataSource = (TDataSource)FDataSources[_local249];
-                        int _local250 = (DataSource.FDataLinks.Count) - 1;
-                        if (_local250 >= 0)
+                        DataSource = (TDataSource)FDataSources[SourceIndex];
+                        int LinkIndex = (DataSource.FDataLinks.Count) - 1;
+                        if (LinkIndex >= 0)
                             do
                             {
-                                DataLink = (TDataLink)(DataSource.FDataLinks[_local250]);
+                                DataLink = (TDataLink)(DataSource.FDataLinks[LinkIndex]);
                                 // Links are pushed on the front while iterating backwards, so the
                                 // final list runs in the order of sources and links.
                                 DataLink.FNext = FFirstDataLink;
                                 FFirstDataLink = DataLink;
                                 if ((DataLink.FBufferCount > MaxBufferCount))
                                     MaxBufferCount = DataLink.FBufferCount;
-                                _local250--;
-                            } while (!(_local250 == -1));
-                        _local249--;
-                    } while (!(_local249 == -1));
+                                LinkIndex--;
+                            } while (!(LinkIndex == -1));
+                        SourceIndex--;
+                    } while (!(SourceIndex == -1));
                 SetBufferCount(MaxBufferCount);
             }
         }
@@ -2557,60 +2542,60 @@ namespace Elrevia.Vcl.Db
                 SetDataSetField(null);
                 if ((FDesigner != null))
                 {
-                    object _local278 = ((object)(FDesigner as object));
-                    SysUtils.Unit.FreeAndNil(ref _local278);
-                    FDesigner = _local278 as TDataSetDesigner;
+                    object Obj = ((object)(FDesigner as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FDesigner = Obj as TDataSetDesigner;
                 };
                 if ((FDataSources != null))
                     while ((FDataSources.Count > 0))
                         RemoveDataSource(((TDataSource)FDataSources.Last()));
                 if ((FDataSources != null))
                 {
-                    object _local279 = ((object)(FDataSources as object));
-                    SysUtils.Unit.FreeAndNil(ref _local279);
-                    FDataSources = _local279 as TObjectList;
+                    object Obj = ((object)(FDataSources as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FDataSources = Obj as TObjectList;
                 };
                 if ((FFields != null))
                 {
-                    object _local280 = ((object)(FFields as object));
-                    SysUtils.Unit.FreeAndNil(ref _local280);
-                    FFields = _local280 as TFields;
+                    object Obj = ((object)(FFields as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FFields = Obj as TFields;
                 };
                 if ((FAggFields != null))
                 {
-                    object _local281 = ((object)(FAggFields as object));
-                    SysUtils.Unit.FreeAndNil(ref _local281);
-                    FAggFields = _local281 as TFields;
+                    object Obj = ((object)(FAggFields as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FAggFields = Obj as TFields;
                 };
                 if ((FFieldList != null))
                 {
-                    object _local282 = ((object)(FFieldList as object));
-                    SysUtils.Unit.FreeAndNil(ref _local282);
-                    FFieldList = _local282 as TFieldList;
+                    object Obj = ((object)(FFieldList as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FFieldList = Obj as TFieldList;
                 };
                 if ((FFieldDefList != null))
                 {
-                    object _local283 = ((object)(FFieldDefList as object));
-                    SysUtils.Unit.FreeAndNil(ref _local283);
-                    FFieldDefList = _local283 as TFieldDefList;
+                    object Obj = ((object)(FFieldDefList as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FFieldDefList = Obj as TFieldDefList;
                 };
                 if ((FFieldDefs != null))
                 {
-                    object _local284 = ((object)(FFieldDefs as object));
-                    SysUtils.Unit.FreeAndNil(ref _local284);
-                    FFieldDefs = _local284 as TFieldDefs;
+                    object Obj = ((object)(FFieldDefs as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FFieldDefs = Obj as TFieldDefs;
                 };
                 if ((FConstraints != null))
                 {
-                    object _local285 = ((object)(FConstraints as object));
-                    SysUtils.Unit.FreeAndNil(ref _local285);
-                    FConstraints = _local285 as TCheckConstraints;
+                    object Obj = ((object)(FConstraints as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FConstraints = Obj as TCheckConstraints;
                 };
                 if ((FNestedDataSets != null))
                 {
-                    object _local286 = ((object)(FNestedDataSets as object));
-                    SysUtils.Unit.FreeAndNil(ref _local286);
-                    FNestedDataSets = _local286 as TObjectList;
+                    object Obj = ((object)(FNestedDataSets as object));
+                    SysUtils.Unit.FreeAndNil(ref Obj);
+                    FNestedDataSets = Obj as TObjectList;
                 };
                 base.Dispose();
                 Disposed_ = true;
@@ -2631,11 +2616,11 @@ namespace Elrevia.Vcl.Db
         {
             BeginInsertAppend();
             ClearBuffers();
-            IntPtr _local287 = FBuffers[0];
-            InitRecord(_local287);
+            IntPtr NewRecordBuffer = FBuffers[0];
+            InitRecord(NewRecordBuffer);
             // The EOF flag lets SetCurrentRecord position the cursor with InternalLast for this
             // row.
-            SetBookmarkFlag(_local287, TBookmarkFlag.bfEOF);
+            SetBookmarkFlag(NewRecordBuffer, TBookmarkFlag.bfEOF);
             FRecordCount = 1;
             FBOF = false;
             // Fills the window above the new row with the records before it, so the new row
@@ -2663,8 +2648,8 @@ namespace Elrevia.Vcl.Db
         public virtual void Cancel()
         {
             bool Scrolled;
-            TDataSetState _local288 = State;
-            if (_local288 == TDataSetState.dsEdit || _local288 == TDataSetState.dsInsert)
+            TDataSetState CurrentState = State;
+            if (CurrentState == TDataSetState.dsEdit || CurrentState == TDataSetState.dsInsert)
             {
                 CancelNested(this);
                 DataEvent(TDataEvent.deCheckBrowseMode, null);
@@ -2693,8 +2678,7 @@ namespace Elrevia.Vcl.Db
         {
             CheckActive();
             DataEvent(TDataEvent.deCheckBrowseMode, null);
-            TDataSetState _local289 = State;
-            switch (_local289)
+            switch (State)
             {
                 case TDataSetState.dsEdit:
                 case TDataSetState.dsInsert:
@@ -2722,8 +2706,8 @@ namespace Elrevia.Vcl.Db
         /// </summary>
         public void ClearFields()
         {
-            TDataSetState _local290 = State;
-            if (_local290 != TDataSetState.dsEdit && _local290 != TDataSetState.dsInsert && _local290 != TDataSetState.dsSetKey)
+            TDataSetState CurrentState = State;
+            if (CurrentState != TDataSetState.dsEdit && CurrentState != TDataSetState.dsInsert && CurrentState != TDataSetState.dsSetKey)
                 Unit.DatabaseError(SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SNotEditing"), this);
             DataEvent(TDataEvent.deCheckBrowseMode, null);
             FreeFieldBuffers();
@@ -2765,8 +2749,8 @@ namespace Elrevia.Vcl.Db
         public void Delete()
         {
             CheckActive();
-            TDataSetState _local291 = State;
-            if (_local291 == TDataSetState.dsInsert || _local291 == TDataSetState.dsSetKey)
+            TDataSetState CurrentState = State;
+            if (CurrentState == TDataSetState.dsInsert || CurrentState == TDataSetState.dsSetKey)
                 Cancel();
             else
             {
@@ -2806,8 +2790,8 @@ namespace Elrevia.Vcl.Db
         /// </summary>
         public void Edit()
         {
-            TDataSetState _local292 = State;
-            if (_local292 != TDataSetState.dsEdit && _local292 != TDataSetState.dsInsert)
+            TDataSetState CurrentState = State;
+            if (CurrentState != TDataSetState.dsEdit && CurrentState != TDataSetState.dsInsert)
                 if ((FRecordCount == 0))
                     Insert();
                 else
@@ -2851,10 +2835,10 @@ namespace Elrevia.Vcl.Db
             TField Result = FindField(FieldName);
             if ((Result == null))
             {
-                string _local293 = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldNotFound");
-                object[] _local294 = new object[1];
-                _local294[0] = FieldName;
-                Unit.DatabaseErrorFmt(_local293, _local294, this);
+                string ErrorFmt = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldNotFound");
+                object[] ErrorArgs = new object[1];
+                ErrorArgs[0] = FieldName;
+                Unit.DatabaseErrorFmt(ErrorFmt, ErrorArgs, this);
             }
             return Result;
         }
@@ -2942,33 +2926,31 @@ namespace Elrevia.Vcl.Db
         {
             TField F;
             int I;
-            int _local295 = 0;
-            int _local296 = (FFields.Count) - (1);
-            I = _local295;
-            if (_local296 >= I)
+            int FieldUpperBound = (FFields.Count) - (1);
+            I = 0;
+            if (FieldUpperBound >= I)
             {
-                _local296++;
+                FieldUpperBound++;
                 do
                 {
                     F = FFields[I];
                     if (object.Equals(TComponentHelper.get_Owner(F), Root))
                         Proc(F);
                     I++;
-                } while (!(I == _local296));
+                } while (!(I == FieldUpperBound));
             };
-            int _local297 = 0;
-            int _local298 = (FAggFields.Count) - (1);
-            I = _local297;
-            if (_local298 >= I)
+            int AggFieldUpperBound = (FAggFields.Count) - (1);
+            I = 0;
+            if (AggFieldUpperBound >= I)
             {
-                _local298++;
+                AggFieldUpperBound++;
                 do
                 {
                     F = FAggFields[I];
                     if (object.Equals(TComponentHelper.get_Owner(F), Root))
                         Proc(F);
                     I++;
-                } while (!(I == _local298));
+                } while (!(I == AggFieldUpperBound));
             };
         }
 
@@ -3001,23 +2983,23 @@ namespace Elrevia.Vcl.Db
         public virtual void GetDetailDataSets(TObjectList List)
         {
             List.Clear();
-            int _local303;
+            int LinkIndex;
             TDataSource DetailDataSource;
-            int _local299 = (FDataSources.Count) - 1;
-            if (_local299 >= 0)
+            int SourceIndex = (FDataSources.Count) - 1;
+            if (SourceIndex >= 0)
                 do
                 {
-                    DetailDataSource = (TDataSource)FDataSources[_local299];
-                    _local303 = (DetailDataSource.FDataLinks.Count) - 1;
-                    if (_local303 >= 0)
+                    DetailDataSource = (TDataSource)FDataSources[SourceIndex];
+                    LinkIndex = (DetailDataSource.FDataLinks.Count) - 1;
+                    if (LinkIndex >= 0)
                         do
                         {
-                            if (((DetailDataSource.FDataLinks[_local303]) as TDataLink) is TDetailDataLink && ((DetailDataSource.FDataLinks[_local303]) as TDetailDataLink).DetailDataSet != null && ((DetailDataSource.FDataLinks[_local303]) as TDetailDataLink).DetailDataSet.DataSetField == null)
-                                List.Add(((DetailDataSource.FDataLinks[_local303]) as TDetailDataLink).DetailDataSet);
-                            _local303--;
-                        } while (!(_local303 == -1));
-                    _local299--;
-                } while (!(_local299 == -1));
+                            if (((DetailDataSource.FDataLinks[LinkIndex]) as TDataLink) is TDetailDataLink && ((DetailDataSource.FDataLinks[LinkIndex]) as TDetailDataLink).DetailDataSet != null && ((DetailDataSource.FDataLinks[LinkIndex]) as TDetailDataLink).DetailDataSet.DataSetField == null)
+                                List.Add(((DetailDataSource.FDataLinks[LinkIndex]) as TDetailDataLink).DetailDataSet);
+                            LinkIndex--;
+                        } while (!(LinkIndex == -1));
+                    SourceIndex--;
+                } while (!(SourceIndex == -1));
         }
 
         public virtual void GetDetailLinkFields(TObjectList MasterFields, TObjectList DetailFields)
@@ -3039,8 +3021,8 @@ namespace Elrevia.Vcl.Db
                 if ((result > 0))
                 {
                     {
-                        byte[] _local300 = Buffer;
-                        if ((((_local300 != null) ? _local300.Length : 0) <= result))
+                        byte[] OldBuffer = Buffer;
+                        if ((((OldBuffer != null) ? OldBuffer.Length : 0) <= result))
                             Array.Resize(ref Buffer, result + result / 4);
                     };
                     Stream.Read(ref Buffer[0], result);
@@ -3145,7 +3127,7 @@ namespace Elrevia.Vcl.Db
             IntPtr Buffer;
             // The bookmark is read before the buffers are moved, because it comes from the record
             // that is about to be displaced.
-            string _local304 = Bookmark;
+            string SavedBookmark = Bookmark;
             // The spare buffer becomes the active slot and the existing records shift down by one.
             MoveBuffer(FRecordCount, FActiveRecord);
             Buffer = ActiveBuffer();
@@ -3157,7 +3139,7 @@ namespace Elrevia.Vcl.Db
             {
                 try
                 {
-                    TempPtr = Marshal.StringToHGlobalAnsi(_local304);
+                    TempPtr = Marshal.StringToHGlobalAnsi(SavedBookmark);
                     SetBookmarkData(Buffer, TempPtr);
                 }
                 finally
@@ -3265,8 +3247,8 @@ namespace Elrevia.Vcl.Db
                 int B;
                 // The record count before the move decides whether controls get a full
                 // deDataSetChange or a cheaper deDataSetScroll.
-                int _local305 = FRecordCount;
-                int _local306 = 0;
+                int OldRecordCount = FRecordCount;
+                int ScrollOffset = 0;
                 try
                 {
                     if ((Distance > 0))
@@ -3285,10 +3267,10 @@ namespace Elrevia.Vcl.Db
                                     B = 1;
                                 if ((GetNextRecord()))
                                 {
-                                    // _local306 collects the net buffer shift. For example, two
+                                    // ScrollOffset collects the net buffer shift. For example, two
                                     // forward fetches on a full window give -2, which is passed as
                                     // the Info of deDataSetScroll.
-                                    _local306 -= B;
+                                    ScrollOffset -= B;
                                     // While the window is still growing, the new record is
                                     // appended after the active one, so the index advances. On a
                                     // full window the roll already put the next record under
@@ -3318,7 +3300,7 @@ namespace Elrevia.Vcl.Db
                                     B = 1;
                                 if ((GetPriorRecord()))
                                 {
-                                    _local306 += B;
+                                    ScrollOffset += B;
                                     if ((FActiveRecord > 0))
                                         FActiveRecord--;
                                 }
@@ -3336,10 +3318,10 @@ namespace Elrevia.Vcl.Db
                 {
                     // If records were added to the window, a full refresh is needed; a pure roll
                     // can be handled as a scroll by the offset.
-                    if ((FRecordCount != _local305))
+                    if ((FRecordCount != OldRecordCount))
                         DataEvent(TDataEvent.deDataSetChange, 0);
                     else
-                        DataEvent(TDataEvent.deDataSetScroll, _local306);
+                        DataEvent(TDataEvent.deDataSetScroll, ScrollOffset);
                     DoAfterScroll();
                 };
             }
@@ -3370,8 +3352,8 @@ namespace Elrevia.Vcl.Db
         public virtual void Post()
         {
             UpdateRecord();
-            TDataSetState _local307 = State;
-            if (_local307 == TDataSetState.dsEdit || _local307 == TDataSetState.dsInsert)
+            TDataSetState CurrentState = State;
+            if (CurrentState == TDataSetState.dsEdit || CurrentState == TDataSetState.dsInsert)
             {
                 DataEvent(TDataEvent.deCheckBrowseMode, null);
                 DoBeforePost();
@@ -3468,17 +3450,16 @@ namespace Elrevia.Vcl.Db
         public void SetFields(params object[] Values)
         {
             int I;
-            int _local309 = 0;
-            int _local308 = (((Values != null) ? Values.Length : 0)) - (1);
-            I = _local309;
-            if (((_local308) >= (I)))
+            int UpperBound = (((Values != null) ? Values.Length : 0)) - (1);
+            I = 0;
+            if (((UpperBound) >= (I)))
             {
-                _local308++;
+                UpperBound++;
                 do
                 {
                     Fields[I].AssignValue(Values[I]);
                     I++;
-                } while (((I) != (_local308)));
+                } while (((I) != (UpperBound)));
             };
         }
 
@@ -3494,9 +3475,9 @@ namespace Elrevia.Vcl.Db
                     Dest = Src;
                 string localValue = Dest;
                 char[] chars = new char[] { '\0' };
-                byte[] _local316;
-                _local316 = SystemUnit.BytesOf(localValue.Split(chars)[0]);
-                return _local316 != null ? _local316.Length : 0;
+                byte[] bytes;
+                bytes = SystemUnit.BytesOf(localValue.Split(chars)[0]);
+                return bytes != null ? bytes.Length : 0;
             }
             else
                 return 0;
@@ -3513,8 +3494,8 @@ namespace Elrevia.Vcl.Db
 
         public void UpdateRecord()
         {
-            TDataSetState _local317 = State;
-            if (_local317 != TDataSetState.dsEdit && _local317 != TDataSetState.dsInsert && _local317 != TDataSetState.dsSetKey)
+            TDataSetState CurrentState = State;
+            if (CurrentState != TDataSetState.dsEdit && CurrentState != TDataSetState.dsInsert && CurrentState != TDataSetState.dsSetKey)
                 Unit.DatabaseError(SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SNotEditing"), this);
             DataEvent(TDataEvent.deUpdateRecord, null);
         }
@@ -4910,11 +4891,11 @@ namespace Elrevia.Vcl.Db
         {
             TField Field;
             int I;
-            int _local335 = (Fields.Count) - (1);
+            int UpperBound = (Fields.Count) - (1);
             I = 0;
-            if (_local335 >= I)
+            if (UpperBound >= I)
             {
-                _local335++;
+                UpperBound++;
                 do
                 {
                     Field = Fields[I];
@@ -4923,23 +4904,22 @@ namespace Elrevia.Vcl.Db
                         string CurName = Field.Name;
                         string LabelName = CurName;
                         string localValue;
-                        int _local336;
+                        int OldNameLength;
                         string localValue3;
                         if (((LabelName != null ? LabelName.Length : 0)) > ((Self.OldName != null ? Self.OldName.Length : 0)))
                         {
                             localValue = Self.OldName;
-                            _local336 = localValue != null ? localValue.Length : 0;
+                            OldNameLength = localValue != null ? localValue.Length : 0;
                             if (object.ReferenceEquals(LabelName, null))
                                 LabelName = string.Empty;
-                            if (_local336 > LabelName.Length)
-                                LabelName = LabelName.PadRight(_local336);
+                            if (OldNameLength > LabelName.Length)
+                                LabelName = LabelName.PadRight(OldNameLength);
                             else
-                                LabelName = LabelName.Substring(0, _local336);
+                                LabelName = LabelName.Substring(0, OldNameLength);
                             if (SysUtils.Unit.CompareText(Self.OldName, LabelName) == 0)
                             {
-                                int _local338 = 1;
                                 localValue3 = Self.OldName;
-                                Unit.StrDelete(ref CurName, _local338, localValue3 != null ? localValue3.Length : 0);
+                                Unit.StrDelete(ref CurName, 1, localValue3 != null ? localValue3.Length : 0);
                                 Unit.StrInsert(Self.Value, ref CurName, 1);
                                 try
                                 {
@@ -4952,12 +4932,12 @@ namespace Elrevia.Vcl.Db
                                 };
                             }
                         }
-                        TFieldType _local337 = Field.DataType;
-                        if (_local337 == TFieldType.ftADT || _local337 == TFieldType.ftArray)
+                        TFieldType DataType = Field.DataType;
+                        if (DataType == TFieldType.ftADT || DataType == TFieldType.ftArray)
                             SetName(ref Self, Owner, ((TObjectField)(Field)).Fields);
                     };
                     I++;
-                } while (!(I == _local335));
+                } while (!(I == UpperBound));
             }
         }
 
@@ -4969,14 +4949,14 @@ namespace Elrevia.Vcl.Db
         {
             TField FieldDef;
             TFieldDef NewFieldDef;
-            int _local339 = 0;
-            int _local340 = (Fields.Count) - (1);
-            if (_local340 >= _local339)
+            int FieldIndex = 0;
+            int UpperBound = (Fields.Count) - (1);
+            if (UpperBound >= FieldIndex)
             {
-                _local340++;
+                UpperBound++;
                 do
                 {
-                    FieldDef = Fields[_local339];
+                    FieldDef = Fields[FieldIndex];
                     if (FieldDef.FieldKind == TFieldKind.fkData)
                     {
                         NewFieldDef = FieldDefs.AddFieldDef();
@@ -4995,8 +4975,8 @@ namespace Elrevia.Vcl.Db
                         if ((FieldDef is TObjectField))
                             InitFieldDefsFromFields(((FieldDef as TObjectField)).Fields, NewFieldDef.ChildDefs);
                     };
-                    _local339++;
-                } while (!(_local339 == _local340));
+                    FieldIndex++;
+                } while (!(FieldIndex == UpperBound));
             }
         }
 
@@ -5038,11 +5018,11 @@ namespace Elrevia.Vcl.Db
             TFieldDef FieldDef;
             int FieldIndex, I;
             TFieldType DataType;
-            int _local348 = (Fields.Count) - (1);
+            int UpperBound = (Fields.Count) - (1);
             I = 0;
-            if (_local348 >= I)
+            if (UpperBound >= I)
             {
-                _local348++;
+                UpperBound++;
                 do
                 {
                     Field = Fields[I];
@@ -5055,10 +5035,10 @@ namespace Elrevia.Vcl.Db
                             // ftBytes, plus the few listed later types.
                             if (DataType == TFieldType.ftUnknown || (DataType >= TFieldType.ftBytes && DataType != TFieldType.ftWideString && DataType != TFieldType.ftLargeint && DataType != TFieldType.ftVariant && DataType != TFieldType.ftTimeStamp && DataType != TFieldType.ftFMTBcd))
                             {
-                                string _local349 = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SInvalidCalcType");
-                                object[] _local350 = new object[1];
-                                _local350[0] = Field.DisplayName;
-                                Unit.DatabaseErrorFmt(_local349, _local350, Self);
+                                string ErrorFmt = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SInvalidCalcType");
+                                object[] ErrorArgs = new object[1];
+                                ErrorArgs[0] = Field.DisplayName;
+                                Unit.DatabaseErrorFmt(ErrorFmt, ErrorArgs, Self);
                             }
                             Field.FFieldNo = -1;
                             Field.FOffset = Self.FCalcFieldsSize;
@@ -5075,10 +5055,10 @@ namespace Elrevia.Vcl.Db
                                 FieldDef = Self.FieldDefList[FieldIndex];
                             else
                             {
-                                string _local351 = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldNotFound");
-                                object[] _local352 = new object[1];
-                                _local352[0] = Field.DisplayName;
-                                Unit.DatabaseErrorFmt(_local351, _local352, Self);
+                                string ErrorFmt = SystemUnit.bft(typeof(DBConsts.Unit), "Elrevia.Vcl.DBConsts:SFieldNotFound");
+                                object[] ErrorArgs = new object[1];
+                                ErrorArgs[0] = Field.DisplayName;
+                                Unit.DatabaseErrorFmt(ErrorFmt, ErrorArgs, Self);
                             }
                             // Internal calculated fields keep the number from their definition
                             // instead of the position-based one.
@@ -5109,7 +5089,7 @@ namespace Elrevia.Vcl.Db
                     if (DataType == TFieldType.ftADT || DataType == TFieldType.ftArray)
                         BindFields(Self, ref Binding, ((TObjectField)(Fields[I])).Fields);
                     I++;
-                } while (!(I == _local348));
+                } while (!(I == UpperBound));
             }
         }
 
@@ -5147,34 +5127,32 @@ namespace Elrevia.Vcl.Db
             {
                 if ((Self.State != TDataSetState.dsInsert))
                     Self.UpdateCursorPos();
-                int _local353 = 0;
-                int _local354 = (Self.FNestedDataSets.Count) - (1);
-                I = _local353;
-                if (_local354 >= I)
+                int UpperBound = (Self.FNestedDataSets.Count) - (1);
+                I = 0;
+                if (UpperBound >= I)
                 {
-                    _local354++;
+                    UpperBound++;
                     do
                     {
                         DataSet = ((Self.FNestedDataSets[I]) as TDataSet);
                         if ((DataSet.Active))
                             DataSet.DataEvent(TDataEvent.deParentScroll, null);
                         I++;
-                    } while (!(I == _local354));
+                    } while (!(I == UpperBound));
                 };
             }
             if (Self.State == TDataSetState.dsBlockRead)
             {
-                int _local355 = 0;
-                int _local356 = (Self.FDataSources.Count) - (1);
-                I = _local355;
-                if (_local356 >= I)
+                int UpperBound = (Self.FDataSources.Count) - (1);
+                I = 0;
+                if (UpperBound >= I)
                 {
-                    _local356++;
+                    UpperBound++;
                     do
                     {
                         (Self.FDataSources[I] as TDataSource).NotifyLinkTypes(_EventBuffer.Event, _EventBuffer.Info, false);
                         I++;
-                    } while (!(I == _local356));
+                    } while (!(I == UpperBound));
                 };
             };
         }
@@ -5185,36 +5163,35 @@ namespace Elrevia.Vcl.Db
             int I;
             if ((Self.FNestedDataSets != null))
             {
-                int _local357 = 0;
-                int _local358 = (Self.FNestedDataSets.Count) - (1);
-                I = _local357;
-                if (_local358 >= I)
+                int UpperBound = (Self.FNestedDataSets.Count) - (1);
+                I = 0;
+                if (UpperBound >= I)
                 {
-                    _local358++;
+                    UpperBound++;
                     do
                     {
                         DataSet = ((Self.FNestedDataSets[I]) as TDataSet);
                         if ((DataSet.Active))
                             DataSet.CheckBrowseMode();
                         I++;
-                    } while (!(I == _local358));
+                    } while (!(I == UpperBound));
                 };
             }
         }
 
         private static void UpdateDataLinkFirstRecordRange([In] TDataSet Self, int Delta)
         {
-            TDataLink _local364;
+            TDataLink DataLink;
             if (((Delta) != (0)))
             {
-                _local364 = Self.FFirstDataLink;
-                if (_local364 != null)
+                DataLink = Self.FFirstDataLink;
+                if (DataLink != null)
                     do
                     {
-                        if ((_local364.Active))
-                            _local364.FFirstRecord += Delta;
-                        _local364 = _local364.FNext;
-                    } while (!(_local364 == null));
+                        if ((DataLink.Active))
+                            DataLink.FFirstRecord += Delta;
+                        DataLink = DataLink.FNext;
+                    } while (!(DataLink == null));
             }
         }
 
@@ -5224,19 +5201,18 @@ namespace Elrevia.Vcl.Db
             int I;
             if ((Self.FNestedDataSets != null))
             {
-                int _local365 = 0;
-                int _local366 = (Self.FNestedDataSets.Count) - (1);
-                I = _local365;
-                if (_local366 >= I)
+                int UpperBound = (Self.FNestedDataSets.Count) - (1);
+                I = 0;
+                if (UpperBound >= I)
                 {
-                    _local366++;
+                    UpperBound++;
                     do
                     {
                         DataSet = ((Self.FNestedDataSets[I]) as TDataSet);
                         if ((DataSet.Active))
                             DataSet.Cancel();
                         I++;
-                    } while (!(I == _local366));
+                    } while (!(I == UpperBound));
                 };
             }
         }
