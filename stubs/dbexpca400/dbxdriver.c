@@ -3,7 +3,7 @@
    flat API (this file includes dbexpca400.c), so both work on the same handles, connections and data folder.
    Every object is an IUnknown-style object: a vtable pointer, then QueryInterface/AddRef/Release, then the methods in
    the order of the interfaces ISQLDriver, ISQLConnection, ISQLCommand, ISQLCursor and ISQLMetaData declared in
-   003_ElreviaVcl/src/DBXpress. The handles SqlExpr keeps are these object pointers; its release is Release. */
+   Elrevia.Vcl/src/DBXpress. The handles SqlExpr keeps are these object pointers; its release is Release. */
 #include "dbexpca400.c"
 #include <stdint.h>
 
