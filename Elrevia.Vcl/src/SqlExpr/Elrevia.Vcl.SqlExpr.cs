@@ -244,9 +244,8 @@ namespace Elrevia.Vcl.SqlExpr
             int ObjIdx, I, Idx;
             int Result = 0;
             ObjIdx = 0;
-            int temp = 0;
             Idx = this.Params.Count - 1;
-            I = temp;
+            I = 0;
             if (Idx >= I) do
                 {
                     P = this.ProcParams[I] as SPParamDesc;
@@ -1727,8 +1726,8 @@ namespace Elrevia.Vcl.SqlExpr
                         {
                             Marshal.FreeHGlobal(Source);
                         }
-                        var temp = o.DataType;
-                        if ((temp == Elrevia.Vcl.Db.TFieldType.ftADT) || (temp == Elrevia.Vcl.Db.TFieldType.ftArray))
+                        var FieldType = o.DataType;
+                        if ((FieldType == Elrevia.Vcl.Db.TFieldType.ftADT) || (FieldType == Elrevia.Vcl.Db.TFieldType.ftArray))
                             if (o.DataType == Elrevia.Vcl.Db.TFieldType.ftArray && this.SparseArrays && o.Fields[0].DataType == Elrevia.Vcl.Db.TFieldType.ftADT)
                                 this.GetObjectTypeNames(((Elrevia.Vcl.Db.TObjectField)o.Fields[0]).Fields);
                             else
@@ -1837,7 +1836,7 @@ namespace Elrevia.Vcl.SqlExpr
             this.CursorPosChanged();
             int n, Idx;
             Elrevia.Vcl.Classes.TStrings Fields;
-            object tLocals;
+            object CurrentValues;
             Elrevia.Vcl.Classes.TStrings Strings = new Elrevia.Vcl.Classes.TStringList();
             Fields = new Elrevia.Vcl.Classes.TStringList();
             try
@@ -1849,12 +1848,12 @@ namespace Elrevia.Vcl.SqlExpr
                 // Snapshot every field value of the current row, so the cursor can be brought back
                 // to it when no row matches. The array is created with bounds 0..FieldCount, one
                 // slot more than the loop fills.
-                tLocals = Elrevia.Vcl.Variants.Unit.VarArrayCreate(new int[] {0, this.FieldCount}, 12);
+                CurrentValues = Elrevia.Vcl.Variants.Unit.VarArrayCreate(new int[] {0, this.FieldCount}, 12);
                 Idx = this.FieldCount - 1;
                 n = 0;
                 if (Idx >= n) do
                 {
-                    Elrevia.Vcl.Variants.VariantHelper.set_Items(tLocals, new int[]{n}, this.Fields[n].Value);
+                    Elrevia.Vcl.Variants.VariantHelper.set_Items(CurrentValues, new int[]{n}, this.Fields[n].Value);
                     Fields.Add(this.Fields[n].FieldName);
                 }
                 while (n++ != Idx);
@@ -1876,7 +1875,7 @@ namespace Elrevia.Vcl.SqlExpr
                     this.First();
                     while (!this.Eof)
                     {
-                        if (RecordMatches(this, Fields, tLocals, false, false))
+                        if (RecordMatches(this, Fields, CurrentValues, false, false))
                         {
                             break;
                         }
