@@ -120,21 +120,14 @@ namespace Elrevia.Vcl.Db
 			// written, so the record buffer is never given more than the field holds. A null Value
 			// counts as length 0 and takes the else branch.
 			if ((Value ?? "").Length > Size)
-			{
 				s = Value.Substring(0, Size);
-				bytes = new byte[(Size + 1) * 2];
-				System.Text.Encoding.Unicode.GetBytes(s, 0, s.Length, bytes, 0);
-				wordPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(bytes != null ? bytes.Length : 0);
-				System.Runtime.InteropServices.Marshal.Copy(bytes, 0, wordPtr, bytes != null ? bytes.Length : 0);
-			}
 			else
-			{
 				s = Value ?? "";
-				bytes = new byte[(Size + 1) * 2];
-				System.Text.Encoding.Unicode.GetBytes(s, 0, s.Length, bytes, 0);
-				wordPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(bytes != null ? bytes.Length : 0);
-				System.Runtime.InteropServices.Marshal.Copy(bytes, 0, wordPtr, bytes != null ? bytes.Length : 0);
-			}
+			// UTF-16 text with a zero terminator, the form the dataset's DataConvert reads.
+			bytes = new byte[(Size + 1) * 2];
+			System.Text.Encoding.Unicode.GetBytes(s, 0, s.Length, bytes, 0);
+			wordPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(bytes.Length);
+			System.Runtime.InteropServices.Marshal.Copy(bytes, 0, wordPtr, bytes.Length);
 			// The unmanaged copy exists only for the SetData call and is freed even if SetData
 			// raises.
 			try
