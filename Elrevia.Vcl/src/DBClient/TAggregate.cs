@@ -343,13 +343,6 @@
                             {
                                 Elrevia.Vcl.Db.TAggregateField AggField = 
                                     FDataSet.AggFields[I] as Elrevia.Vcl.Db.TAggregateField;
-                                // AggHandle is set to 0 after the first drop, so the aggregate is
-                                // dropped at most once however many aggregate fields there are.
-                                if (AggHandle != 0)
-                                {
-                                    FDataSet.DSCursor.DropAggregate(AggHandle);
-                                    AggHandle = 0;
-                                }
                                 // Fields still bound to this item are unlinked so they do not hold
                                 // a disposed aggregate.
                                 if (object.Equals(AggField.Handle, this))
