@@ -107,14 +107,29 @@ namespace Tests.Vcl
 			Assert.Throws<EDatabaseError>(() => c.Filter = "NOSUCH = 'TX'");
 		}
 
+		/// <summary>An object of the program's own that persists itself as three bytes.</summary>
+		class ThreeBytes : MarshalByRefObject, Elrevia.Vcl.Classes.IStreamPersist
+		{
+			public void LoadFromStream(Elrevia.Vcl.Classes.TStream Stream) { }
+			public void SaveToStream(Elrevia.Vcl.Classes.TStream Stream) { Stream.Write(new byte[] { 7, 8, 9 }, 3); }
+		}
+
 		[Fact]
-		public void WideTextIsStoredAsItsCharacters()
+		public void WideTextAndTypedBinaryAreStoredAsGiven()
 		{
 			TClientDataSet c = new TClientDataSet(null);
 			c.FieldDefs.Add("CITY", TFieldType.ftWideString, 8, false);
+			c.FieldDefs.Add("DATA", TFieldType.ftTypedBinary, 0, false);
 			c.CreateDataSet();
-			c.Append(); c.FieldByName("CITY").AsString = "Zürich"; c.Post();
+			c.Append(); c.FieldByName("CITY").AsString = "Zürich";
+			TBlobField data = (TBlobField)c.FieldByName("DATA");
+			data.Assign(new ThreeBytes());
+			Assert.Equal(3 + 8, data.BlobSize);   // with the graphic header
+			data.GraphicHeader = false;
+			data.Assign(new ThreeBytes());
+			c.Post();
 			Assert.Equal("Zürich", c.FieldByName("CITY").AsString);
+			Assert.Equal(3, data.BlobSize);
 		}
 
 		[Fact]

@@ -88,9 +88,8 @@ namespace Elrevia.Vcl.Db
 			
 			try
 			{
-				// && binds tighter than ||, so typed binary data always gets the header, graphics
-				// only when GraphicHeader is on.
-				if (GraphicHeader && DataType == TFieldType.ftGraphic || DataType == TFieldType.ftTypedBinary)
+				// Graphic and typed binary data get the header only when GraphicHeader is on.
+				if (GraphicHeader && (DataType == TFieldType.ftGraphic || DataType == TFieldType.ftTypedBinary))
 				{
 					TGraphicHeader header;
 					// A placeholder header is written first so its size can be filled in after the
