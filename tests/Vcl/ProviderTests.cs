@@ -123,6 +123,20 @@ namespace Tests.Vcl
 		}
 
 		[Fact]
+		public void ARowRequestBetweenPacketsLeavesTheProvidersCursorOpen()
+		{
+			q.SQL.Text = "select * from QIWS.QCUSTCDT where STATE = 'TX'";
+			cds.Params.Clear();
+			cds.PacketRecords = 2;
+			cds.Open();
+			cds.FetchBlobs();
+			cds.GetNextPacket();
+			string rows = "";
+			for (cds.First(); !cds.Eof; cds.Next()) rows += " " + cds.FieldByName("CUSNUM").AsString;
+			Assert.Equal(" 204518 217733 229046 240871", rows);
+		}
+
+		[Fact]
 		public void PacketsComeFromTheQueryAndUpdatesGoBackToTheDatabase()
 		{
 			cds.Open();

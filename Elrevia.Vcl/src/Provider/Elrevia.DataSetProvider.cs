@@ -406,12 +406,13 @@ namespace Elrevia.Vcl.Provider
             // The update tree holds the data set only while the row request runs, and is cleared
             // in finally.
             Resolver.FUpdateTree.InitData(DataSet);
+            bool rowRequestOpened = false;
             try
             {
                 if (!DataSet.Active)
                 {
                     DataSet.Open();
-                    FDataSetOpened = true;
+                    rowRequestOpened = true;
                 }
                 return base.InternalRowRequest(Row, Options);
             }
@@ -420,7 +421,7 @@ namespace Elrevia.Vcl.Provider
                 Resolver.FUpdateTree.InitData(null);
                 // Close the data set only if this call opened it, and reset the writer so its
                 // cache does not outlive the cursor.
-                if (FDataSetOpened)
+                if (rowRequestOpened)
                 {
                     if (FDSWriter != null)
                     {
