@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using Elrevia.Vcl.Buttons;
+using Elrevia.Vcl.Controls;
 using Elrevia.Vcl.ExtCtrls;
 using Elrevia.Vcl.Forms;
 using Elrevia.Vcl.Mask;
@@ -112,6 +113,16 @@ namespace Tests.Vcl
 				// The left panel (clAqua) now reaches past its old width of 120.
 				Assert.Equal(Color.FromArgb(0, 255, 255).ToArgb(), shot.GetPixel(150, 40).ToArgb());
 			}
+
+			// A top-aligned splitter counts only the visible top-aligned controls against its drag.
+			TPanel host = new TPanel(form) { Parent = form.RightPanel, BevelOuter = TBevelCut.bvNone, Left = 0, Top = 0, Width = 100, Height = 300 };
+			TPanel top = new TPanel(form) { Parent = host, Align = TAlign.alTop, Height = 100 };
+			new TPanel(form) { Parent = host, Align = TAlign.alTop, Top = 100, Height = 150 }.Hide();
+			new TSplitter(form) { Parent = host, Align = TAlign.alTop, Top = 200, Height = 3 };
+			WU.SendMessage(host.Handle, (uint)MU.WM_LBUTTONDOWN, 1, XY(50, 101));
+			WU.SendMessage(host.Handle, (uint)MU.WM_MOUSEMOVE, 1, XY(50, 201));
+			WU.SendMessage(host.Handle, (uint)MU.WM_LBUTTONUP, 0, XY(50, 201));
+			Assert.Equal(200, top.Height);
 			form.Free();
 		}
 	}

@@ -627,7 +627,7 @@ namespace Elrevia.Vcl.ExtCtrls
 						{
 							C = Parent.get_Controls(I);
 							CountVar2 = C.Align;
-							if (CountVar2 == TAlign.alTop || CountVar2 == TAlign.alBottom)
+							if (C.Visible && (CountVar2 == TAlign.alTop || CountVar2 == TAlign.alBottom))
 							{
 								FMaxSize = FMaxSize - C.Height;
 							}
