@@ -59,6 +59,15 @@ namespace Tests.Vcl
 			back.ReadSection("Gamma", list);
 			Assert.Equal("New", Join(list));
 			Assert.True(back.ValueExists("Gamma", "New"));
+
+			// A binary value is written from the stream's position on, and reads back as those bytes alone.
+			TMemoryStream bytes = new TMemoryStream();
+			bytes.Write(new byte[] { 1, 2, 0xAB, 0xCD }, 4);
+			bytes.Position = 2;
+			back.WriteBinaryStream("Gamma", "Blob", bytes);
+			Assert.Equal("ABCD", back.ReadString("Gamma", "Blob", ""));
+			TMemoryStream read = new TMemoryStream();
+			Assert.Equal(2, back.ReadBinaryStream("Gamma", "Blob", read));
 		}
 
 		[Fact]

@@ -268,9 +268,8 @@ namespace Elrevia.Vcl.IniFiles
                         MemStream.CopyFrom(Value, Value.Size - Value.Position);
                         MemStream.Position = 0;
                     }
-                    // The buffer is sized for the whole memory stream, but only the bytes from the
-                    // current position onward are encoded.
-                    Buffer = new byte[(int)(MemStream.Size << 1)];
+                    // Only the bytes from the current position onward are encoded.
+                    Buffer = new byte[(int)((MemStream.Size - MemStream.Position) << 1)];
                     Elrevia.Vcl.Classes.Unit.BinToHex(MemStream.Memory, (int)MemStream.Position, ref Buffer, 0, (int)(MemStream.Size - MemStream.Position));
                     Text = Elrevia.Delphi.System.Unit.StringOf(Buffer);
                 }
