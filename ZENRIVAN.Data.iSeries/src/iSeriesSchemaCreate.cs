@@ -482,7 +482,7 @@ namespace ZENRIVAN.Data.iSeries
 
         private string GenModifiedRow(string ObjectName, DataRow row, bool bFirst)
         {
-            string ddl = " ALTER " + GenerateModifiedColumn(row);
+            string ddl = GenerateModifiedColumn(row);
             if (bFirst)
                 return "\nALTER TABLE " + ObjectName + " " + ddl;
             else
@@ -728,10 +728,9 @@ namespace ZENRIVAN.Data.iSeries
             // IsPrecisionScaleChanged runs first; IsDataTypeChanged only throws or returns false,
             // so this branch is reached through a precision or scale change.
             if (IsPrecisionScaleChanged(row) || IsDataTypeChanged(row))
-                return " COLUMN " + row["NAME", DataRowVersion.Original] + " SET DATA TYPE " + GenerateDataType(row);
-            // A row changed only by name yields an empty clause, which still follows " ALTER " in
-            // GenModifiedRow.
-            return "";
+                return " ALTER COLUMN " + row["NAME", DataRowVersion.Original] + " SET DATA TYPE " + GenerateDataType(row);
+            // A row changed only by name renames the column.
+            return " RENAME COLUMN " + row["NAME", DataRowVersion.Original] + " TO " + row["NAME", DataRowVersion.Current];
         }
 
         private string GenerateNotNull(DataRow row)

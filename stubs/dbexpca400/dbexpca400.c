@@ -258,8 +258,8 @@ static void xl_types(Buf *o, const char *s) {
 	}
 }
 
-/* One ALTER TABLE per clause: DB2 chains "ADD COLUMN a .. ADD COLUMN b", ", DROP x" and "ALTER COLUMN c SET DATA TYPE"
-   in one statement, and the provider sends several such statements, each after a "\n". */
+/* One ALTER TABLE per clause: DB2 chains "ADD COLUMN a .. ADD COLUMN b", ", DROP x", "ALTER COLUMN c SET DATA TYPE"
+   and "RENAME COLUMN a TO b" in one statement, and the provider sends several such statements, each after a "\n". */
 static void xl_alter(Buf *o, const char *s) {
 	const char *p = s, *e, *q, *name;
 	size_t nlen;
@@ -269,8 +269,8 @@ static void xl_alter(Buf *o, const char *s) {
 		const char *stmt_end = findwords(s, e, "ALTER TABLE", 1, &q);
 		p = skipws(e);
 		while (p < stmt_end) {
-			const char *c = p, *next = stmt_end, *t, *k, *kw[] = {"ADD", "DROP", "ALTER"};
-			for (int i = 0; i < 3; i++)
+			const char *c = p, *next = stmt_end, *t, *k, *kw[] = {"ADD", "DROP", "ALTER", "RENAME"};
+			for (int i = 0; i < 4; i++)
 				if ((t = findwords(s, c + 1, kw[i], 1, &k)) < next) next = t;
 			for (e = next; e > c && (isspace((unsigned char)e[-1]) || e[-1] == ',' || e[-1] == ';'); e--) ;
 			p = next;

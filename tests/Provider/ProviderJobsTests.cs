@@ -253,14 +253,16 @@ namespace Tests.Provider
 		}
 
 		[Fact]
-		public void AnAlterClauseTheStandInDoesNotTakeGivesTheDriversError()
+		public void ARenamedColumnIsRenamedAndKeepsItsRows()
 		{
 			ISQLSchemaCreate sc = conn.GetMetaData().GetSchemaCreate();
 			DataTable t = Lots(sc, "SHOP.LOTS2");
-			t.Rows[0]["NAME"] = "LOTLABEL";   // a change of name only: the schema code writes a bare ALTER
-			Assert.Equal(new[] { "", "ALTER TABLE SHOP.LOTS2  ALTER " }, sc.GetDDL(ObjectType.Table, "SHOP.LOTS2", null, t));
-			BdpException e = Assert.Throws<BdpException>(() => sc.CreateObject(ObjectType.Table, "SHOP.LOTS2", null, t));
-			Assert.Equal("near \"ALTER\": syntax error", e.Message);
+			t.Rows[0]["NAME"] = "LOTLABEL";   // a change of name only
+			t.Rows[1]["SCALE"] = 5;
+			Assert.Equal(new[] { "", "ALTER TABLE SHOP.LOTS2  RENAME COLUMN LOTNAME TO LOTLABEL ALTER COLUMN PRICE SET DATA TYPE DECIMAL(11,5)" },
+				sc.GetDDL(ObjectType.Table, "SHOP.LOTS2", null, t));
+			sc.CreateObject(ObjectType.Table, "SHOP.LOTS2", null, t);
+			Assert.Equal("North 1.2345,South 2.5", Scalar("select group_concat(LOTLABEL || ' ' || PRICE) from SHOP.LOTS2"));
 		}
 
 		[Fact]
