@@ -99,6 +99,22 @@ namespace Tests.Vcl
 			Assert.Equal("PK_QCUSTCDT", l.CommaText);
 			Count("STATE = 'ID'");
 			Assert.Contains("STATE = 'ID'", mon.TraceList.Text);
+
+			// Every monitor follows a clone and back, and leaves a connection that is freed.
+			TSQLConnection other = Connection("*");
+			TSQLMonitor second = new TSQLMonitor(null);
+			mon.SQLConnection = other; second.SQLConnection = other;
+			other.Connected = true;
+			second.Active = true;
+			TSQLConnection clone = other.CloneConnection();
+			Assert.Same(clone, mon.SQLConnection);
+			Assert.Same(clone, second.SQLConnection);
+			clone.Free();
+			Assert.Same(other, second.SQLConnection);
+			other.Free();
+			Assert.Null(mon.SQLConnection);
+			Assert.Null(second.SQLConnection);
+			Assert.False(second.Active);
 		}
 
 		[Fact]

@@ -132,16 +132,16 @@ namespace Elrevia.Vcl.SqlExpr
         }
         internal void ClearMonitors()
         {
-            // The loop runs once per monitor but always uses index 0. SwitchConnection and
-            // clearing FSQLConnection are expected to take the monitor out of this list; if one is
-            // not removed, the same monitor is handled again on every pass.
+            // The loop runs once per monitor. SwitchConnection takes the monitor out of this
+            // list, so a clone always uses index 0; clearing FSQLConnection leaves the list as it
+            // is, so each monitor is taken at its own index.
             for (int i = 0, iStop = FMonitorUsers.Count - 1; i <= iStop; i++)
             {
                 if (FIsCloned) (FMonitorUsers[0] as TSQLMonitor).SwitchConnection(FCloneParent);
                 else
                 {
-                    (FMonitorUsers[0] as TSQLMonitor).SetActive(false);
-                    (FMonitorUsers[0] as TSQLMonitor).FSQLConnection = null;
+                    (FMonitorUsers[i] as TSQLMonitor).SetActive(false);
+                    (FMonitorUsers[i] as TSQLMonitor).FSQLConnection = null;
                 }
             }
         }
@@ -169,9 +169,6 @@ namespace Elrevia.Vcl.SqlExpr
             // a clone is returned.
             if (FMaxStmtsPerConn > 0 && FActiveStatements >= FMaxStmtsPerConn && FTransactionCount <= 0 && AutoClone) Result = CloneConnection();
             else Result = this;
-            // The counter is reset whichever connection is returned, so the next call starts
-            // counting from zero again.
-            FActiveStatements = 0;
             return Result;
         }
         internal String GetConnectionName()
@@ -947,8 +944,8 @@ namespace Elrevia.Vcl.SqlExpr
                 // parameter loading are turned off, so the clone uses the copied parameters.
                 Result.Connected = Connected;
                 Result.FCloneParent = LSQLConnection;
-                // All monitors follow the new clone.
-                for (int i = 0, iStop = FMonitorUsers.Count - 1; i <= iStop; i++) (FMonitorUsers[i] as TSQLMonitor).SwitchConnection(Result);
+                // All monitors follow the new clone; each switch takes the first one out of this list.
+                for (int i = 0, iStop = FMonitorUsers.Count - 1; i <= iStop; i++) (FMonitorUsers[0] as TSQLMonitor).SwitchConnection(Result);
             }
 
             return Result;
@@ -961,7 +958,7 @@ namespace Elrevia.Vcl.SqlExpr
                 this[i].FreeStatement();
             }
             for (int i = 0, iStop = FMonitorUsers.Count - 1; i <= iStop; i++)
-                if (FIsCloned) (FMonitorUsers[i] as TSQLMonitor).SwitchConnection(FCloneParent);
+                if (FIsCloned) (FMonitorUsers[0] as TSQLMonitor).SwitchConnection(FCloneParent);
         }
         public void Commit(TTransactionDesc TransDesc)
         {
