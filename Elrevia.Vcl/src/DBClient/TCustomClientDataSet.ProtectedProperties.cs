@@ -168,9 +168,9 @@ namespace Elrevia.Vcl.DBClient
                         }
                         while (!(I == UpperBound));
                     }
-                    // FieldCount counts only the values given, so for a nested dataset it leaves
-                    // out the link field.
-                    FKeyBuffers[((int)((byte)(FKeyBuffer))) ].FieldCount = ((Values!= null) ? Values.Length : 0 )-1+1;
+                    // FieldCount counts from index field 0, so for a nested dataset it takes in the
+                    // link field beside the values given.
+                    FKeyBuffers[((int)((byte)(FKeyBuffer))) ].FieldCount = ((Values!= null) ? Values.Length : 0 )-1+2;
                 }
                 // The buffer's Modified is copied from the dataset because field writes in
                 // dsSetKey state mark the dataset, not the buffer.

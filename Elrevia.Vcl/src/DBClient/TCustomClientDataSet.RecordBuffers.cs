@@ -620,8 +620,8 @@ namespace Elrevia.Vcl.DBClient
                 {
                     if (Agg.InUse)
                     {
-                        // The first 16-bit value in the aggregate slot is a null flag; the value
-                        // itself starts one byte after it.
+                        // The first byte of the aggregate slot is a null flag; the value itself
+                        // starts one byte after it.
                         if (Marshal.ReadByte(Buf, FAggFieldsOfs + Agg.RecBufOfs) == 1) Result = Elrevia.Vcl.Variants.Unit.Null();
                         else Result = Unit.AggValueAsVariant(Agg, Buf + FAggFieldsOfs + Agg.RecBufOfs + 1);
                     }
