@@ -35,7 +35,7 @@ namespace Tests.Vcl
 			c.Post();
 		}
 
-		static string Rows(TDataSet c, string f = "CUSNUM")
+		internal static string Rows(TDataSet c, string f = "CUSNUM")
 		{
 			string s = "";
 			for (c.First(); !c.Eof; c.Next()) s += (s == "" ? "" : " ") + c.FieldByName(f).AsString;

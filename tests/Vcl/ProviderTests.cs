@@ -131,9 +131,7 @@ namespace Tests.Vcl
 			cds.Open();
 			cds.FetchBlobs();
 			cds.GetNextPacket();
-			string rows = "";
-			for (cds.First(); !cds.Eof; cds.Next()) rows += " " + cds.FieldByName("CUSNUM").AsString;
-			Assert.Equal(" 204518 217733 229046 240871", rows);
+			Assert.Equal("204518 217733 229046 240871", ClientDataSetTests.Rows(cds));
 		}
 
 		[Fact]
